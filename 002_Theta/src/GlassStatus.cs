@@ -1,0 +1,7 @@
+namespace Theta
+{
+    /// <summary>
+    /// Catalogue availability status of a glass, from standard to melt.
+    /// </summary>
+    public enum GlassStatus { Standard, Preferred, Obsolete, Special, Melt }
+}

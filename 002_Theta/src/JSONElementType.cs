@@ -1,0 +1,23 @@
+namespace Theta
+{
+    /// <summary>
+    /// JSONElementType
+    /// </summary>
+    public enum JSONElementType { 
+        
+        /// <summary>
+        /// Array
+        /// </summary>
+        Array, 
+        
+        /// <summary>
+        /// Section
+        /// </summary>
+        Section, 
+        
+        /// <summary>
+        /// Value
+        /// </summary>
+        Value 
+    };
+}

@@ -1,0 +1,7 @@
+namespace Theta
+{ 
+    /// <summary>
+    /// ObnovikSource
+    /// </summary>
+    public enum ObnovikSource { unknown, obnovik, renishaw };
+}

@@ -1,0 +1,13 @@
+namespace Theta
+{
+    /// <summary>
+    /// Holds no state or behaviour.
+    /// </summary>
+    public class clsBezier
+    {
+        public clsBezier()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+
+namespace Theta
+{
+    public class clsQuickTextReader
+    {
+        // Stores all the numbers from the file
+        private string[,] data;
+
+        /// <summary>
+        /// Opens and closes the given delimited text file; no data is read yet
+        /// </summary>
+        public clsQuickTextReader(string filename, string delimiter)
+        {
+            // open the file specified
+            FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
+            StreamReader sr = new StreamReader(fs);
+
+            List<string> stuff = new List<string>();
+
+            sr.Close();
+            fs.Dispose();
+        }
+
+        /// <summary>
+        /// Accessor for the raw string data read from the CSV file
+        /// </summary>
+        public string[,] Data { get { return data; } }
+
+        /// <summary>
+        /// Returns the data read from the CSV file as double
+        /// </summary>
+        public double[,] DataAsDouble
+        {
+            get
+            {
+                int rows = data.GetLength(0);
+                int columns = data.GetLength(1);
+
+                double[,] numbers = new double[rows, columns];
+
+                for (int i = 0; i < rows; i++)
+                {
+                    // Every cell must parse as a double under the current culture, or double.Parse
+                    // throws.
+                    for (int j = 0; j < columns; j++)
+                    {
+                        numbers[i, j] = double.Parse(data[i, j]);
+                    }
+                }
+
+                return numbers;
+            }
+        }
+    }
+}
