@@ -59,8 +59,8 @@ namespace Theta
             get 
             {
                 // The cast makes the division floating point, not integer.
-                double realVal = (double)realPart.Numerator / realPart.Denominator;
-                double imagVal = (double)imagPart.Numerator / imagPart.Denominator;
+                double realVal = (double)realPart.Numerator / (double)realPart.Denominator;
+                double imagVal = (double)imagPart.Numerator / (double)imagPart.Denominator;
                 return new clsComplex(realVal,imagVal);
                 
             }

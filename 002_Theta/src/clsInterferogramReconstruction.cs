@@ -35,7 +35,7 @@ namespace Theta
 
             int n;
 
-            if (type == PhaseShiftAlgorithm.fourStepWyant1975)
+            if (type == PhaseShiftAlgorithm.fourStep)
             {
                 for (n = 0; n < 4; n++)
                 {
@@ -131,7 +131,7 @@ namespace Theta
 
             int n;
 
-            if (type == PhaseShiftAlgorithm.fourStepWyant1975)
+            if (type == PhaseShiftAlgorithm.fourStep)
             {
                 for (n = 0; n < 4; n++)
                 {
@@ -186,7 +186,7 @@ namespace Theta
             modulation = new double[dim, dimy];
 
 
-            if (type == PhaseShiftAlgorithm.fourStepWyant1975)
+            if (type == PhaseShiftAlgorithm.fourStep)
             {
                 for (int c = 0; c < dimy; c++)
                 {

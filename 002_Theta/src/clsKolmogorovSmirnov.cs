@@ -3,10 +3,6 @@ namespace Theta
     using System;
 
     /// <summary>
-    /// KSTestType enumeration
-    /// </summary>
-    public enum KSTestType { Normal, Uniform };
-    /// <summary>
     /// KSTest class
     /// we use the Mann-Kendall approach to handling ties in the data:
     /// the uppermost of the sample values that are tied for a given data value is used to compute the empirical CDF.

@@ -216,7 +216,7 @@ namespace Theta{
                 double zo = this.surfaces[0].CoordSystem.Origin.Z;
                 FieldType fType = this.fields.Type;
                 switch (fType){
-                    case FieldType.Angle:
+                    case FieldType.ObjectAngle:
                         // For an angle field at a finite distance, object height = (object z -
                         // entrance pupil z) × tan(field angle). For example, a separation of -100
                         // at 10° gives -17.63.

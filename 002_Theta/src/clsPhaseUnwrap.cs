@@ -32,7 +32,7 @@ namespace Theta
 		void Unwrap()
 		{
 			// Only SlopeIntegration is handled; any other algorithm leaves UnwrappedPhase null.
-			if (algorithm == PhaseUnwrapAlgorithm.SlopeIntegration)
+			if (algorithm == PhaseUnwrapAlgorithm.ZernikeSlope)
 			{
 				// The map is assumed square; the first dimension is used for both axes.
 				int n = wrappedPhase.GetLength(0); // number of columns

@@ -181,7 +181,7 @@ namespace Theta
             double value = double.NaN;
             switch (formulaType)
             {
-                case slideValueFormulaType.linear:
+                case slideValueFormulaType.polynomial:
                     value = formulaCoefficients[0];
 
                     for (int i = 1; i < formulaCoefficients.Length; i++)

@@ -219,7 +219,7 @@ namespace Theta
 
             switch (letter)
             {
-                case LatinExtended.upperCaseZBar:
+                case LatinExtended.Zbar:
 
                     str = string.Format("{0}", '\u01B5');
                     break;

@@ -279,7 +279,7 @@ namespace Theta
                         major[i] = 0.01 * major[i];
                         minor[i] = 0.01 * minor[i];
                         break;
-                    case MacAdamEllipseType.Scaled:
+                    case MacAdamEllipseType.ScaledBy1000:
                         break;
                     default:
                         break;
