@@ -21,10 +21,8 @@ namespace Theta
 			if (image.Width > 400)
 			{
 				double m = (double)image.Height / image.Width;
-				ResamplingService tmpService = new ResamplingService(image,4);
-				tmpService.Resample(400,(int)Math.Round(m * 400));
 				// create a Hough transform circle for the resampled image
-				hough = new clsHoughTransformCircle(tmpService.Output,40,50,0.75);
+				hough = new clsHoughTransformCircle(clsImage.Resample(image,400,(int)Math.Round(m * 400),ResamplingType.CubicBSpline),40,50,0.75);
 			}
 			else
 			{
