@@ -1,4 +1,3 @@
-using Microsoft.Solver.Foundation.Services;
 using System;
 using System.Linq;
 

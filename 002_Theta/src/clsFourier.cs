@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using Exocortex.DSP;
 using System.Data;
-using Microsoft.SolverFoundation;
-using Microsoft.SolverFoundation.Services;
 
 namespace Theta
 {

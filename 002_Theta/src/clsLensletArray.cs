@@ -1,6 +1,5 @@
 using System.Text.RegularExpressions;
 
-using ExceptionService;
 
 namespace Theta
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Solver.Foundation.Solvers;
 
 namespace Theta
 {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Theta;
-using ThetaWPF.Controls;
 using DotNetMatrix;
 
 namespace Theta

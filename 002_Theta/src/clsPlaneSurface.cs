@@ -1,6 +1,5 @@
 using System;
 using Theta;
-using ThetaWPF.Controls;
 
 namespace Theta
 {

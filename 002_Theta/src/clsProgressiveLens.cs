@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Emgu.CV;
-using Emgu.CV.Structure;
 using System.IO;
 using System.Text.RegularExpressions;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using Microsoft.SolverFoundation.Solvers;
-using Microsoft.SolverFoundation.Services;
 
 namespace Theta
 {

@@ -1,8 +1,5 @@
 using System.Numerics;
 using System.Windows.Forms;
-using Emgu.CV;
-using Emgu.CV.Structure;
-using Emgu.CV.CvEnum;
 using DotNetMatrix;
 
 

@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
-using Emgu.CV;
-using Emgu.Util;
-using Emgu.CV.CvEnum;
-using Emgu.CV.Structure;
 using DotNetMatrix;
 
 namespace Theta

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Numerics;
 using System.Windows.Forms;
-using Emgu.CV;
-using Emgu.CV.Structure;
-using Emgu.CV.CvEnum;
 using DotNetMatrix;
 
 

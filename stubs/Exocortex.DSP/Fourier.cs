@@ -1,0 +1,85 @@
+// Stands in for Exocortex.DSP (Ben Houston's DSP library: Complex, Fourier.FFT/FFT2,
+// FourierDirection), which no registry serves. Only the members clsFourier and clsGerchbergSaxton
+// use are here; the transforms are handed on to MathNet.Numerics 5.0.0. Exocortex's conventions are
+// kept: in place, unscaled, lengths powers of two, Forward with the positive exponent
+// sum x[n] e^{+2 pi i kn/N}, Backward with the negative one; FFT2's flat array is x-fastest,
+// element (x,y) at y*xLength + x.
+using System;
+using MathNet.Numerics.IntegralTransforms;
+
+namespace Exocortex.DSP
+{
+    /// <summary>Complex number with public real and imaginary fields.</summary>
+    [Serializable]
+    public struct Complex
+    {
+        public double Re;
+        public double Im;
+
+        public Complex(double real, double imaginary)
+        {
+            Re = real;
+            Im = imaginary;
+        }
+    }
+
+    public enum FourierDirection : int
+    {
+        Forward = 1,
+        Backward = -1
+    }
+
+    public static class Fourier
+    {
+        /// <summary>In-place transform of the first length elements; length must be a power of 2.</summary>
+        public static void FFT(Complex[] data, int length, FourierDirection direction)
+        {
+            if (data == null) throw new ArgumentNullException("data");
+            if (data.Length < length) throw new ArgumentOutOfRangeException("length", length, "must be at most data.Length");
+            CheckPowerOfTwo("length", length);
+            Transform(data, length, 1, length, direction);
+        }
+
+        /// <summary>In-place 2-D transform, x-fastest layout; both sizes must be powers of 2.</summary>
+        public static void FFT2(Complex[] data, int xLength, int yLength, FourierDirection direction)
+        {
+            if (data == null) throw new ArgumentNullException("data");
+            if (data.Length < xLength * yLength) throw new ArgumentOutOfRangeException("data", data.Length, "must hold xLength * yLength elements");
+            CheckPowerOfTwo("xLength", xLength);
+            CheckPowerOfTwo("yLength", yLength);
+            Transform(data, yLength, xLength, xLength * yLength, direction);
+        }
+
+        private static void CheckPowerOfTwo(string name, int n)
+        {
+            if (n < 1 || (n & (n - 1)) != 0)
+                throw new ArgumentOutOfRangeException(name, n, "must be a power of 2");
+        }
+
+        // rows x columns, row-major (columns fastest); columns == 1 is the 1-D case.
+        private static void Transform(Complex[] data, int rows, int columns, int count, FourierDirection direction)
+        {
+            System.Numerics.Complex[] samples = new System.Numerics.Complex[count];
+            for (int i = 0; i < count; i++)
+                samples[i] = new System.Numerics.Complex(data[i].Re, data[i].Im);
+
+            // NumericalRecipes = InverseExponent | NoScaling: forward positive exponent, no scaling.
+            if (columns == 1)
+            {
+                if (direction == FourierDirection.Forward) global::MathNet.Numerics.IntegralTransforms.Fourier.Forward(samples, FourierOptions.NumericalRecipes);
+                else global::MathNet.Numerics.IntegralTransforms.Fourier.Inverse(samples, FourierOptions.NumericalRecipes);
+            }
+            else
+            {
+                if (direction == FourierDirection.Forward) global::MathNet.Numerics.IntegralTransforms.Fourier.Forward2D(samples, rows, columns, FourierOptions.NumericalRecipes);
+                else global::MathNet.Numerics.IntegralTransforms.Fourier.Inverse2D(samples, rows, columns, FourierOptions.NumericalRecipes);
+            }
+
+            for (int i = 0; i < count; i++)
+            {
+                data[i].Re = samples[i].Real;
+                data[i].Im = samples[i].Imaginary;
+            }
+        }
+    }
+}
