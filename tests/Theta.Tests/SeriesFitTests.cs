@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using Theta;
+using Xunit;
+
+namespace Theta.Tests
+{
+    public class SeriesFitTests
+    {
+        [Fact]
+        public void ChebyshevFitRecoversTheCoefficients()
+        {
+            // z = 3 - 0.5 T2(x) + 2 T1(x) T1(y); with order 2 the terms run (0,0), (1,0), (0,1),
+            // (2,0), (1,1), (0,2).
+            var x = new List<double>();
+            var y = new List<double>();
+            var z = new List<double>();
+            for (double u = -1; u <= 1.001; u += 0.25)
+                for (double v = -1; v <= 1.001; v += 0.25)
+                {
+                    x.Add(u);
+                    y.Add(v);
+                    z.Add(3 - 0.5 * (2 * u * u - 1) + 2 * u * v);
+                }
+            var fit = new clsChebyshev(x, y, z, 2, -9999);
+            double[] expected = { 3, 0, 0, -0.5, 2, 0 };
+            for (int j = 0; j < expected.Length; j++)
+                Assert.Equal(expected[j], fit.ACoef[j], 10);
+        }
+
+        [Fact]
+        public void DiskHarmonicsFitRecoversTheCoefficients()
+        {
+            // Order 1: terms (0,0), (1,-1), (1,0), (1,1); points beyond maxr and noData are skipped.
+            var pts = new List<clsPolarPoint2D>();
+            var z = new List<double>();
+            for (double r = 0.1; r <= 2.0; r += 0.1)
+                for (double t = 0; t < 2 * Math.PI; t += Math.PI / 8)
+                {
+                    var p = new clsPolarPoint2D(r * 2.0, t);
+                    pts.Add(p);
+                    z.Add(r > 1.0 ? 1e6 : 2 * clsDiskHarmonics.DiskHarmonic(0, 0, new clsPolarPoint2D(r, t))
+                                       + 0.5 * clsDiskHarmonics.DiskHarmonic(1, 1, new clsPolarPoint2D(r, t)));
+                }
+            pts.Add(new clsPolarPoint2D(1.0, 0.0));
+            z.Add(-9999);
+            var fit = new clsDiskHarmonics(pts.ToArray(), z.ToArray(), 1, 2.0, -9999);
+            double[] expected = { 2, 0, 0, 0.5 };
+            for (int j = 0; j < expected.Length; j++)
+                Assert.Equal(expected[j], fit.ACoef[j], 8);
+            Assert.Equal(z[3], fit.Reconstruct(pts[3]), 8);
+        }
+
+        [Fact]
+        public void DiskHarmonicsHaveZeroSlopeAtTheRim()
+        {
+            // The (0,0) term is J0(j'_{0,1} r) with j'_{0,1} = 3.8317060 the first positive zero of
+            // J0' = -J1; at the rim J0(3.8317060) = -0.4027594 (tables of J0).
+            Assert.Equal(-0.4027594, clsDiskHarmonics.DiskHarmonic(0, 0, new clsPolarPoint2D(1.0, 0.0)), 6);
+            // The (1,1) term is J1(1.8411838 r) cos(theta); its radial slope vanishes at r = 1.
+            double h = 1e-5;
+            double slope = (clsDiskHarmonics.DiskHarmonic(1, 1, new clsPolarPoint2D(1 + h, 0))
+                          - clsDiskHarmonics.DiskHarmonic(1, 1, new clsPolarPoint2D(1 - h, 0))) / (2 * h);
+            Assert.Equal(0.0, slope, 6);
+            Assert.Equal(0.5818652, clsDiskHarmonics.DiskHarmonic(1, 1, new clsPolarPoint2D(1.0, 0.0)), 6);
+        }
+    }
+}
