@@ -64,5 +64,14 @@ namespace Theta.Tests
             Assert.Equal(0.0, slope, 6);
             Assert.Equal(0.5818652, clsDiskHarmonics.DiskHarmonic(1, 1, new clsPolarPoint2D(1.0, 0.0)), 6);
         }
+
+        [Fact]
+        public void PseudoZernikeRadialPolynomialsMatchTheirClosedForms()
+        {
+            // R_20 = 10 rho^2 - 12 rho + 3, R_21 = 5 rho^2 - 4 rho, R_22 = rho^2 (Teh and Chin 1988).
+            Assert.Equal(-0.5, clsPseudoZernike.Rnm(2, 0, 0.5), 12);
+            Assert.Equal(-0.75, clsPseudoZernike.Rnm(2, -1, 0.5), 12);
+            Assert.Equal(0.25, clsPseudoZernike.Rnm(2, 2, 0.5), 12);
+        }
     }
 }
