@@ -56,6 +56,12 @@ namespace Exocortex.DSP
                 throw new ArgumentOutOfRangeException(name, n, "must be a power of 2");
         }
 
+        private static void Transform1D(System.Numerics.Complex[] line, FourierDirection direction)
+        {
+            if (direction == FourierDirection.Forward) global::MathNet.Numerics.IntegralTransforms.Fourier.Forward(line, FourierOptions.NumericalRecipes);
+            else global::MathNet.Numerics.IntegralTransforms.Fourier.Inverse(line, FourierOptions.NumericalRecipes);
+        }
+
         // rows x columns, row-major (columns fastest); columns == 1 is the 1-D case.
         private static void Transform(Complex[] data, int rows, int columns, int count, FourierDirection direction)
         {
@@ -64,15 +70,20 @@ namespace Exocortex.DSP
                 samples[i] = new System.Numerics.Complex(data[i].Re, data[i].Im);
 
             // NumericalRecipes = InverseExponent | NoScaling: forward positive exponent, no scaling.
-            if (columns == 1)
+            // MathNet's managed provider has no 2-D transform: rows first (along x), then columns.
+            System.Numerics.Complex[] line = new System.Numerics.Complex[columns];
+            for (int r = 0; r < rows && columns > 1; r++)
             {
-                if (direction == FourierDirection.Forward) global::MathNet.Numerics.IntegralTransforms.Fourier.Forward(samples, FourierOptions.NumericalRecipes);
-                else global::MathNet.Numerics.IntegralTransforms.Fourier.Inverse(samples, FourierOptions.NumericalRecipes);
+                Array.Copy(samples, r * columns, line, 0, columns);
+                Transform1D(line, direction);
+                Array.Copy(line, 0, samples, r * columns, columns);
             }
-            else
+            line = new System.Numerics.Complex[rows];
+            for (int c = 0; c < columns && rows > 1; c++)
             {
-                if (direction == FourierDirection.Forward) global::MathNet.Numerics.IntegralTransforms.Fourier.Forward2D(samples, rows, columns, FourierOptions.NumericalRecipes);
-                else global::MathNet.Numerics.IntegralTransforms.Fourier.Inverse2D(samples, rows, columns, FourierOptions.NumericalRecipes);
+                for (int r = 0; r < rows; r++) line[r] = samples[r * columns + c];
+                Transform1D(line, direction);
+                for (int r = 0; r < rows; r++) samples[r * columns + c] = line[r];
             }
 
             for (int i = 0; i < count; i++)

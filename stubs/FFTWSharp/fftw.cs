@@ -74,16 +74,21 @@ namespace FFTWSharp
             System.Numerics.Complex[] samples = new System.Numerics.Complex[count];
             for (int i = 0; i < count; i++) samples[i] = new System.Numerics.Complex(buffer[2 * i], buffer[2 * i + 1]);
 
-            // MathNet's forward exponent is negative like FFTW's; NoScaling leaves both directions unscaled.
-            if (p.Rows == 1)
+            // MathNet's forward exponent is negative like FFTW's; NoScaling leaves both directions
+            // unscaled. Its managed provider has no 2-D transform: rows first, then columns.
+            System.Numerics.Complex[] line = new System.Numerics.Complex[p.Columns];
+            for (int r = 0; r < p.Rows && p.Columns > 1; r++)
             {
-                if (p.Direction == fftw_direction.Forward) Fourier.Forward(samples, FourierOptions.NoScaling);
-                else Fourier.Inverse(samples, FourierOptions.NoScaling);
+                Array.Copy(samples, r * p.Columns, line, 0, p.Columns);
+                Transform1D(line, p.Direction);
+                Array.Copy(line, 0, samples, r * p.Columns, p.Columns);
             }
-            else
+            line = new System.Numerics.Complex[p.Rows];
+            for (int c = 0; c < p.Columns && p.Rows > 1; c++)
             {
-                if (p.Direction == fftw_direction.Forward) Fourier.Forward2D(samples, p.Rows, p.Columns, FourierOptions.NoScaling);
-                else Fourier.Inverse2D(samples, p.Rows, p.Columns, FourierOptions.NoScaling);
+                for (int r = 0; r < p.Rows; r++) line[r] = samples[r * p.Columns + c];
+                Transform1D(line, p.Direction);
+                for (int r = 0; r < p.Rows; r++) samples[r * p.Columns + c] = line[r];
             }
 
             for (int i = 0; i < count; i++)
@@ -92,6 +97,12 @@ namespace FFTWSharp
                 buffer[2 * i + 1] = samples[i].Imaginary;
             }
             Marshal.Copy(buffer, 0, p.Output, buffer.Length);
+        }
+
+        private static void Transform1D(System.Numerics.Complex[] line, fftw_direction direction)
+        {
+            if (direction == fftw_direction.Forward) Fourier.Forward(line, FourierOptions.NoScaling);
+            else Fourier.Inverse(line, FourierOptions.NoScaling);
         }
 
         public static void destroy_plan(IntPtr plan)

@@ -86,8 +86,9 @@ namespace Microsoft.SolverFoundation.Solvers
             try
             {
                 MinimizationResult result = minimizer.FindMinimum(objective, Vector<double>.Build.DenseOfArray(start));
-                NumberOfIterations = result.Iterations;
-                status = "LocalOptima (" + result.ReasonForExit + ")";
+                // MathNet may stop at the iteration limit without throwing, counting one more.
+                NumberOfIterations = Math.Min(result.Iterations, maxIterations);
+                status = result.Iterations >= maxIterations ? "MaxIterations" : "LocalOptima";
                 double[] x = result.MinimizingPoint.ToArray();
                 if (result.FunctionInfoAtMinimum.Value <= bestValue)
                 {
