@@ -81,5 +81,17 @@ namespace Theta.Tests
             Assert.Equal(0.0, fit.Classify(new clsVectorND(new[] { -0.02 })));
             Assert.Equal(1.0, fit.Classify(new clsVectorND(new[] { 0.02 })));
         }
+
+        [Fact]
+        public void WeightedLogisticRegressionFitsAroundTheQuery()
+        {
+            // Same groups as above: whatever the kernel weights of the two groups, the two-parameter
+            // model still fits each group's proportion, so the local fit is logit p = (ln 2) x too
+            // and -0.5 and 0.5 fall on either side of x = 0 (the start (1,1) would call both 1).
+            var xs = Vectors(new[] { -1.0 }, new[] { -1.0 }, new[] { -1.0 }, new[] { 1.0 }, new[] { 1.0 }, new[] { 1.0 });
+            var fit = new clsWeightedLogisticRegression(xs, new List<double> { 0, 0, 1, 0, 1, 1 });
+            Assert.Equal(0.0, fit.Classify(new clsVectorND(new[] { -0.5 }), 1.0));
+            Assert.Equal(1.0, fit.Classify(new clsVectorND(new[] { 0.5 }), 1.0));
+        }
     }
 }
