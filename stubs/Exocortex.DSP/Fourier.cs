@@ -15,12 +15,6 @@ namespace Exocortex.DSP
     {
         public double Re;
         public double Im;
-
-        public Complex(double real, double imaginary)
-        {
-            Re = real;
-            Im = imaginary;
-        }
     }
 
     public enum FourierDirection : int

@@ -20,14 +20,7 @@ namespace FFTWSharp
     [Flags]
     public enum fftw_flags : uint
     {
-        Measure = 0,
-        DestroyInput = 1,
-        Unaligned = 2,
-        ConserveMemory = 4,
-        Exhaustive = 8,
-        PreserveInput = 16,
-        Patient = 32,
-        Estimate = 64
+        Estimate = 1u << 6
     }
 
     public static class fftw

@@ -4,7 +4,7 @@
 // GradientAndValueAtPoint callback (it returns f(x) and fills the gradient), handed on to
 // MathNet.Numerics 5.0.0's LimitedMemoryBfgsMinimizer. It stops at convergence or MaxIterations;
 // where MathNet gives up (iteration limit, failed line search) the lowest point the callback has
-// seen is the solution, as Solver Foundation also returned its best point then.
+// seen is the solution.
 using System;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.Optimization;
@@ -16,16 +16,9 @@ namespace Microsoft.SolverFoundation.Solvers
         public CompactQuasiNewtonSolverParams()
         {
             MaxIterations = int.MaxValue;
-            Tolerance = 1e-7;
-            IterationsToRemember = 17;
         }
 
         public int MaxIterations { get; set; }
-
-        /// <summary>Relative change of the objective (and of the point) taken as converged.</summary>
-        public double Tolerance { get; set; }
-
-        public int IterationsToRemember { get; set; }
     }
 
     public class CompactQuasiNewtonSolver
@@ -36,6 +29,10 @@ namespace Microsoft.SolverFoundation.Solvers
         private double bestValue;
         private int improvements;
         private string status = "NotSolved";
+
+        // Converged when the relative change of point or value falls below 1e-7; 17 correction pairs kept.
+        private const double Tolerance = 1e-7;
+        private const int IterationsToRemember = 17;
 
         public CompactQuasiNewtonSolver(int numberOfVariables)
         {
@@ -81,8 +78,8 @@ namespace Microsoft.SolverFoundation.Solvers
             });
 
             int maxIterations = Math.Max(1, p.MaxIterations);
-            var minimizer = new LimitedMemoryBfgsMinimizer(p.Tolerance * 0.1, p.Tolerance, p.Tolerance,
-                Math.Max(1, p.IterationsToRemember), maxIterations);
+            var minimizer = new LimitedMemoryBfgsMinimizer(Tolerance * 0.1, Tolerance, Tolerance,
+                IterationsToRemember, maxIterations);
             try
             {
                 MinimizationResult result = minimizer.FindMinimum(objective, Vector<double>.Build.DenseOfArray(start));
