@@ -294,6 +294,58 @@ namespace Theta {
          return RefractiveIndex(lambda_mm);
       }
 
+      /// <summary>
+      /// Materials with a fixed model are set here; every other name is read from
+      /// BasicMaterials.xml in the working directory (the file clsOpticalSurface looks for). The
+      /// constructors that call this do not chain to this(), so the lists are made here.
+      /// </summary>
+      private void LoadMaterialByEnum(OpticalMaterialName material) {
+         this.materialName = material;
+         this.remarks = new List<string>();
+         this.wavelengthRange_um = new double[2];
+         switch (material) {
+            case OpticalMaterialName.Air:
+               LoadAir();
+               break;
+            case OpticalMaterialName.Vacuum:
+               this.name = "VACUUM";
+               this.materialType = OpticalMaterialType.Gas;
+               this.dispersionFormula = DispersionFormulaType.None;
+               break;
+            case OpticalMaterialName.Gradient_n:
+            case OpticalMaterialName.Gradient_n2:
+               // nr and nz were set by the constructor before this call.
+               this.name = Enum.GetName(typeof(OpticalMaterialName), material);
+               this.materialType = OpticalMaterialType.Gradient;
+               this.dispersionFormula = DispersionFormulaType.None;
+               break;
+            case OpticalMaterialName.IndexModel:
+            case OpticalMaterialName.IndexAbbeModel:
+               // These need nd (and Vd), which only the (nd, Vd) constructors have; GetMaterials and
+               // SuggestMaterials build every name, so nothing is loaded and nothing is thrown.
+               this.name = Enum.GetName(typeof(OpticalMaterialName), material);
+               this.materialType = OpticalMaterialType.Other;
+               this.dispersionFormula = DispersionFormulaType.None;
+               break;
+            default:
+               this.filename = "BasicMaterials.xml";
+               LoadMaterial();
+               break;
+         }
+      }
+
+      /// <summary>
+      /// Schott glasses are read from the same materials file, under their catalogue name with '-'
+      /// written as '_' (N_BK7).
+      /// </summary>
+      private void LoadMaterialByEnum(SchottMaterialName material) {
+         this.remarks = new List<string>();
+         this.wavelengthRange_um = new double[2];
+         this.filename = "BasicMaterials.xml";
+         this.catalogName = Enum.GetName(typeof(SchottMaterialName), material);
+         LoadMaterial();
+      }
+
       // After open file, load material data
       void LoadMaterial() {
          clsXML xmlFile = new clsXML(filename);
@@ -312,6 +364,8 @@ namespace Theta {
                searchterm = "CorneaHuman_Atchison";
                break;
          }
+         if (catalogName != null)
+            searchterm = catalogName;
          value = "";
          remarks.Add(xmlFile.GetSubsection(searchterm, "Remarks"));
          source = xmlFile.GetSubsection(searchterm, "Source");
@@ -332,6 +386,7 @@ namespace Theta {
             // "sellmeier3" selects Sellmeier7.
             case "sellmeier2":      this.dispersionFormula = DispersionFormulaType.Sellmeier6; break;
             case "sellmeier3":      this.dispersionFormula = DispersionFormulaType.Sellmeier7; break;
+            case "herzberger":      this.dispersionFormula = DispersionFormulaType.Herzberger; break;
             default:                this.dispersionFormula = DispersionFormulaType.None; break;
          }
          value = xmlFile.GetSubsection(searchterm, "Type");

@@ -36,6 +36,7 @@ namespace Theta
         private clsMaterialMechanicalProperties mechanicalProperties;
         private clsMaterialTransmission internalTrans10;
         private clsMaterialTransmission internalTrans25;
+        private string catalogName;
         #endregion Variables
 
         #region Constructor
