@@ -1359,5 +1359,13 @@ namespace Theta{
             }
             return isRotSym;
         }
+
+        /// <summary>
+        /// Rebuilds the flat surface copies after the surface list has changed.
+        /// </summary>
+        private void UpdateSurfaceStructs()
+        {
+            surfs = clsRaytrace.GetSurfaceStructs(surfaces);
+        }
     }
 }

@@ -98,6 +98,75 @@ namespace Theta {
         }
 
         /// <summary>
+        /// Traces the ray stored by the (clsRay, surfaces) constructor through every surface and
+        /// keeps, in Rayz[i], the ray where it meets surface i.
+        /// </summary>
+        public void Trace() {
+            if (rays == null)
+                rays = new clsRay[opticalSurfaces.Count + 1];
+            strctRay r0 = rayz[0];
+            Trace(new clsRay(new clsVector3D(r0.xo, r0.yo, r0.zo), new clsVector3D(r0.xd, r0.yd, r0.zd),
+                             r0.wavelength, r0.refractiveIndex));
+            for (int i = 0; i < rayz.Length; i++) {
+                // A trace that failed early leaves the later slots empty.
+                if (rays[i] == null)
+                    break;
+                rayz[i] = new strctRay(rays[i].Origin.X, rays[i].Origin.Y, rays[i].Origin.Z,
+                                       rays[i].Trajectory.X, rays[i].Trajectory.Y, rays[i].Trajectory.Z,
+                                       rays[i].Length, rays[i].Wavelength_mm, rays[i].RefractiveIndex);
+                rayz[i].FailureType = rays[i].FailureType;
+            }
+        }
+
+        private void LoadSurfaceStructs(List<clsOpticalSurface> surfaces) {
+            surfs = GetSurfaceStructs(surfaces);
+        }
+
+        /// <summary>
+        /// Flat copies of the surfaces: type, interface, local axes (V1, V2, V3), the 4x4
+        /// global/local conversion matrices row by row, d1 = radius, d2 = conic constant, d3 =
+        /// curvature, and up to 100 polynomial coefficients.
+        /// </summary>
+        internal static unsafe strctOpticalSurface[] GetSurfaceStructs(List<clsOpticalSurface> surfaces) {
+            strctOpticalSurface[] structs = new strctOpticalSurface[surfaces.Count];
+            for (int i = 0; i < surfaces.Count; i++) {
+                clsOpticalSurface surface = surfaces[i];
+                strctOpticalSurface st = new strctOpticalSurface();
+                st.surfaceType = surface.Type;
+                st.InterfaceType = surface.InterfaceType;
+                st.d1 = surface.GetRadius();
+                st.d2 = surface.GetConicConstant();
+                st.d3 = surface.GetCurvature();
+                clsCoordinateSystem cs = surface.CoordSystem;
+                if (cs != null) {
+                    clsVector3D[] axes = { cs.V1, cs.V2, cs.V3 };
+                    for (int k = 0; k < 3; k++) {
+                        if (axes[k] == null)
+                            continue;
+                        st.coordinateSystem[3 * k] = axes[k].X;
+                        st.coordinateSystem[3 * k + 1] = axes[k].Y;
+                        st.coordinateSystem[3 * k + 2] = axes[k].Z;
+                    }
+                }
+                for (int r = 0; r < 4; r++) {
+                    for (int c = 0; c < 4; c++) {
+                        if (surface.dGlobal2Local != null)
+                            st.global2local[4 * r + c] = surface.dGlobal2Local[r, c];
+                        if (surface.dLocal2Global != null)
+                            st.local2global[4 * r + c] = surface.dLocal2Global[r, c];
+                    }
+                }
+                if (surface.Coefs != null) {
+                    st.numCoefs = System.Math.Min(surface.Coefs.Length, 100);
+                    for (int k = 0; k < st.numCoefs; k++)
+                        st.coefs[k] = surface.Coefs[k];
+                }
+                structs[i] = st;
+            }
+            return structs;
+        }
+
+        /// <summary>
         /// Optical path length for the traced ray bundle.
         /// </summary>
         public double OPL() {
