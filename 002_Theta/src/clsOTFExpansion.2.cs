@@ -441,6 +441,169 @@ namespace Theta
             // conversion to double.
             return clsRational.ToSignificantFigures(clsRational.Add(Gterm1, Gterm2), 28).DoubleValue;
         }
+        /// <summary>
+        /// Exact coefficients of the two series of GlmnRational for n = 0 and odd l, m up to 31:
+        /// G_lm0(B) = (1/pi)[(B/2) sqrt(1 - B^2/4) sum p0[i]/q0[i] B^(2i) + acos(B/2) sum p1[i]/q1[i] B^(2i)].
+        /// They are the f and g summands of Glmn (T2 Eq. 13a, f0even/g0even with n = 0) times pi,
+        /// divided by 4^i because GlmnRational takes powers of B^2 rather than (B/2)^2; with
+        /// S = (l+m)/2 and d = |l-m|/2 both are rational. pairIndex numbers the pairs as
+        /// GlmnRational does: l = m = 2 pairIndex + 1 for 0..15, then (1,3)..(1,31), (3,5)..(3,31),
+        /// and so on up to (29,31) = 135. For l = m = 1 this gives p0/q0 = {-2}, p1/q1 = {2}, the
+        /// diffraction-limited MTF (2/pi)(acos(B/2) - (B/2) sqrt(1 - B^2/4)).
+        /// </summary>
+        public static void GetGlm0PQCoefs_30(int pairIndex, out BigInteger[] p0, out BigInteger[] q0, out BigInteger[] p1, out BigInteger[] q1)
+        {
+            int l = 0, m = 0;
+            if (pairIndex < 16)
+            {
+                l = m = 2 * pairIndex + 1;
+            }
+            else
+            {
+                // Rows of pairs (l, l+2..31) for l = 1, 3, ..., 29 follow the 16 diagonal pairs.
+                int start = 16;
+                for (int lo = 1; lo <= 29; lo += 2)
+                {
+                    int count = (31 - lo) / 2;
+                    if (pairIndex < start + count)
+                    {
+                        l = lo;
+                        m = lo + 2 + 2 * (pairIndex - start);
+                        break;
+                    }
+                    start += count;
+                }
+                if (l == 0)
+                    throw new SystemException("Coefficient index out of range");
+            }
+            int S = (l + m) / 2;
+            int d = Math.Abs(l - m) / 2;
+            BigInteger[] half = { 1, 2 };
+
+            // g series: G_0 = 2/l for l = m, else 0; G_k = 2 g0even(k) for k = 1..d.
+            BigInteger[][] G = new BigInteger[d + 1][];
+            G[0] = (l == m) ? RatMake(2, l) : RatMake(0, 1);
+            for (int k = 1; k <= d; k++)
+            {
+                // Gamma(1/2-k)/sqrt(pi) = (-4)^k k!/(2k)!
+                BigInteger num = BigInteger.Pow(-4, k) * Fact(k) * Fact(k + S - 1);
+                BigInteger den = Fact(2 * k) * Fact(k) * Fact(S - k) * Fact(d - k) * Fact(k - 1);
+                BigInteger poch = 1;
+                for (int j = 0; j < d - 1; j++)
+                    poch *= 1 - d - k + j;
+                num *= poch * ((k - 1) % 2 == 0 ? 1 : -1) * 2;
+                G[k] = RatMake(num, den);
+            }
+
+            // f series: F_k = pi f0even(k) + sum_j G_j (2k-2j)!/(4^(k-j) ((k-j)!)^2 (2k-2j+1))
+            //                 - sum_n (-1)^(k-n) C(1/2, k-n) F_n,  F_0 gets G_0 added.
+            BigInteger[][] F = new BigInteger[S + 1][];
+            for (int k = 0; k <= S; k++)
+            {
+                // pi f0even(k) = -4 (-1)^d (1/2+S)_k (1/2-S)_k (1/2+d)_k (1/2-d)_k / ((3/2)_k^2 (1/2)_k k!)
+                BigInteger[] f = RatMake(d % 2 == 0 ? -4 : 4, 1);
+                f = RatMul(f, RatPoch(RatMake(2 * S + 1, 2), k));
+                f = RatMul(f, RatPoch(RatMake(1 - 2 * S, 2), k));
+                f = RatMul(f, RatPoch(RatMake(2 * d + 1, 2), k));
+                f = RatMul(f, RatPoch(RatMake(1 - 2 * d, 2), k));
+                BigInteger[] den = RatMul(RatMul(RatPoch(RatMake(3, 2), k), RatPoch(RatMake(3, 2), k)), RatPoch(half, k));
+                den = RatMul(den, RatMake(Fact(k), 1));
+                f = RatMul(f, RatMake(den[1], den[0]));
+                if (k == 0)
+                {
+                    if (l == m)
+                        f = RatAdd(f, G[0]);
+                }
+                else
+                {
+                    for (int j = 0; j <= Math.Min(k, d); j++)
+                    {
+                        int r = k - j;
+                        f = RatAdd(f, RatMul(G[j], RatMake(Fact(2 * r), BigInteger.Pow(4, r) * Fact(r) * Fact(r) * (2 * r + 1))));
+                    }
+                    for (int n = 0; n <= k - 1; n++)
+                    {
+                        BigInteger[] c = RatMul(RatBinomialHalf(k - n), F[n]);
+                        if ((k - n) % 2 == 0)
+                            f = RatAdd(f, RatMake(-c[0], c[1]));
+                        else
+                            f = RatAdd(f, c);
+                    }
+                }
+                F[k] = f;
+            }
+
+            p0 = new BigInteger[S + 1];
+            q0 = new BigInteger[S + 1];
+            for (int i = 0; i <= S; i++)
+            {
+                BigInteger[] c = RatMul(F[i], RatMake(1, BigInteger.Pow(4, i)));
+                p0[i] = c[0];
+                q0[i] = c[1];
+            }
+            p1 = new BigInteger[d + 1];
+            q1 = new BigInteger[d + 1];
+            for (int i = 0; i <= d; i++)
+            {
+                BigInteger[] c = RatMul(G[i], RatMake(1, BigInteger.Pow(4, i)));
+                p1[i] = c[0];
+                q1[i] = c[1];
+            }
+        }
+
+        // Exact fractions as {numerator, denominator}, reduced, denominator > 0.
+        private static BigInteger[] RatMake(BigInteger num, BigInteger den)
+        {
+            if (den.Sign < 0)
+            {
+                num = -num;
+                den = -den;
+            }
+            BigInteger g = BigInteger.GreatestCommonDivisor(num, den);
+            if (g > 1)
+            {
+                num /= g;
+                den /= g;
+            }
+            return new BigInteger[] { num, den };
+        }
+
+        private static BigInteger[] RatMul(BigInteger[] a, BigInteger[] b)
+        {
+            return RatMake(a[0] * b[0], a[1] * b[1]);
+        }
+
+        private static BigInteger[] RatAdd(BigInteger[] a, BigInteger[] b)
+        {
+            return RatMake(a[0] * b[1] + b[0] * a[1], a[1] * b[1]);
+        }
+
+        // Rising factorial (x)_k.
+        private static BigInteger[] RatPoch(BigInteger[] x, int k)
+        {
+            BigInteger[] p = RatMake(1, 1);
+            for (int j = 0; j < k; j++)
+                p = RatMul(p, RatAdd(x, RatMake(j, 1)));
+            return p;
+        }
+
+        // Binomial(1/2, r) = (1/2)(1/2 - 1)...(1/2 - r + 1)/r!.
+        private static BigInteger[] RatBinomialHalf(int r)
+        {
+            BigInteger[] p = RatMake(1, 1);
+            for (int j = 0; j < r; j++)
+                p = RatMul(p, RatMake(1 - 2 * j, 2));
+            return RatMul(p, RatMake(1, Fact(r)));
+        }
+
+        private static BigInteger Fact(int n)
+        {
+            BigInteger f = 1;
+            for (int i = 2; i <= n; i++)
+                f *= i;
+            return f;
+        }
+
         #endregion Rational logic
     }
 }
