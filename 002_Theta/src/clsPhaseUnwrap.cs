@@ -126,7 +126,7 @@ namespace Theta
 				clsExtremum xExtremum = new clsExtremum(dWdX);
 				clsExtremum yExtremum = new clsExtremum(dWdY);
 
-				double[] Oj = FitZernikeSlopes(N_Zernikes,1.0,x,y,dWdX,dWdY);
+				double[] Oj = clsZernike.FitZernikeSlopes(N_Zernikes,1.0,x,y,dWdX,dWdY);
 				for (int k = 0;k < Oj.Length;k++)
 					Oj[k] /= scaleFactor; // to match units between measured and fitted slopes
 
@@ -155,47 +155,6 @@ namespace Theta
 		{
 			// Maps any angle into (-π, π]; for example 3π/2 becomes -π/2.
 			return Math.Atan2(Math.Sin(x),Math.Cos(x));
-		}
-
-		/// <summary>
-		/// Fits Zernikes to a vector field of numerical derivatives of a wavefront ("slopes").
-		/// </summary>
-		/// <param name="order"></param>
-		/// <param name="maxr"></param>
-		/// <param name="x"></param>
-		/// <param name="y"></param>
-		/// <param name="dWdx"></param>
-		/// <param name="dWdy"></param>
-		/// <returns></returns>
-		public double[] FitZernikeSlopes(int order,double maxr,double[] x,double[] y,double[] dWdx,double[] dWdy)
-		{
-			// Limits the order so that the count of terms does not exceed the count of sample
-			// points.
-			order = Math.Min(clsZernike.nm_Given_OSAj(x.Length - 1)[0] - 1,order);
-			int J = clsZernike.OSAj_Given_nm(order,order);
-			// The x slopes fill the first half of the rows and the y slopes the second half,
-			// sharing the same coefficient columns.
-			int count = 2 * dWdx.Length;
-			DotNetMatrix.GeneralMatrix A = new DotNetMatrix.GeneralMatrix(count,J);
-			DotNetMatrix.GeneralMatrix b = new DotNetMatrix.GeneralMatrix(count,1);
-			for (int i = 0;i < dWdx.Length;i++)
-			{
-				b.SetElement(i,0,maxr * dWdx[i]);
-				b.SetElement(i + dWdx.Length,0,maxr * dWdy[i]);
-				for (int j = 0;j < J;j++)
-				{
-					A.SetElement(i,j,clsZernike.dZnm_dx(j + 1,x[i] / maxr,y[i] / maxr));
-					A.SetElement(i + dWdx.Length,j,clsZernike.dZnm_dy(j + 1,x[i] / maxr,y[i] / maxr));
-				}
-			}
-			DotNetMatrix.GeneralMatrix x1 = A.Solve(b);
-			// Index 0 is the piston, which slopes cannot determine; it is left at 0 and then
-			// removed.
-			double[] Oj = new double[x1.RowDimension + 1];
-			for (int i = 0;i < x1.RowDimension;i++)
-				Oj[i + 1] = x1.GetElement(i,0); // starts with j = 1
-			Oj = clsZernike.RemovePiston(Oj);
-			return Oj;
 		}
 	}
 }
