@@ -34,7 +34,7 @@ namespace Theta
 
             int n;
 
-            if (type == PhaseShiftAlgorithm.fourStepWyant1975)
+            if (type == PhaseShiftAlgorithm.fourStep)
             {
                 for (n = 0; n < 4; n++)
                 {
@@ -130,7 +130,7 @@ namespace Theta
 
             int n;
 
-            if (type == PhaseShiftAlgorithm.fourStepWyant1975)
+            if (type == PhaseShiftAlgorithm.fourStep)
             {
                 for (n = 0; n < 4; n++)
                 {
@@ -185,7 +185,7 @@ namespace Theta
             modulation = new double[dim, dimy];
 
 
-            if (type == PhaseShiftAlgorithm.fourStepWyant1975)
+            if (type == PhaseShiftAlgorithm.fourStep)
             {
                 for (int c = 0; c < dimy; c++)
                 {
