@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+
+namespace Theta
+{
+	/// <summary>
+	/// Exam details read from an exam file: the eye, the date, the device's own prescription (null
+	/// when the file has none) and the camera images (null when none). ExamCenterPix is the exam
+	/// centre in pixels of Images[0], with Y counted from the bottom of the image; PixPermm is the
+	/// image scale.
+	/// </summary>
+	public class clsExamInfo
+	{
+		private eyeType eye = eyeType.Unknown;
+		private DateTime examDate;
+		private clsPrescription devicePrescription;
+		private List<System.Drawing.Image> images;
+		private clsPoint2D examCenterPix;
+		private double pixPermm;
+
+		public clsExamInfo() { }
+
+		public clsExamInfo(eyeType eye, DateTime examDate)
+		{
+			this.eye = eye;
+			this.examDate = examDate;
+		}
+
+		public eyeType Eye
+		{
+			get { return eye; }
+			set { eye = value; }
+		}
+
+		public DateTime ExamDate
+		{
+			get { return examDate; }
+			set { examDate = value; }
+		}
+
+		public clsPrescription DevicePrescription
+		{
+			get { return devicePrescription; }
+			set { devicePrescription = value; }
+		}
+
+		public List<System.Drawing.Image> Images
+		{
+			get { return images; }
+			set { images = value; }
+		}
+
+		public clsPoint2D ExamCenterPix
+		{
+			get { return examCenterPix; }
+			set { examCenterPix = value; }
+		}
+
+		public double PixPermm
+		{
+			get { return pixPermm; }
+			set { pixPermm = value; }
+		}
+	}
+}
