@@ -425,7 +425,7 @@ namespace Theta
 		/// <summary>
 		/// Axial power (D) = 337.5 / axial radius, where the axial radius r·sqrt(1 + z'²)/|z'| is the
 		/// distance along the surface normal to the optical axis; z' is the radial slope of the sag
-		/// along each meridian (3-point derivative, with the apex z(0) = 0). 0 where there is no data.
+		/// along each meridian (apex z(0) = 0 included). 0 where there is no data.
 		/// </summary>
 		private double[] PolarAxialPower(double[] radii, double[,] sag)
 		{
@@ -450,15 +450,11 @@ namespace Theta
 						z.Add(sag[i, m]);
 						ring.Add(i);
 					}
-				if (r.Count < 3)
-					continue;
 				for (int j = 0; j < r.Count; j++)
 				{
-					if (ring[j] < 0 || r[j] <= 0)
-						continue;
-					int k = Math.Min(Math.Max(j - 1, 0), r.Count - 3);
-					double slope = Derivative3(r[k], z[k], r[k + 1], z[k + 1], r[k + 2], z[k + 2], r[j]);
-					power[ring[j] * merid + m] = AxialPowerFromSlope(r[j], slope);
+					double slope, second;
+					if (ring[j] >= 0 && r[j] > 0 && Derivatives(r, z, j, out slope, out second))
+						power[ring[j] * merid + m] = AxialPowerFromSlope(r[j], slope);
 				}
 				// A ring at r = 0 takes the power of the next ring out.
 				for (int i = 0; i + 1 < rings; i++)
@@ -469,8 +465,8 @@ namespace Theta
 		}
 
 		/// <summary>
-		/// Axial power on a grid: radial slope z' = (x·∂z/∂x + y·∂z/∂y) / r from 3-point derivatives
-		/// along the row and column; at r = 0 from the Laplacian (axial radius = -2 / ∇²z).
+		/// Axial power on a grid: radial slope z' = (x·∂z/∂x + y·∂z/∂y) / r from the derivatives
+		/// along the row and the column; at r = 0 from the Laplacian (axial radius = -2 / ∇²z).
 		/// </summary>
 		private double[] GridAxialPower(clsPoint2D[] coord, double[] sag, int columns, int rows)
 		{
@@ -500,47 +496,73 @@ namespace Theta
 		}
 
 		/// <summary>
-		/// First and second derivative of the sag at grid point (i, j) along the row (alongX) or the
-		/// column, from the point and its two neighbours (one-sided at an edge or next to no data).
+		/// First and second derivative of the sag at grid point (i, j) along its row (alongX) or
+		/// column, from the run of points with data around it.
 		/// </summary>
 		private bool GridDerivatives(clsPoint2D[] coord, double[] sag, int i, int j, int columns, int rows, bool alongX,
 			out double first, out double second)
 		{
-			first = second = 0;
 			int count = alongX ? columns : rows;
 			int pos = alongX ? i : j;
 			Func<int, int> index = p => alongX ? j * columns + p : p * columns + i;
-			Func<int, bool> valid = p => p >= 0 && p < count && sag[index(p)] != noData;
-			int start;
-			if (valid(pos - 1) && valid(pos + 1))
-				start = pos - 1;
-			else if (valid(pos + 1) && valid(pos + 2))
-				start = pos;
-			else if (valid(pos - 1) && valid(pos - 2))
-				start = pos - 2;
-			else
-				return false;
-			double[] t = new double[3], z = new double[3];
-			for (int q = 0; q < 3; q++)
+			int lo = pos, hi = pos;
+			while (lo - 1 >= 0 && sag[index(lo - 1)] != noData && pos - lo < 2)
+				lo--;
+			while (hi + 1 < count && sag[index(hi + 1)] != noData && hi - pos < 2)
+				hi++;
+			List<double> t = new List<double>();
+			List<double> z = new List<double>();
+			for (int p = lo; p <= hi; p++)
 			{
-				clsPoint2D p = coord[index(start + q)];
-				t[q] = alongX ? p.X : p.Y;
-				z[q] = sag[index(start + q)];
+				t.Add(alongX ? coord[index(p)].X : coord[index(p)].Y);
+				z.Add(sag[index(p)]);
 			}
-			double at = alongX ? coord[index(pos)].X : coord[index(pos)].Y;
-			first = Derivative3(t[0], z[0], t[1], z[1], t[2], z[2], at);
-			second = 2 * (z[0] / ((t[0] - t[1]) * (t[0] - t[2])) + z[1] / ((t[1] - t[0]) * (t[1] - t[2])) + z[2] / ((t[2] - t[0]) * (t[2] - t[1])));
-			return true;
+			return Derivatives(t, z, pos - lo, out first, out second);
 		}
 
 		/// <summary>
-		/// Derivative at t of the parabola through three points.
+		/// First and second derivative at point k of the polynomial through up to five neighbouring
+		/// points (centred on k where the data allow); false with fewer than three points.
 		/// </summary>
-		private static double Derivative3(double x0, double y0, double x1, double y1, double x2, double y2, double t)
+		private static bool Derivatives(List<double> x, List<double> y, int k, out double first, out double second)
 		{
-			return y0 * ((t - x1) + (t - x2)) / ((x0 - x1) * (x0 - x2))
-				+ y1 * ((t - x0) + (t - x2)) / ((x1 - x0) * (x1 - x2))
-				+ y2 * ((t - x0) + (t - x1)) / ((x2 - x0) * (x2 - x1));
+			first = second = 0;
+			int size = Math.Min(5, x.Count);
+			if (size < 3)
+				return false;
+			int start = Math.Min(Math.Max(k - size / 2, 0), x.Count - size);
+			double t = x[k];
+			for (int a = start; a < start + size; a++)
+			{
+				double denominator = 1;
+				for (int l = start; l < start + size; l++)
+					if (l != a)
+						denominator *= x[a] - x[l];
+				double d1 = 0, d2 = 0;
+				for (int b = start; b < start + size; b++)
+				{
+					if (b == a)
+						continue;
+					double product = 1;
+					for (int l = start; l < start + size; l++)
+						if (l != a && l != b)
+							product *= t - x[l];
+					d1 += product;
+					for (int c = start; c < start + size; c++)
+					{
+						if (c == a || c == b)
+							continue;
+						double product2 = 1;
+						for (int l = start; l < start + size; l++)
+							if (l != a && l != b && l != c)
+								product2 *= t - x[l];
+						d2 += product2;
+					}
+				}
+				first += y[a] * d1 / denominator;
+				second += y[a] * d2 / denominator;
+			}
+			return true;
 		}
 
 		private static double AxialPowerFromSlope(double r, double slope)
