@@ -62,8 +62,8 @@ namespace Theta.Tests
             Assert.Equal(1.78472, sf11.RefractiveIndex(LambdaD), 5);
             Assert.Equal("N-SF11", sf11.Name);
 
-            var e = Assert.Throws<SystemException>(() => new clsOpticalMaterial(SchottMaterialName.LAFN7));
-            Assert.Contains("LAFN7", e.Message);
+            var e = Assert.Throws<SystemException>(() => new clsOpticalMaterial(SchottMaterialName.ULTRAN20));
+            Assert.Contains("ULTRAN20", e.Message);
         }
 
         [Fact]
