@@ -1,4 +1,3 @@
-using HelixToolkit.Wpf;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -19,7 +18,6 @@ using System.Drawing;
 using System.Xml;
 using System.IO;
 using System.Xml.Serialization;
-using HelixToolkit;
 using System.Windows.Threading;
 using System.Diagnostics.Eventing.Reader;
 using System.Drawing.Drawing2D;

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Shapes;
 
-using System.Windows.Media.BitmapEffects;
 
 using System.Windows.Automation.Peers;
 using System.Windows.Controls.Primitives;

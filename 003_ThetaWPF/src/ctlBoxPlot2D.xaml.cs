@@ -17,7 +17,6 @@ using System.Windows.Media.Media3D;
 
 
 using Theta;
-using FlyCapture2Managed;
 using System.Windows.Controls.Primitives;
 namespace ThetaWPF
 {

@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using HelixToolkit.Wpf;
 
 namespace ThetaWPF
 {

@@ -1,9 +1,7 @@
 namespace ThetaWPF
 {
-	using ThetaWPF.Devices.View;
 	using System.Linq;
 	using Theta;
-	using HelixToolkit;
 	using System;
 	using System.Windows;
 	using System.Windows.Media;
@@ -14,14 +12,9 @@ namespace ThetaWPF
 	using System.Windows.Media.Media3D;
 	using System.Windows.Controls;
     using System.Windows.Controls.Ribbon;
-    using ThetaWPF.Source;
-    using ThetaWPF.ViewModelBase;
-    using ThetaWPF.Devices.Source;
     using System.Net.Mail;
     using System.IO;
-    using ThetaWPF.Metric;
     using System.Windows.Threading;
-    using ThetaWPF.Dialogs;
     using System.IO.Ports;
     using System.Windows.Resources;
 

@@ -1,6 +1,5 @@
 namespace ThetaWPF
 {
-    using HelixToolkit.Wpf;
     using System;
     using System.Collections.Generic;
     using System.Data;
