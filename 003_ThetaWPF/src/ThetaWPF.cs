@@ -185,7 +185,7 @@ namespace ThetaWPF
 						str = "\u2062";
 						break;
 					case "&PlusMinus;":
-						str = Theta.clsSpecialCharacters.Get(Theta.MathSymbol.plusMinus);
+						str = Theta.clsSpecialCharacters.Get(Theta.MathSymbol.plusMinusSign);
 						break;
 					default:
 						str = "\u25a1";

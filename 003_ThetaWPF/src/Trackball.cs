@@ -41,6 +41,12 @@ namespace ThetaWPF
         private bool _centered;
         private Vector3D _center;
         private List<Viewport3D> _slaves;
+        private FrameworkElement _eventSource;
+        // Camera transform: translate, rotate, scale, each the inverse of the slaves' model transform.
+        private readonly Transform3DGroup _cameraTransform = new Transform3DGroup
+        {
+            Children = { new TranslateTransform3D(), new RotateTransform3D(new AxisAngleRotation3D()), new ScaleTransform3D() }
+        };
 
         // Defines current position.
         private Quaternion currentQuaternion;
@@ -104,13 +110,38 @@ namespace ThetaWPF
         }
 
         /// <summary>
+        /// The element whose mouse input drives the trackball; setting it attaches the trackball
+        /// there (and detaches it from the previous one) and enables it.
+        /// </summary>
+        public FrameworkElement EventSource
+        {
+            get { return _eventSource; }
+            set
+            {
+                if (_eventSource != null) Detach(_eventSource);
+                _eventSource = value;
+                if (_eventSource != null) { Attach(_eventSource); _enabled = true; }
+            }
+        }
+
+        /// <summary>
+        /// The trackball's rotation, scale and pan as a transform for a camera: the inverse of the
+        /// transform put on each slave's model, so that moving the camera by it shows the model
+        /// turned, scaled and panned the same way. It is one object, updated in place.
+        /// </summary>
+        public Transform3D Transform
+        {
+            get { return _cameraTransform; }
+        }
+
+        /// <summary>
         /// Gets or sets whether mouse updates affect this trackball.
         /// </summary>
         public bool Enabled
         {
-            // Stays false until a slave is added, so the mouse-down handler never reads _slaves[0]
-            // of an empty list.
-            get { return _enabled && _slaves != null && _slaves.Count > 0; }
+            // Stays false until a slave is added or an EventSource is set, so the mouse-down
+            // handler never reads _slaves[0] of an empty list.
+            get { return _enabled && (_eventSource != null || _slaves != null && _slaves.Count > 0); }
             set { _enabled = value; }
         }
 
@@ -141,6 +172,13 @@ namespace ThetaWPF
         /// <param name="t">The translation.</param>
         public void UpdateSlaves(Quaternion q, double s, Vector3D t)
         {
+            var ct = (TranslateTransform3D)_cameraTransform.Children[0];
+            ct.OffsetX = -t.X;
+            ct.OffsetY = -t.Y;
+            ct.OffsetZ = -t.Z;
+            ((RotateTransform3D)_cameraTransform.Children[1]).Rotation = new AxisAngleRotation3D(q.Axis, -q.Angle);
+            var cs = (ScaleTransform3D)_cameraTransform.Children[2];
+            cs.ScaleX = cs.ScaleY = cs.ScaleZ = 1 / s;
             if(_slaves != null) {
                 foreach (Viewport3D v in _slaves) {
                     // Each slave's first child must be a ModelVisual3D whose Transform is a
@@ -228,7 +266,7 @@ namespace ThetaWPF
             
             var el = (UIElement)sender;
             _point = e.MouseDevice.GetPosition(el);
-            if (!_centered)
+            if (!_centered && _slaves != null && _slaves.Count > 0)
             {
                 var cam = (ProjectionCamera) _slaves[0].Camera;
                 _center = cam.LookDirection;  // this isn't really the focus...

@@ -1563,10 +1563,10 @@ namespace ThetaWPF {
         /// glyphs actually drawn. A null text throws here, because string.Replace is called on it.
         /// </summary>
         private string MakeReplacements(string text) {
-            string result = text.Replace("-", clsSpecialCharacters.Get(MathSymbol.minus));
-            result = result.Replace("=", clsSpecialCharacters.Get(MathSymbol.equals));
-            result = result.Replace(",", clsSpecialCharacters.Get(MathSymbol.comma));
-            result = result.Replace(";", clsSpecialCharacters.Get(MathSymbol.semiColon));
+            string result = text.Replace("-", clsSpecialCharacters.Get(MathSymbol.minusSign));
+            result = result.Replace("=", clsSpecialCharacters.Get(MathSymbol.equalSignOperator));
+            result = result.Replace(",", clsSpecialCharacters.Get(MathSymbol.commaHalfSpace));
+            result = result.Replace(";", clsSpecialCharacters.Get(MathSymbol.semicolonHalfSpace));
             return result;
         }
         #endregion

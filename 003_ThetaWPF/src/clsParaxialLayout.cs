@@ -465,7 +465,7 @@ namespace ThetaWPF
                 if (i == opticalSystem.ApertureStop.StopIndex &&
                     opticalSystem.Surfaces[i - 1].MaterialPost.RefractiveIndex(primaryWL)
                     == opticalSystem.Surfaces[i].MaterialPost.RefractiveIndex(primaryWL) &&
-                    opticalSystem.Surfaces[i].InterfaceType != interfaceType.NR)
+                    opticalSystem.Surfaces[i].InterfaceType != surfaceInterfaceType.reflective)
                 {
                     drawSurface = false;
                 }

@@ -1985,7 +1985,7 @@ namespace ThetaWPF
 							else
 							{
 								components.Add(new clsMathContainer("x ", MathFontStyle.italic));
-								components.Add(new clsMathContainer(clsSpecialCharacters.Get(MathSymbol.minus)));
+								components.Add(new clsMathContainer(clsSpecialCharacters.Get(MathSymbol.minusSign)));
 								components.Add(new clsMathContainer(" "));
 								components.Add(new clsMathContainer(string.Format("{0:f6}", -polynomialFits[ic].A[0])));
 							}
@@ -2027,12 +2027,12 @@ namespace ThetaWPF
 									{
 										if(j == polynomialFits[ic].A.Length - 1)
 										{
-											components.Add(new clsMathContainer(clsSpecialCharacters.Get(MathSymbol.minus)));
+											components.Add(new clsMathContainer(clsSpecialCharacters.Get(MathSymbol.minusSign)));
 											components.Add(new clsMathContainer(string.Format("{0:f6}", -coeff)));
 										}
 										else
 										{
-											components.Add(new clsMathContainer(clsSpecialCharacters.Get(MathSymbol.minus)));
+											components.Add(new clsMathContainer(clsSpecialCharacters.Get(MathSymbol.minusSign)));
 											components.Add(new clsMathContainer(string.Format(" {0:f6}", -coeff)));
 										}
 									}

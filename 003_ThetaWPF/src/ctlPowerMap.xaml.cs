@@ -43,7 +43,7 @@ namespace ThetaWPF
             ctlTopoMap tm = null;
 
 
-            if (pal.ProgressiveSurf == PALsurface.Back)
+            if (pal.ProgressiveSurf == PALsurface.eyeSide)
             {
                 // Back-surface scale comes from the powers, padded 0.25 D below and above the add.
                 // With total -2.00, other surface +4.00 and add 2.00, the scale runs from -6.25 to

@@ -744,7 +744,7 @@ namespace ThetaWPF
             ctlSurfaceMap map = null;
 
             bool isCartesianCoordinates = true;
-            if (topo.AnteriorCornea.CoorType == TopoCoorType.Polar) isCartesianCoordinates = false;
+            if (topo.AnteriorCornea.CoorType == TopoCoorType.polar) isCartesianCoordinates = false;
 
             if (isCartesianCoordinates)
             {

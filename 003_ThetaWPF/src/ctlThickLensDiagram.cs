@@ -1499,7 +1499,7 @@ namespace ThetaWPF
                             // image focus is at infinity
                             else
                             {
-                                hPrimeString = String.Format("m = {0}", Theta.clsSpecialCharacters.Get(MathSymbol.Infinity));
+                                hPrimeString = String.Format("m = {0}", Theta.clsSpecialCharacters.Get(MathSymbol.infinity));
                                 tb = new TextBlock();
                                 tb.Text = hPrimeString;
                                 tb.Background = new SolidColorBrush(Color.FromArgb((byte)(alphaBkg * 255), 255, 255, 255));
@@ -1539,7 +1539,7 @@ namespace ThetaWPF
                             pImage = Point2CanvasPprime(new clsPoint2D(this.zp, 0));
 
                             if (double.IsInfinity(this.zp))
-                                hPrimeString = "m = " + Theta.clsSpecialCharacters.Get(MathSymbol.Infinity);
+                                hPrimeString = "m = " + Theta.clsSpecialCharacters.Get(MathSymbol.infinity);
 
                             tb = new TextBlock();
                             tb.Text = hPrimeString;
@@ -1628,7 +1628,7 @@ namespace ThetaWPF
                                 // image focus is at infinity
                                 else
                                 {
-                                    hPrimeString = String.Format("m = {0}", Theta.clsSpecialCharacters.Get(MathSymbol.Infinity));
+                                    hPrimeString = String.Format("m = {0}", Theta.clsSpecialCharacters.Get(MathSymbol.infinity));
                                     tb = new TextBlock();
                                     tb.Text = hPrimeString;
                                     tb.Background = new SolidColorBrush(Color.FromArgb((byte)(alphaBkg * 255), 255, 255, 255));

@@ -487,7 +487,7 @@ namespace ThetaWPF
 			bool isCartesian = true;
 			clsPoint3D[,] X;
 			double[,] map;
-			if (topo.AnteriorCornea.CoorType == TopoCoorType.cartesian)
+			if (topo.AnteriorCornea.CoorType == TopoCoorType.polar)
 				isCartesian = false;
 
 			if (isCartesian)
@@ -613,7 +613,7 @@ namespace ThetaWPF
 			// isCartesian ends up false exactly when CoorType is cartesian, so a cartesian exam
 			// takes the polar branch below and any other type takes the grid branch; swapping the
 			// test would change which arrays are read.
-			if (topo.AnteriorCornea.CoorType == TopoCoorType.cartesian)
+			if (topo.AnteriorCornea.CoorType == TopoCoorType.polar)
 				isCartesian = false;
 
 			if (isCartesian)

@@ -200,7 +200,7 @@ namespace ThetaWPF
             DrawArrow(0.5 * width, pos.Y, pos.X, pos.Y, Brushes.Black, arrowLength, arrowAngle);
 
             //z text label
-            textLine = "z = -" + clsSpecialCharacters.Get(MathSymbol.Infinity);
+            textLine = "z = -" + clsSpecialCharacters.Get(MathSymbol.infinity);
             if (!double.IsInfinity(this.z)) textLine = "z = " + clsStringMethods.RemoveTrailingZerosAndDecimal(string.Format("{0:f3}", this.z)) + " mm";
             labelTextBlock = new TextBlock();
             labelTextBlock.Text = textLine;
@@ -226,7 +226,7 @@ namespace ThetaWPF
             }
 
             //z' text label
-            textLine = "z' = +" + clsSpecialCharacters.Get(MathSymbol.Infinity);
+            textLine = "z' = +" + clsSpecialCharacters.Get(MathSymbol.infinity);
             // The label keeps the sign of the infinity. The default text is the positive form.
             if (double.IsNegativeInfinity(this.zp)) textLine = textLine.Replace("+", "-");
             if (!double.IsInfinity(this.zp)) textLine = "z' = " + clsStringMethods.RemoveTrailingZerosAndDecimal(string.Format("{0:f3}", this.zp)) + " mm";
@@ -767,7 +767,7 @@ namespace ThetaWPF
                             }
                             else
                             {
-                                textLine2 = $"m = {clsSpecialCharacters.Get(MathSymbol.Infinity)}";
+                                textLine2 = $"m = {clsSpecialCharacters.Get(MathSymbol.infinity)}";
                                 labelTextBlock = new TextBlock();
                                 labelTextBlock.Text = textLine2;
                                 labelTextBlock.Background = new SolidColorBrush(Color.FromArgb((byte)(opacity * 255), 255, 255, 255));
@@ -803,7 +803,7 @@ namespace ThetaWPF
                             canvas.Children.Add(labelTextBlock);
 
                             pos = Point2Canvas(new clsPoint2D(this.zp, 0));
-                            if (double.IsInfinity(this.zp)) textLine2 = "m = " + clsSpecialCharacters.Get(MathSymbol.Infinity);
+                            if (double.IsInfinity(this.zp)) textLine2 = "m = " + clsSpecialCharacters.Get(MathSymbol.infinity);
                             labelTextBlock = new TextBlock();
                             labelTextBlock.Text = textLine2;
                             labelTextBlock.Background = new SolidColorBrush(Color.FromArgb((byte)(opacity * 255), 255, 255, 255));
@@ -872,7 +872,7 @@ namespace ThetaWPF
                                 }
                                 else
                                 {
-                                    textLine2 = $"m = {clsSpecialCharacters.Get(MathSymbol.Infinity)}";
+                                    textLine2 = $"m = {clsSpecialCharacters.Get(MathSymbol.infinity)}";
                                     labelTextBlock = new TextBlock();
                                     labelTextBlock.Text = textLine2;
                                     labelTextBlock.Background = new SolidColorBrush(Color.FromArgb((byte)(opacity * 255), 255, 255, 255));

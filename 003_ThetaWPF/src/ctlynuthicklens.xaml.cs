@@ -159,7 +159,7 @@ namespace ThetaWPF
                     // The times sign labels the leg that multiplies t/n. The plus sign below it
                     // labels the leg that adds, and both labels sit level with the t/n row at 7.7
                     // cells down.
-                    label.Text = string.Format("{0}", clsSpecialCharacters.Get(MathSymbol.Times));
+                    label.Text = string.Format("{0}", clsSpecialCharacters.Get(MathSymbol.multiplicationSign));
                     label.FontSize = 1.5 * fontSize;
                     Canvas.SetLeft(label, xg + 2 * cellWidth);
                     Canvas.SetTop(label, yg + 7.7 * cellHeight);
@@ -203,7 +203,7 @@ namespace ThetaWPF
 
                     label = new TextBlock();
                     label.Foreground = brush;
-                    label.Text = string.Format("{0}", clsSpecialCharacters.Get(MathSymbol.Times));
+                    label.Text = string.Format("{0}", clsSpecialCharacters.Get(MathSymbol.multiplicationSign));
                     label.FontSize = 1.5 * fontSize;
                     Canvas.SetLeft(label, xg + 2.5 * cellWidth);
                     Canvas.SetTop(label, yg + 7.7 * cellHeight);
@@ -281,7 +281,7 @@ namespace ThetaWPF
                     label.Foreground = brush;
                     // The label reads as "(-1)" followed by the times sign, marking a
                     // multiplication by minus one on the reverse step.
-                    label.Text = string.Format("({0}1){1}", clsSpecialCharacters.Get(MathSymbol.Minus), clsSpecialCharacters.Get(MathSymbol.Times) );
+                    label.Text = string.Format("({0}1){1}", clsSpecialCharacters.Get(MathSymbol.minusSign), clsSpecialCharacters.Get(MathSymbol.multiplicationSign) );
                     label.FontSize = 1.5 * fontSize;
                     Canvas.SetLeft(label, xg + (x + 0.35) * cellWidth);
                     Canvas.SetTop(label, yg + 11.9 * cellHeight);
@@ -327,7 +327,7 @@ namespace ThetaWPF
 
                     label = new TextBlock();
                     label.Foreground = brush;
-                    label.Text = string.Format("({0}1){1}", clsSpecialCharacters.Get(MathSymbol.Minus), clsSpecialCharacters.Get(MathSymbol.Times));
+                    label.Text = string.Format("({0}1){1}", clsSpecialCharacters.Get(MathSymbol.minusSign), clsSpecialCharacters.Get(MathSymbol.multiplicationSign));
                     label.FontSize = 1.5 * fontSize;
                     // The label columns are offset from x by fixed fractions of a cell. If the
                     // arrow positions above change, these offsets must change too.
@@ -475,7 +475,7 @@ namespace ThetaWPF
             string[] rowLabels = new string[] { "", "", "C", "t", "n", "", "-phi", "t/n", "", "y", "nu", "u", "", "y", "nu", "u" };
             // This replaces the "-phi" placeholder with the minus and phi symbols from
             // clsSpecialCharacters.
-            rowLabels[6] = string.Format("{0}{1}", clsSpecialCharacters.Get(MathSymbol.Minus), clsSpecialCharacters.Get(GreekLetter.Phi));
+            rowLabels[6] = string.Format("{0}{1}", clsSpecialCharacters.Get(MathSymbol.minusSign), clsSpecialCharacters.Get(GreekLetter.phi1));
             // The row count grows with the widest section shown: 5 rows up to n, 8 with -phi and
             // t/n, 12 with the first ray, 16 with both. The later checks take precedence, and
             // count must not exceed the 16 labels.

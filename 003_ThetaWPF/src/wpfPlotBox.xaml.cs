@@ -598,7 +598,7 @@ namespace ThetaWPF
 
             UsePILabelsCheckBox.IsChecked = plot.Axes.UsePILabels;
             UsePILabelsCheckBox.Label = string.Format("Use {0} Labels",
-                clsSpecialCharacters.Get(GreekLetter.LowerCasePi));
+                clsSpecialCharacters.Get(GreekLetter.pi));
 
             // The colour pickers only accept a Color, so these casts require the plot's
             // background, foreground and plot-area brushes to be SolidColorBrush instances; any
@@ -1019,7 +1019,7 @@ namespace ThetaWPF
                 RibbonCheckBox c = sender as RibbonCheckBox;
                 int cNum = (int)c.Tag;
                 int order = 1;
-                polynomialFitType fitType = polynomialFitType.Quadratic;
+                polynomialFitType fitType = polynomialFitType.full;
                 
                 Grid g = (Grid)c.Parent;
                 for (int i = 0; i < g.Children.Count; i++)
@@ -1592,12 +1592,12 @@ namespace ThetaWPF
 
         public void AddCurveFit(int curvenum)
         {
-            AddCurveFit(curvenum, 1,polynomialFitType.Quadratic);
+            AddCurveFit(curvenum, 1,polynomialFitType.full);
         }
 
         public void AddCurveFit(int curvenum, int fitOrder)
         {
-            AddCurveFit(curvenum, fitOrder,polynomialFitType.Quadratic);
+            AddCurveFit(curvenum, fitOrder,polynomialFitType.full);
         }
 
         /// <summary>
@@ -2559,10 +2559,10 @@ namespace ThetaWPF
                               str = string.Format("R{0}", j + 1);
                               break;
                           case 3:
-                              str = string.Format("{0}{1}", clsSpecialCharacters.Get(GreekLetter.LowerCaseTheta), j+1);
+                              str = string.Format("{0}{1}", clsSpecialCharacters.Get(GreekLetter.theta), j+1);
                               break;
                           case 4:
-                              str = string.Format("{0}{1}(deg)", clsSpecialCharacters.Get(GreekLetter.LowerCaseTheta),j+1);
+                              str = string.Format("{0}{1}(deg)", clsSpecialCharacters.Get(GreekLetter.theta),j+1);
                               break;
                       }
                       dataTable.Columns.Add(str, typeof(double));
@@ -2594,7 +2594,7 @@ namespace ThetaWPF
                                   row[str] = r;
                                   break;
                               case 3:
-                                  str = string.Format("{0}{1}", clsSpecialCharacters.Get(GreekLetter.LowerCaseTheta), curveNum + 1);
+                                  str = string.Format("{0}{1}", clsSpecialCharacters.Get(GreekLetter.theta), curveNum + 1);
                                   a = Math.Atan2(plot.Curves[curveNum].Points[i].Y, plot.Curves[curveNum].Points[i].X);
                                   // Atan2 returns −π to π, so negative angles are shifted into 0
                                   // to 2π. For example (0, −1) gives −π/2, stored as 3π/2, shown
@@ -2603,7 +2603,7 @@ namespace ThetaWPF
                                   row[str] = a;
                                   break;
                               case 4:
-                                  str = string.Format("{0}{1}(deg)", clsSpecialCharacters.Get(GreekLetter.LowerCaseTheta), curveNum + 1);
+                                  str = string.Format("{0}{1}(deg)", clsSpecialCharacters.Get(GreekLetter.theta), curveNum + 1);
                                   a = Math.Atan2(plot.Curves[curveNum].Points[i].Y, plot.Curves[curveNum].Points[i].X);
                                   if (a < 0) a += 2 * Math.PI;
                                   a *= (180/Math.PI);

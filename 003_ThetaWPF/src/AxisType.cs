@@ -1,0 +1,11 @@
+namespace ThetaWPF
+{
+    /// <summary>
+    /// AxisType: x axis or y axis
+    /// </summary>
+    public enum AxisType
+    {
+        x,
+        y
+    }
+}

@@ -1,0 +1,13 @@
+namespace ThetaWPF
+{
+    /// <summary>
+    /// ColorTableLabelPosition: side of a colour bar on which its labels are written
+    /// </summary>
+    public enum ColorTableLabelPosition
+    {
+        left,
+        right,
+        top,
+        bottom
+    }
+}

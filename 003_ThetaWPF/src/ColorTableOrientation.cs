@@ -1,0 +1,11 @@
+namespace ThetaWPF
+{
+    /// <summary>
+    /// ColorTableOrientation: direction in which a colour bar runs
+    /// </summary>
+    public enum ColorTableOrientation
+    {
+        horizontal,
+        vertical
+    }
+}

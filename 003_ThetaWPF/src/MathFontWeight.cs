@@ -1,0 +1,12 @@
+namespace ThetaWPF
+{
+    /// <summary>
+    /// MathFontWeight: font weight of a math container
+    /// </summary>
+    public enum MathFontWeight
+    {
+        normal,
+        semibold,
+        bold
+    }
+}

@@ -1,0 +1,11 @@
+namespace ThetaWPF
+{
+    /// <summary>
+    /// ZaberCommands: Zaber binary-protocol command numbers sent to the stage
+    /// </summary>
+    public enum ZaberCommands
+    {
+        MoveAbsolute = 20,
+        ReturnPosition = 60
+    }
+}
