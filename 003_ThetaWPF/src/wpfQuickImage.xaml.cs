@@ -1,0 +1,34 @@
+using System.Windows;
+
+using Theta;
+
+namespace ThetaWPF
+{
+    /// <summary>
+    /// A window showing a double[,] as an image, in a ctlImageViewer (zoom, save, copy).
+    /// </summary>
+    public partial class wpfQuickImage : Window
+    {
+        private ctlImageViewer imageViewer;
+
+        public wpfQuickImage()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// scale and falseColor pass through to clsImage.Double2Bitmap, which makes the image.
+        /// </summary>
+        public wpfQuickImage(double[,] data, bool scale, bool falseColor)
+            : this()
+        {
+            imageViewer = new ctlImageViewer(clsImage.Double2Bitmap(data, scale, falseColor));
+            grid.Children.Add(imageViewer);
+        }
+
+        public ctlImageViewer ImageViewer
+        {
+            get { return imageViewer; }
+        }
+    }
+}
