@@ -140,7 +140,7 @@ namespace ThetaWPF
         {
             HandleConstruction(mapData, xLabels, yLabels, noData);
         }
-        private void HandleConstruction(double[,] mapData, string[] xLabels, string[] yLabels, double noData)
+        protected void HandleConstruction(double[,] mapData, string[] xLabels, string[] yLabels, double noData)
         {
             int numX = mapData.GetLength(0);
             int numY = mapData.GetLength(1);
@@ -424,6 +424,33 @@ namespace ThetaWPF
             get { return controlOffset; }
             set { controlOffset = value; }
         }
+        /// <summary>
+        /// Width over height of the plotted data area; used when IsSquare is false.
+        /// </summary>
+        public double Aspect
+        {
+            get { return aspect; }
+            set
+            {
+                aspect = value;
+                UpdateAspect();
+                if (isPlotInitialized)
+                {
+                    UpdatePlot();
+                }
+            }
+        }
+        /// <summary>
+        /// The label of x tick number tick (ticks sit at the middle of equal steps across the map).
+        /// </summary>
+        protected virtual string XTickLabel(int tick)
+        {
+            return xLabels[tick];
+        }
+        protected virtual string YTickLabel(int tick)
+        {
+            return yLabels[tick];
+        }
         #endregion
 
         #region Events
@@ -558,7 +585,7 @@ namespace ThetaWPF
                 // advances.
                 for (int x = 0; x < xTickNum; x+=xLabelFrequency)
                 {
-                    label = xLabels[x];
+                    label = XTickLabel(x);
                     rect = this.surfaceMap.GetLabelBounds(label, sigSize);
                     this.surfaceMap.AddLabel(label, sigSize, new clsPoint3D(xMin + (x + 0.5) * ticksize,
                         yMin - axisThickness - tickOffset * numberSize - 0.5 * sigSize, maxValue), this.foregroundBrush);
@@ -580,7 +607,7 @@ namespace ThetaWPF
                 double maxYWidth = 0;
                 for (int y = 0; y < yTickNum; y+=yLabelFrequency)
                 {
-                    label = yLabels[y];
+                    label = YTickLabel(y);
                     rect = this.surfaceMap.GetLabelBounds(label, sigSize);
                     this.surfaceMap.AddLabel(label, sigSize, new clsPoint3D(xMin - axisThickness - tickOffset * numberSize - 0.5 * rect.SizeX, yMin + (y + 0.5) * ticksize, maxValue), this.foregroundBrush);
                     if (rect.SizeX > maxYWidth) maxYWidth = rect.SizeX;

@@ -751,7 +751,7 @@ namespace ThetaWPF
 			return mapSurface;
 		}
 
-		private double ReferenceSurfaceValue(double x, double y, ReferenceSurfaceType type, double R, double K, double xo, double yo, double zo, clsZernike zfit)
+		internal static double ReferenceSurfaceValue(double x, double y, ReferenceSurfaceType type, double R, double K, double xo, double yo, double zo, clsZernike zfit)
 		{
 			double refval = 0;
 			double fromCenter = Math.Sqrt((x - xo) * (x - xo) + (y - yo) * (y - yo));//distance to optical axis
