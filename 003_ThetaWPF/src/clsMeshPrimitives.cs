@@ -40,6 +40,38 @@ namespace ThetaWPF
         }
 
         /// <summary>
+        /// A smooth surface through a polar grid [ring, meridian] (rings outward, meridians
+        /// counter-clockwise); the last meridian is joined to the first.
+        /// </summary>
+        public static MeshGeometry3D CreateMeshFromGrid(clsPolarPoint3D[,] points)
+        {
+            return PolarMesh(points, null);
+        }
+
+        /// <summary>
+        /// A smooth surface through a polar grid, leaving out every cell with a corner whose Z is
+        /// noData.
+        /// </summary>
+        public static MeshGeometry3D CreateMeshFromGrid(clsPolarPoint3D[,] points, double noData)
+        {
+            return PolarMesh(points, noData);
+        }
+
+        private static MeshGeometry3D PolarMesh(clsPolarPoint3D[,] points, double? noData)
+        {
+            int m = points.GetLength(0), n = points.GetLength(1);
+            // one more meridian, a copy of the first, closes the ring
+            Point3D[,] p = new Point3D[m, n + 1];
+            for (int i = 0; i < m; i++)
+                for (int j = 0; j <= n; j++)
+                {
+                    clsPolarPoint3D q = points[i, j % n];
+                    p[i, j] = new Point3D(q.R * Math.Cos(q.Theta), q.R * Math.Sin(q.Theta), q.Z);
+                }
+            return GridMesh(p, noData, false);
+        }
+
+        /// <summary>
         /// As CreateMeshFromGrid, with the triangles wound the other way, for grids whose second
         /// index runs the other way round.
         /// </summary>
