@@ -298,14 +298,38 @@ namespace ThetaWPF
 			GetCurrentPosition();
 		}
 
+		/// <summary>
+		/// Moves the stage by the number of clicks in MoveBox, as MoveToButton moves it to a
+		/// position.
+		/// </summary>
 		private void MoveButton_Click(object sender, RoutedEventArgs e)
 		{
-
+			int clicks;
+			if (!Int32.TryParse(MoveBox.Text, out clicks)) return;
+			OpenZaber(this.currentPort);
+			SendZaber(ZaberCommands.MoveRelative, clicks);
+			CloseZaber();
+			GetCurrentPosition();
 		}
 
+		/// <summary>
+		/// Moves the stage StepsBox times by ClicksBox clicks, pausing PauseBox seconds after each
+		/// move.
+		/// </summary>
 		private void MoveMultipleButton_Click(object sender, RoutedEventArgs e)
 		{
-
+			int steps, clicks;
+			double pause;
+			if (!Int32.TryParse(StepsBox.Text, out steps) || !Int32.TryParse(ClicksBox.Text, out clicks)
+				|| !Double.TryParse(PauseBox.Text, out pause) || pause < 0) return;
+			OpenZaber(this.currentPort);
+			for (int i = 0; i < steps; i++)
+			{
+				SendZaber(ZaberCommands.MoveRelative, clicks);
+				System.Threading.Thread.Sleep(TimeSpan.FromSeconds(pause));
+			}
+			CloseZaber();
+			GetCurrentPosition();
 		}
 
 		private void COMCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -6,6 +6,7 @@ namespace ThetaWPF
     public enum ZaberCommands
     {
         MoveAbsolute = 20,
+        MoveRelative = 21,
         ReturnPosition = 60
     }
 }

@@ -140,6 +140,59 @@ namespace ThetaWPF
 		{
 			if (this.currentBmp.Count > this.maxStack) 
 				this.currentBmp.RemoveAt(0);
+			ShowCurrentBmp();
+		}
+
+		/// <summary>
+		/// Shows the newest history entry in a new image box.
+		/// </summary>
+		private void ShowCurrentBmp()
+		{
+			this.imageBox = new ctlImageBox(this.currentBmp[this.currentBmp.Count - 1]);
+			this.border.Child = this.imageBox;
+		}
+
+		/// <summary>
+		/// Asks for the values named by labels; null when the window is closed without OK or a
+		/// value is not a number.
+		/// </summary>
+		private static double[] AskValues(string title, List<string> labels, List<string> defaults)
+		{
+			wpfQuickTextIn input = new wpfQuickTextIn(labels, defaults) { Title = title };
+			if (input.ShowDialog() != true) return null;
+			double[] values = new double[labels.Count];
+			for (int i = 0; i < values.Length; i++)
+				if (!double.TryParse(input.ReturnValues[i], out values[i])) return null;
+			return values;
+		}
+
+		/// <summary>
+		/// Applies f to each colour channel of the newest entry and adds the merged result.
+		/// </summary>
+		private void AddPerChannel(Func<double[,], double[,]> f)
+		{
+			var bmp = this.currentBmp[this.currentBmp.Count - 1];
+			this.currentBmp.Add(clsImage.Merge(f(clsImage.Bitmap2Double(bmp, ChannelType.Red)),
+				f(clsImage.Bitmap2Double(bmp, ChannelType.Green)), f(clsImage.Bitmap2Double(bmp, ChannelType.Blue))));
+			CheckMaxStack();
+		}
+
+		/// <summary>
+		/// Adds the newest entry drawn again through a transform (rotation or shift), on a black
+		/// background of the same size.
+		/// </summary>
+		private void AddTransformed(Action<Graphics> transform)
+		{
+			var bmp = this.currentBmp[this.currentBmp.Count - 1];
+			var result = new Bitmap(bmp.Width, bmp.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+			using (Graphics g = Graphics.FromImage(result))
+			{
+				g.Clear(System.Drawing.Color.Black);
+				transform(g);
+				g.DrawImage(bmp, 0, 0, bmp.Width, bmp.Height);
+			}
+			this.currentBmp.Add(result);
+			CheckMaxStack();
 		}
 
 		private void SaveAsMenuItem_Click(object sender, RoutedEventArgs e)
@@ -158,6 +211,7 @@ namespace ThetaWPF
 			// Reset also clears the history, so it cannot be undone.
 			this.currentBmp.Clear();
 			this.currentBmp.Add(clsImage.Copy(this.originalBmp));
+			ShowCurrentBmp();
 		}
 
 		private void CopyButton_Executed(object sender, RoutedEventArgs e)
@@ -170,10 +224,14 @@ namespace ThetaWPF
 			// Keeps at least one entry so that indexing at Count - 1 stays valid everywhere else.
 			if (this.currentBmp.Count > 1)
 				this.currentBmp.RemoveAt(this.currentBmp.Count - 1);
+			ShowCurrentBmp();
 		}
 
 		private void HistogramButton_Executed(object sender, RoutedEventArgs e)
 		{
+			wpfPlotBox plot = new wpfPlotBox(clsImage.Histogram(this.currentBmp[this.currentBmp.Count - 1]));
+			plot.Title = "Histogram";
+			plot.Show();
 		}
 
 		private void StretchButton_Executed(object sender, RoutedEventArgs e)
@@ -190,14 +248,37 @@ namespace ThetaWPF
 
 		private void GammaButton_Executed(object sender, RoutedEventArgs e)
 		{
+			double[] v = AskValues("Gamma", new List<string> { "Gamma" }, new List<string> { "1.0" });
+			if (v == null || v[0] <= 0) return;
+			// each level becomes 255 (level / 255)^(1 / gamma)
+			double inverse = 1 / v[0];
+			AddPerChannel(c =>
+			{
+				double[,] r = new double[c.GetLength(0), c.GetLength(1)];
+				for (int i = 0; i < c.GetLength(0); i++)
+					for (int j = 0; j < c.GetLength(1); j++)
+						r[i, j] = 255 * Math.Pow(Math.Max(0, c[i, j]) / 255, inverse);
+				return r;
+			});
 		}
 
 		private void DimensionsResampleButton_Executed(object sender, RoutedEventArgs e)
 		{
+			var bmp = this.currentBmp[this.currentBmp.Count - 1];
+			double[] v = AskValues("Resample", new List<string> { "Width", "Height" },
+				new List<string> { bmp.Width.ToString(), bmp.Height.ToString() });
+			if (v == null || v[0] < 1 || v[1] < 1) return;
+			this.currentBmp.Add(clsImage.Resample(bmp, (int)v[0], (int)v[1], ResamplingType.CubicBSpline));
+			CheckMaxStack();
 		}
 
 		private void DimensionsEmbedButton_Executed(object sender, RoutedEventArgs e)
 		{
+			var bmp = this.currentBmp[this.currentBmp.Count - 1];
+			double[] v = AskValues("Embed", new List<string> { "Width", "Height" },
+				new List<string> { bmp.Width.ToString(), bmp.Height.ToString() });
+			if (v == null || v[0] < 1 || v[1] < 1) return;
+			AddPerChannel(c => clsImage.Embed(c, (int)v[0], (int)v[1]));
 		}
 
 		private void FlipHorizontalButton_Executed(object sender, RoutedEventArgs e)
@@ -226,14 +307,33 @@ namespace ThetaWPF
 
 		private void CropButton_Executed(object sender, RoutedEventArgs e)
 		{
+			var bmp = this.currentBmp[this.currentBmp.Count - 1];
+			double[] v = AskValues("Crop", new List<string> { "x1", "x2", "y1", "y2" },
+				new List<string> { "0", (bmp.Width - 1).ToString(), "0", (bmp.Height - 1).ToString() });
+			if (v == null || v[0] < 0 || v[2] < 0 || v[1] >= bmp.Width || v[3] >= bmp.Height || v[1] < v[0] || v[3] < v[2]) return;
+			this.currentBmp.Add(clsImage.Crop(bmp, (int)v[0], (int)v[1], (int)v[2], (int)v[3]));
+			CheckMaxStack();
 		}
 
 		private void RotateButton_Executed(object sender, RoutedEventArgs e)
 		{
+			double[] v = AskValues("Rotate", new List<string> { "Angle (degrees, clockwise)" }, new List<string> { "90" });
+			if (v == null) return;
+			var bmp = this.currentBmp[this.currentBmp.Count - 1];
+			// about the image centre
+			AddTransformed(g =>
+			{
+				g.TranslateTransform(0.5f * bmp.Width, 0.5f * bmp.Height);
+				g.RotateTransform((float)v[0]);
+				g.TranslateTransform(-0.5f * bmp.Width, -0.5f * bmp.Height);
+			});
 		}
 
 		private void ShiftButton_Executed(object sender, RoutedEventArgs e)
 		{
+			double[] v = AskValues("Shift", new List<string> { "x (pixels)", "y (pixels)" }, new List<string> { "0", "0" });
+			if (v == null) return;
+			AddTransformed(g => g.TranslateTransform((float)v[0], (float)v[1]));
 		}
 
 		private void ChannelButton_Executed(object sender, RoutedEventArgs e)
