@@ -583,9 +583,44 @@ namespace ThetaWPF
                     break;
             }
         }
+        /// <summary>
+        /// Builds code lines that reproduce the current settings on a ctlSurfacePlot3D named
+        /// surfacePlot, in the same form as the map and plot windows' Code buttons.
+        /// </summary>
         private void CodeButton_Executed(object sender, RoutedEventArgs e)
         {
+            List<string> temp = new List<string>();
+            temp.Add("#region Surface Plot Parameters");
+            temp.Add(string.Format("surfacePlot.SurfaceType = _3DSurfaceType.{0};", surfacePlot.SurfaceType));
+            temp.Add(string.Format("surfacePlot.AxesType = _3DAxesType.{0};", surfacePlot.AxesType));
+            temp.Add(string.Format("surfacePlot.IsSquare = {0};", surfacePlot.IsSquare.ToString().ToLower()));
+            temp.Add(string.Format("surfacePlot.IsCube = {0};", surfacePlot.IsCube.ToString().ToLower()));
+            temp.Add(string.Format("surfacePlot.UseGridLines = {0};", surfacePlot.UseGridLines.ToString().ToLower()));
+            temp.Add(string.Format("surfacePlot.UseHiddenLines = {0};", surfacePlot.UseHiddenLines.ToString().ToLower()));
+            temp.Add(string.Format("surfacePlot.UseLegend = {0};", surfacePlot.UseLegend.ToString().ToLower()));
+            temp.Add("");
+            temp.Add(string.Format("surfacePlot.XTickNum = {0};", surfacePlot.XTickNum));
+            temp.Add(string.Format("surfacePlot.XSigFigs = {0};", surfacePlot.XSigFigs));
+            temp.Add(string.Format("surfacePlot.XLabelFrequency = {0};", surfacePlot.XLabelFrequency));
+            temp.Add(string.Format("surfacePlot.YTickNum = {0};", surfacePlot.YTickNum));
+            temp.Add(string.Format("surfacePlot.YSigFigs = {0};", surfacePlot.YSigFigs));
+            temp.Add(string.Format("surfacePlot.YLabelFrequency = {0};", surfacePlot.YLabelFrequency));
+            temp.Add(string.Format("surfacePlot.ZTickNum = {0};", surfacePlot.ZTickNum));
+            temp.Add(string.Format("surfacePlot.ZSigFigs = {0};", surfacePlot.ZSigFigs));
+            temp.Add(string.Format("surfacePlot.ZLabelFrequency = {0};", surfacePlot.ZLabelFrequency));
+            temp.Add(string.Format("surfacePlot.ZMin = {0};", surfacePlot.ZMin));
+            temp.Add(string.Format("surfacePlot.ZMax = {0};", surfacePlot.ZMax));
+            temp.Add("");
+            temp.Add(string.Format("surfacePlot.XTitle = \"{0}\";", surfacePlot.XTitle));
+            temp.Add(string.Format("surfacePlot.YTitle = \"{0}\";", surfacePlot.YTitle));
+            temp.Add(string.Format("surfacePlot.ZTitle = \"{0}\";", surfacePlot.ZTitle));
+            temp.Add(string.Format("surfacePlot.BackgroundBrush = (SolidColorBrush)(new BrushConverter().ConvertFrom(\"{0}\"));", surfacePlot.BackgroundBrush));
+            temp.Add(string.Format("surfacePlot.ForegroundBrush = (SolidColorBrush)(new BrushConverter().ConvertFrom(\"{0}\"));", surfacePlot.ForegroundBrush));
+            temp.Add(string.Format("surfacePlot.BackMaterialBrush = (SolidColorBrush)(new BrushConverter().ConvertFrom(\"{0}\"));", surfacePlot.BackMaterialBrush));
+            temp.Add("#endregion");
 
+            wpfQuickGrid gridBox = new wpfQuickGrid(temp);
+            gridBox.ShowDialog();
         }
 
         private void TrackballPositionItem_Click(object sender, RoutedEventArgs e)
