@@ -10,7 +10,7 @@ namespace _3DTools
     /// <summary>
     /// Draws a line between each pair of Points (0-1, 2-3, ...) in Color, Thickness pixels wide. The
     /// stand-in builds each line once from the viewport's current scale as a flat strip facing the camera
-    /// and rebuilds when Points, Color or Thickness change or the visual is rendered again.
+    /// and rebuilds when Points or Thickness change and on every frame while it is in a viewport.
     /// </summary>
     public class ScreenSpaceLines3D : ModelVisual3D
     {
@@ -26,7 +26,19 @@ namespace _3DTools
             model.BackMaterial = model.Material;
             Content = model;
             points.Changed += (s, e) => Rebuild();
-            CompositionTarget.Rendering += (s, e) => Rebuild();
+        }
+
+        // While in a viewport the lines follow the camera, rebuilt on every frame.
+        protected override void OnVisualParentChanged(DependencyObject oldParent)
+        {
+            base.OnVisualParentChanged(oldParent);
+            CompositionTarget.Rendering -= OnRendering;
+            if (VisualTreeHelper.GetParent(this) != null) CompositionTarget.Rendering += OnRendering;
+        }
+
+        private void OnRendering(object sender, EventArgs e)
+        {
+            Rebuild();
         }
 
         public Color Color
