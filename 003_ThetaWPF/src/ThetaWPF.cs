@@ -1,4 +1,3 @@
-using HelixToolkit.Wpf;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -19,7 +18,6 @@ using System.Drawing;
 using System.Xml;
 using System.IO;
 using System.Xml.Serialization;
-using HelixToolkit;
 using System.Windows.Threading;
 using System.Diagnostics.Eventing.Reader;
 using System.Drawing.Drawing2D;
@@ -187,7 +185,7 @@ namespace ThetaWPF
 						str = "\u2062";
 						break;
 					case "&PlusMinus;":
-						str = Theta.clsSpecialCharacters.Get(Theta.MathSymbol.plusMinus);
+						str = Theta.clsSpecialCharacters.Get(Theta.MathSymbol.plusMinusSign);
 						break;
 					default:
 						str = "\u25a1";

@@ -487,7 +487,7 @@ namespace ThetaWPF
 			bool isCartesian = true;
 			clsPoint3D[,] X;
 			double[,] map;
-			if (topo.AnteriorCornea.CoorType == TopoCoorType.cartesian)
+			if (topo.AnteriorCornea.CoorType == TopoCoorType.polar)
 				isCartesian = false;
 
 			if (isCartesian)
@@ -613,7 +613,7 @@ namespace ThetaWPF
 			// isCartesian ends up false exactly when CoorType is cartesian, so a cartesian exam
 			// takes the polar branch below and any other type takes the grid branch; swapping the
 			// test would change which arrays are read.
-			if (topo.AnteriorCornea.CoorType == TopoCoorType.cartesian)
+			if (topo.AnteriorCornea.CoorType == TopoCoorType.polar)
 				isCartesian = false;
 
 			if (isCartesian)
@@ -751,7 +751,7 @@ namespace ThetaWPF
 			return mapSurface;
 		}
 
-		private double ReferenceSurfaceValue(double x, double y, ReferenceSurfaceType type, double R, double K, double xo, double yo, double zo, clsZernike zfit)
+		internal static double ReferenceSurfaceValue(double x, double y, ReferenceSurfaceType type, double R, double K, double xo, double yo, double zo, clsZernike zfit)
 		{
 			double refval = 0;
 			double fromCenter = Math.Sqrt((x - xo) * (x - xo) + (y - yo) * (y - yo));//distance to optical axis
