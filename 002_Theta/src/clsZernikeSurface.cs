@@ -135,6 +135,7 @@ namespace Theta
                 double sag = this.zernikeFit.GetSag(inRay.Origin.X, inRay.Origin.Y);
                 // For an axial ray, the distance is the surface height minus the origin height.
                 inRayGlobal.Length = sag - inRay.Origin.Z;
+                inRay = inRayGlobal;
 
                 swTotal.Mark();
             }
