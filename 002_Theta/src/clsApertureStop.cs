@@ -8,8 +8,9 @@ namespace Theta
         double targetValue;
 
         /// <summary>
-        /// Only the marginal-ray stop types get a default target, equal to the aperture's full
-        /// diameter (twice the semi-diameter). Other types leave it at 0 until it is set.
+        /// The entrance pupil, physical stop and marginal-ray stop types get a default target, equal
+        /// to the aperture's full diameter (twice the semi-diameter). Other types leave it at 0
+        /// until it is set.
         /// </summary>
         public clsApertureStop(clsAperture aperture, int stopSurface, ApertureStopType stopType)
         {
@@ -20,6 +21,8 @@ namespace Theta
 
             switch (type)
             {
+                case ApertureStopType.EntrancePupil:
+                case ApertureStopType.PhysicalStop:
                 case ApertureStopType.variableMarginalRay:
                 case ApertureStopType.fixedMarginalRay:
                     targetValue = 2.0 * aperture.SemiDiameter;
