@@ -1246,7 +1246,7 @@ namespace CallaNia
             UpdateLog("End Update Lens Designs");
 
             // Logo marks a right-eye design and Logo2 a left-eye design.
-            if (lensDesigns[0].Type == eyeType.Right)
+            if (topoExam.ExamInfo.Eye == eyeType.OD)
             {
                 Logo.Visibility = Visibility.Visible;
                 Logo2.Visibility = Visibility.Hidden;
@@ -1585,7 +1585,7 @@ namespace CallaNia
                         ImageBrush ib1 = new ImageBrush(lensDesigns[0].FluoresceinImage);
                         FluoresceinEllipse.Fill = ib1;
 
-                        if (lensDesigns[0].Type == eyeType.Right)
+                        if (topoExam.ExamInfo.Eye == eyeType.OD)
                         {
                             Logo.Visibility = Visibility.Visible;
                             Logo2.Visibility = Visibility.Hidden;

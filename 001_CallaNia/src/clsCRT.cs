@@ -282,7 +282,7 @@ namespace CallaNia
             
             switch (Type)
             {
-               case backSurfaceType.JJ:
+               case backSurfaceType.CRTDualAxis:
                case backSurfaceType.CRT:
                   adjustedReturnZoneDepth += (returnZoneDepth[1] - returnZoneDepth[0]) * magarg;
                   adjustedLandingArc += (landingZoneAngle[1] - landingZoneAngle[0]) * magarg;

@@ -844,7 +844,7 @@ namespace CallaNia
         }
         private void SetMeanKListBox(double meanK)
         {
-            int originalIndex = IndexFromMeanK(originalMeanK);
+            int originalIndex = IndexFromMeanK(this.originalMeanK);
             MeanKListBox.SelectedIndex = IndexFromMeanK(meanK);
             if (MeanKListBox.SelectedIndex != -1)
             {
@@ -1140,7 +1140,7 @@ namespace CallaNia
             if (contact.RadialHProfile != null)
             {
                 nPts = contact.RadialHProfile.Length;
-                profileSpline = new clsSpline(contact.RadialHProfile, SplineTypes.Linear);
+                profileSpline = new clsSpline(contact.RadialHProfile, SplineTypes.NaturalCubicSpline);
             }
             double xScale = 1.0;
             double yScale = 1.0;
@@ -1255,7 +1255,7 @@ namespace CallaNia
                 // The point count is taken from the horizontal profile, so both profiles are
                 // assumed to have the same length. A null horizontal profile would throw here.
                 nPts = contact.RadialHProfile.Length;
-                profileSpline = new clsSpline(contact.RadialVProfile, SplineTypes.Linear);
+                profileSpline = new clsSpline(contact.RadialVProfile, SplineTypes.NaturalCubicSpline);
             }
             double xScale = 1.0;
             double yScale = 1.0;

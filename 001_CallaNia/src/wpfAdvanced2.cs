@@ -922,7 +922,7 @@ namespace CallaNia
             if (this.contact.RadialHProfile != null)
             {
                 nTick = this.contact.RadialHProfile.Length;
-                profileSpline = new clsSpline(this.contact.RadialHProfile, SplineTypes.Natural);
+                profileSpline = new clsSpline(this.contact.RadialHProfile, SplineTypes.NaturalCubicSpline);
             }
             double scaleX = 1.0;
             double scaleY = 1.0;
@@ -1027,7 +1027,7 @@ namespace CallaNia
             {
                 // nTick takes the horizontal profile's length here.
                 nTick = this.contact.RadialHProfile.Length;
-                profileSpline = new clsSpline(this.contact.RadialVProfile, SplineTypes.Natural);
+                profileSpline = new clsSpline(this.contact.RadialVProfile, SplineTypes.NaturalCubicSpline);
             }
             double scaleX = 1.0;
             double scaleY = 1.0;

@@ -874,7 +874,7 @@ namespace CallaNia
             if (contact.RadialHProfile != null)
             {
                 nsteps = contact.RadialHProfile.Length;
-                spline = new Theta.clsSpline(contact.RadialHProfile, SplineTypes.FivePoint);
+                spline = new Theta.clsSpline(contact.RadialHProfile, SplineTypes.NaturalCubicSpline);
             }
             double dxScale = 1.0;
             double dyScale = 1.0;
@@ -988,7 +988,7 @@ namespace CallaNia
                 // The sample count is taken from the horizontal profile's length, and the spline
                 // from the vertical profile, so both arrays have to be the same length.
                 nsteps = contact.RadialHProfile.Length;
-                spline = new Theta.clsSpline(contact.RadialVProfile, SplineTypes.FivePoint);
+                spline = new Theta.clsSpline(contact.RadialVProfile, SplineTypes.NaturalCubicSpline);
             }
             double dxScale = 1.0;
             double dyScale = 1.0;

@@ -138,7 +138,7 @@ namespace CallaNia
                 bool wantsConsultation = false;
                 wpfMessageBox query = new wpfMessageBox("ConsultationLabel", "Query1", "YesLabel", "NoLabel", cultureInfo, "", "");
                 query.ShowDialog();
-                if (query.Result == messageBoxResult.Yes)
+                if (query.Result == wpfMessageBoxResult.OK)
                 {
                     wantsConsultation = true;
                 }

@@ -549,13 +549,13 @@ namespace CallaNia
             // ticked and text empty).
             if (DefaultLabBox.SelectedIndex == -1 && CustomLabCheckBox.IsChecked == false || (CustomLabBox.Text == "" && CustomLabCheckBox.IsChecked == true))
             {
-                wpfMessageBox optionsMsgBox = new wpfMessageBox("ErrorLabel", "Message4", "OKButtonLabel", culture);
+                wpfMessageBox optionsMsgBox = new wpfMessageBox("ErrorLabel", "Message4", "OKButtonLabel", culture, "", "");
                 optionsMsgBox.ShowDialog();
                 return;
             }
             else if (FNameBox.Text == "" || LNameBox.Text == "" || ClinicBox.Text == "" || Address1Box.Text == "" || PhoneBox.Text == "" || EmailBox.Text == "")
             {
-                wpfMessageBox optionsMsgBox = new wpfMessageBox("ErrorLabel", "Message10", "OKButtonLabel", culture);
+                wpfMessageBox optionsMsgBox = new wpfMessageBox("ErrorLabel", "Message10", "OKButtonLabel", culture, "", "");
                 optionsMsgBox.ShowDialog();
                 return;
             }
@@ -800,7 +800,7 @@ namespace CallaNia
                         {
                             wpfMessageBox optionsMsgBox = new wpfMessageBox("WarningLabel", "Query3", "YesLabel", "NoLabel", culture, "...", "Keratron");
                             optionsMsgBox.ShowDialog();
-                            if (optionsMsgBox.Result == wpfMessageBoxResult.yes)
+                            if (optionsMsgBox.Result == wpfMessageBoxResult.OK)
                             {
                                 //unLink
                                 path = xml.GetSectionEntry("LinkInfo", "KeratronLink");
@@ -935,7 +935,7 @@ namespace CallaNia
                         {
                             wpfMessageBox optionsMsgBox = new wpfMessageBox("WarningLabel", "Query3", "YesLabel", "NoLabel", culture, "...", "Medmont");
                             optionsMsgBox.ShowDialog();
-                            if (optionsMsgBox.Result == wpfMessageBoxResult.yes)
+                            if (optionsMsgBox.Result == wpfMessageBoxResult.OK)
                             {
                                 UpdateLog("Disabling Medmont Link");
                                 // Success is judged afterwards by whether the settings file has
@@ -1247,7 +1247,7 @@ namespace CallaNia
                                         }
                                         else
                                         {
-                                            wpfMessageBox errorMsgBox = new wpfMessageBox("ErrorLabel", "ErrorMessage5", "OKButtonLabel", culture);
+                                            wpfMessageBox errorMsgBox = new wpfMessageBox("ErrorLabel", "ErrorMessage5", "OKButtonLabel", culture, "", "");
                                             errorMsgBox.ShowDialog();
                                         }
                                     }
@@ -1268,7 +1268,7 @@ namespace CallaNia
                         {
                             wpfMessageBox optionsMsgBox = new wpfMessageBox("WarningLabel", "Query3", "YesLabel", "NoLabel", culture, "...", "Atlas");
                             optionsMsgBox.ShowDialog();
-                            if (optionsMsgBox.Result == wpfMessageBoxResult.yes)
+                            if (optionsMsgBox.Result == wpfMessageBoxResult.OK)
                             {
                                 //unLink
                                 path = xml.GetSectionEntry("LinkInfo", "AtlasLink");
@@ -1299,7 +1299,7 @@ namespace CallaNia
                                 xml.SetSectionEntry("LinkInfo", "AtlasLink", path);
                                 AtlasBorder.BorderBrush = Brushes.Green;
                                 AtlasLinkButton.Tag = true;
-                                wpfMessageBox optionsMsgBox = new wpfMessageBox("InformationLabel", "Message1", "OKLabel", culture);
+                                wpfMessageBox optionsMsgBox = new wpfMessageBox("InformationLabel", "Message1", "OKLabel", culture, "", "");
                                 optionsMsgBox.ShowDialog();
                             }
                             else
@@ -1312,7 +1312,7 @@ namespace CallaNia
                                     xml.SetSectionEntry("LinkInfo", "AtlasLink", path);
                                     AtlasBorder.BorderBrush = Brushes.Green;
                                     AtlasLinkButton.Tag = true;
-                                    wpfMessageBox optionsMsgBox = new wpfMessageBox("InformationLabel", "Message1", "OKLabel", culture);
+                                    wpfMessageBox optionsMsgBox = new wpfMessageBox("InformationLabel", "Message1", "OKLabel", culture, "", "");
                                     optionsMsgBox.ShowDialog();
                                 }
                                 else
@@ -1328,7 +1328,7 @@ namespace CallaNia
                         {
                             wpfMessageBox optionsMsgBox = new wpfMessageBox("WarningLabel", "Query3", "YesLabel", "NoLabel", culture, "...", "Oculus Easygraph");
                             optionsMsgBox.ShowDialog();
-                            if (optionsMsgBox.Result == wpfMessageBoxResult.yes)
+                            if (optionsMsgBox.Result == wpfMessageBoxResult.OK)
                             {
                                 //unLink
                                 path = xml.GetSectionEntry("LinkInfo", "EasygraphLink");
@@ -1491,7 +1491,7 @@ namespace CallaNia
                         {
                             wpfMessageBox optionsMsgBox = new wpfMessageBox("WarningLabel", "Query3", "YesLabel", "NoLabel", culture, "...", "Oculus Keratograph");
                             optionsMsgBox.ShowDialog();
-                            if (optionsMsgBox.Result == wpfMessageBoxResult.yes)
+                            if (optionsMsgBox.Result == wpfMessageBoxResult.OK)
                             {
                                 //unLink
                                 path = xml.GetSectionEntry("LinkInfo", "KeratographLink");
