@@ -1626,6 +1626,7 @@ namespace CallaNia
                 hasValidClinicInfo = true;
                 ImportmenuItem.IsEnabled = true;
                 culture = pref1.Culture;
+                radixIsPeriod = pref1.RadixIsPeriod;
                 UpdateLanguage();
 
                 String newDesignString = paragonXML.GetSectionEntry("Preferences", "DesignClass");

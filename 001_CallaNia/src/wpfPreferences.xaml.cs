@@ -113,7 +113,6 @@ namespace CallaNia
             // C:\App\CallaNia.exe, CallaNia.ico, D:\Data\temp\".
             keratronString = string.Format("device=CallaNia, {0}CallaNia.exe, CallaNia.ico, {1}temp\\", homepath, appdatapath);
             oldKeratronString = string.Format("device=CallaNia, {0}CallaNia.exe, CallaNia.ico, {1}temp\\", homepath, oldAppDataPath);
-            PeriodRadio.IsChecked = true;
             UpdateLog("wpfPreferences Constructor Finish");
         }
 
