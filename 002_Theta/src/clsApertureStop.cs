@@ -20,6 +20,8 @@ namespace Theta
 
             switch (type)
             {
+                case ApertureStopType.EntrancePupil:
+                case ApertureStopType.PhysicalStop:
                 case ApertureStopType.variableMarginalRay:
                 case ApertureStopType.fixedMarginalRay:
                     targetValue = 2.0 * aperture.SemiDiameter;
