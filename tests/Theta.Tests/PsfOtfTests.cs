@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using Theta;
+using Xunit;
+
+namespace Theta.Tests
+{
+    public class PsfOtfTests
+    {
+        static clsPupilFunction Circular(double diameter, int n, params double[] lambdas)
+        {
+            var pupil = new clsPupilFunction(new List<double>(lambdas), lambdas[0], 6.0, n);
+            pupil.LoadCircularPupil(diameter);
+            return pupil;
+        }
+
+        static double Sinc2(double x) { return Math.Pow(Math.Sin(x) / x, 2); }
+
+        // Radius (in pixels) of the first minimum of the horizontal radial PSF profile.
+        static int FirstMinimum(List<clsPoint2D> profile)
+        {
+            int i = 1;
+            while (profile[i + 1].Y < profile[i].Y) i++;
+            return i;
+        }
+
+        [Fact]
+        public void CircularPupil_GivesTheAiryPatternAtEveryWavelength()
+        {
+            // D = 1.5 mm in a 6 mm frame of 256 samples: one PSF pixel is lambda_min/(2*6 mm), so
+            // the first dark ring 1.22 lambda/D lies 9.76 px out at 550 nm and twice that at 1100.
+            clsPupilFunction pupil = Circular(1.5, 256, 550, 1100);
+            var psf = new clsPointSpreadFunction(pupil);
+
+            double arcminPerRad = 60 * 180 / Math.PI;
+            Assert.Equal(550e-6 / 12 * arcminPerRad, psf.Scale, 12);
+            List<clsPoint2D> p550 = psf.Profile(550, psfProfileType.horizontalRadialSection_Intensity);
+            List<clsPoint2D> p1100 = psf.Profile(1100, psfProfileType.horizontalRadialSection_Intensity);
+            Assert.InRange(FirstMinimum(p550), 9, 11);
+            Assert.InRange(FirstMinimum(p1100), 19, 21);
+            Assert.True(p550[10].Y < 1e-3 * p550[0].Y);
+            // 83.8% of the energy lies inside the first dark ring.
+            Assert.Equal(0.838, clsPointSpreadFunction.EncircledEnergy(psf, 12)[10].Y, 2);
+            Assert.Throws<SystemException>(() => psf.Profile(600, psfProfileType.horizontalRadialSection_Intensity));
+        }
+
+        [Fact]
+        public void CircularPupil_HasTheDiffractionLimitedMtf()
+        {
+            // MTF(v) = (2/pi)(acos v - v sqrt(1 - v^2)), v = f/fc, cutoff fc = D/lambda.
+            var otf = new clsOpticalTransferFunction(Circular(6.0, 128, 550));
+            List<clsPoint2D> mtf = otf.Profile(550, mtfProfileType.horizontalRadialSectionMTF);
+
+            double cutoffCpd = 6.0 / 550e-6 * Math.PI / 180;
+            Assert.Equal(cutoffCpd, 64 * otf.Scale, 9);
+            Assert.Equal(1.0, mtf[0].Y, 12);
+            foreach (int i in new[] { 16, 32, 48 })
+            {
+                double v = i / 64.0;
+                Assert.Equal(v * cutoffCpd, mtf[i].X, 9);
+                Assert.Equal(2 / Math.PI * (Math.Acos(v) - v * Math.Sqrt(1 - v * v)), mtf[i].Y, 2);
+            }
+            Assert.Throws<SystemException>(() => otf.Profile(551, mtfProfileType.horizontalRadialSectionMTF));
+        }
+
+        [Fact]
+        public void Defocus_LowersThePeakByTheSincSquaredStrehlRatio()
+        {
+            // W20 = V r^2 / 2 (um for V in D and r in mm): 0.25 D over a 3 mm pupil is 0.28125 um,
+            // 0.5114 waves at 550 nm; the Strehl ratio of pure defocus is sinc^2(pi W20).
+            clsPupilFunction pupil = Circular(3.0, 128, 550);
+            double w20 = 0.5 * 0.25 * 1.5 * 1.5 / 0.55;
+            double focused = new clsPointSpreadFunction(pupil).PSF[0][64, 64];
+            double blurred = new clsPointSpreadFunction(pupil, 0.25).PSF[0][64, 64];
+            Assert.Equal(Sinc2(Math.PI * w20), blurred / focused, 2);
+
+            // The Zernike decomposition of the same defocus: |b0|^2 is that Strehl ratio, and the
+            // normalised powers of all the terms add up to the pupil's energy, 1.
+            var dec = new clsPupilDecomposition(30, w20, 0.0);
+            Assert.Equal(Sinc2(Math.PI * w20), dec.Bnorm[0], 9);
+            double sum = 0;
+            foreach (double b in dec.Bnorm) sum += b;
+            Assert.Equal(1.0, sum, 9);
+            // A clear pupil without defocus is the piston term alone.
+            Assert.Single(new clsPupilDecomposition(8, 0.0, 0.0).Bnm);
+        }
+
+        [Fact]
+        public void WavefrontErrorOfASingleRefractingSurface_IsItsSeidelSphericalAberration()
+        {
+            // Collimated beam of radius 2 mm into BK7 (R = 50 mm), image plane at the paraxial
+            // focus n'R/(n'-1). W040 rho^4 = W040 (Z12/(6 sqrt5) + Z4/(2 sqrt3) + 1/3) in OSA
+            // terms, W040 = y^4 c^3 (n'-1)/(8 n'^2).
+            var air = new clsOpticalMaterial(OpticalMaterialName.Air);
+            var bk7 = new clsOpticalMaterial(OpticalMaterialName.BK7);
+            double n = bk7.RefractiveIndex(0.001 * clsWavelengthGroup.nd_um());
+            var axis = new clsVector3D(0, 0, 1);
+            var obj = new clsPlaneSurface(new clsPoint3D(0, 0, double.NegativeInfinity), axis, surfaceInterfaceType.refractive);
+            obj.SurfaceAperture = new clsAperture(20);
+            obj.MaterialPre = air;
+            obj.MaterialPost = air;
+            var sphere = new clsConicSurface(new clsCoordinateSystem(), 50, 0);
+            sphere.SurfaceAperture = new clsAperture(10);
+            sphere.MaterialPre = air;
+            sphere.MaterialPost = bk7;
+            var image = new clsPlaneSurface(new clsPoint3D(0, 0, n * 50 / (n - 1)), axis, surfaceInterfaceType.refractive);
+            image.SurfaceAperture = new clsAperture(20);
+            image.MaterialPre = bk7;
+            image.MaterialPost = bk7;
+            var fields = new clsFieldGroup(FieldType.ObjectAngle);
+            fields.Fields.Add(new clsPoint2D(0, 0));
+            fields.Weights.Add(1.0);
+            var sys = new clsOpticalSystem2(new List<clsOpticalSurface> { obj, sphere, image }, fields,
+                new clsWavelengthGroup(standardWavelengths.nd), new clsApertureStop(new clsAperture(2), 1, ApertureStopType.EntrancePupil));
+
+            clsZernike fit = new clsWavefrontError(sys).ZFit[0, 0];
+
+            double w040 = Math.Pow(2, 4) * Math.Pow(1 / 50.0, 3) * (n - 1) / (8 * n * n);
+            // Real rays add higher orders: within 1% of the third-order values (2.7e-7 mm).
+            Assert.InRange(fit.ACoef[12] / (w040 / (6 * Math.Sqrt(5))), 0.99, 1.01);
+            Assert.InRange(fit.ACoef[4] / (w040 / (2 * Math.Sqrt(3))), 0.99, 1.01);
+            Assert.Equal(0.0, fit.ACoef[3], 12);                          // no astigmatism on axis
+        }
+    }
+}
