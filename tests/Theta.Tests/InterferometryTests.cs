@@ -1,0 +1,65 @@
+using System;
+using Theta;
+using Xunit;
+
+namespace Theta.Tests
+{
+    public class InterferometryTests
+    {
+        [Fact]
+        public void Interferogram_FollowsTheTwoBeamLaw_AndFourStepsGiveItsPhaseBack()
+        {
+            // Defocus a4 = 1e-4 mm on a 2 mm radius: sag = a4 sqrt3 (2 rho^2 - 1) mm, phase
+            // 2 pi sag / lambda; I = I1 + I2 + 2 sqrt(I1 I2) cos(phase + shift).
+            const int dim = 64;
+            double a4 = 1e-4, lambda = 0.5;
+            var fringes = new clsInterferogram(1.0, 4.0, new clsZernike(new double[] { 0, 0, 0, 0, a4 }, 2.0), lambda);
+            var frames = new double[4][,];
+            for (int k = 0; k < 4; k++) frames[k] = fringes.GetInterferogram(dim, k * Math.PI / 2);
+
+            Func<double, double> phase = rho => 2 * Math.PI * a4 * Math.Sqrt(3) * (2 * rho * rho - 1) / (lambda * 0.001);
+            int[] cols = { dim / 2, dim / 2 + dim / 4, dim / 2 + 3 * dim / 8 };   // rho = 0, 0.5, 0.75
+            foreach (int d in cols)
+            {
+                double rho = (d - dim / 2) / (double)(dim / 2);
+                Assert.Equal(5.0 + 4.0 * Math.Cos(phase(rho)), frames[0][d, dim / 2], 9);
+                Assert.Equal(5.0 + 4.0 * Math.Cos(phase(rho) + Math.PI / 2), frames[1][d, dim / 2], 9);
+                // Four-step: phi = atan2(I(3pi/2) - I(pi/2), I(0) - I(pi)).
+                double phi = Math.Atan2(frames[3][d, dim / 2] - frames[1][d, dim / 2], frames[0][d, dim / 2] - frames[2][d, dim / 2]);
+                Assert.Equal(0.0, Math.IEEERemainder(phi - phase(rho), 2 * Math.PI), 9);
+            }
+            // Outside the pupil nothing is drawn.
+            Assert.Equal(0.0, frames[0][0, 0]);
+            // The image form puts the mean level I1 + I2 at 128.
+            var flat = new clsInterferogram(1.0, 1.0, new clsZernike(new double[] { 0, 0, 0, 0, 0 }, 2.0), lambda);
+            Assert.Equal(128, flat.GetInterferogramImage(dim, Math.PI / 2).GetPixel(dim / 2, dim / 2).G);
+        }
+
+        [Fact]
+        public void FoucaultTest_ShadowOfSphericalAberrationReversesBetweenParaxialAndMarginalFocus()
+        {
+            // Knife edge through the axis (b = 0, vertical edge). Rays with negative slope pass.
+            const int dim = 32;
+            var perfect = new clsFoucaultSim(5.0, 0, 0, 0);
+            double[,] nulled = perfect.FoucaultImage(dim, 0.0, 0.0, 0.0);
+            Assert.Equal(0.0, nulled[dim / 4, dim / 2]);                // a perfect mirror darkens evenly
+            Assert.Equal(0.0, nulled[3 * dim / 4, dim / 2]);
+            Assert.Equal(1.0, nulled[0, 0]);                            // the frame stays bright
+
+            // W40 = 0.5 um at f/5: marginal focus lies 8 N^2 * 2 W40 = 200 um inside paraxial
+            // focus, where W20 = -2 W40.
+            var mirror = new clsFoucaultSim(5.0, 0.5, 0, 0);
+            double marginal = mirror.focalShifts(SAFocalPositions.marginalFocus);
+            Assert.Equal(-200.0, marginal, 9);
+            Assert.Equal(-100.0, mirror.focalShifts(SAFocalPositions.minWavefrontVariance), 9);
+
+            double[,] atParaxial = mirror.FoucaultImage(dim, 0.0, 0.0, 0.0);
+            double[,] atMarginal = mirror.FoucaultImage(dim, 0.0, 0.0, marginal);
+            Assert.Equal(-1.0, mirror.W20, 9);
+            Assert.Equal(1.0, atParaxial[3 * dim / 4, dim / 2]);
+            Assert.Equal(0.0, atParaxial[dim / 4, dim / 2]);
+            Assert.Equal(0.0, atMarginal[3 * dim / 4, dim / 2]);
+            Assert.Equal(1.0, atMarginal[dim / 4, dim / 2]);
+        }
+    }
+}
