@@ -61,5 +61,42 @@ namespace Theta.Tests
             Assert.Equal(0.0, atMarginal[3 * dim / 4, dim / 2]);
             Assert.Equal(1.0, atMarginal[dim / 4, dim / 2]);
         }
+
+        [Fact]
+        public void GerchbergSaxton_FindsTheTiltThatMovesTheFarField()
+        {
+            // Source: a clear disk (193 px). Target: the far field of that disk carrying a tilt of
+            // 5 cycles across the frame, so its Airy peak sits 5 px off centre.
+            const int n = 64;
+            var source = new double[n, n];
+            var tilted = new clsComplex[n, n];
+            int area = 0;
+            for (int i = 0; i < n; i++)
+                for (int j = 0; j < n; j++)
+                {
+                    bool inside = (i - 32) * (i - 32) + (j - 32) * (j - 32) < 64;
+                    if (inside) area++;
+                    source[i, j] = inside ? 255 : 0;
+                    tilted[i, j] = new clsComplex(inside ? 1 : 0, 2 * Math.PI * 5 * i / n, ComplexType.polar);
+                }
+            double[,] far = clsComplex.ModulusSquared(clsFourier.FFT(tilted, TransformDirection.Forward, true));
+            double farMax = 0;
+            foreach (double v in far) farMax = Math.Max(farMax, v);
+            var target = new double[n, n];
+            for (int i = 0; i < n; i++)
+                for (int j = 0; j < n; j++)
+                    target[i, j] = 255 * far[i, j] / farMax;
+
+            var gs = new clsGerchbergSaxton(source, target);
+            gs.RetrievePhase(3);
+
+            // All the source light reaches the peak: (number of source pixels)^2, unnormalised.
+            double[,] est = gs.EstimatedIntensity;
+            Assert.Equal(193, area);
+            Assert.Equal((double)area * area, est[27, 32], 6);
+            for (int i = 0; i < n; i++)
+                for (int j = 0; j < n; j++)
+                    Assert.Equal(target[i, j], 255 * est[i, j] / est[27, 32], 6);
+        }
     }
 }

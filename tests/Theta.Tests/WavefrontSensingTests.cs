@@ -69,5 +69,28 @@ namespace Theta.Tests
             var info = new clsShackHartmannInfo(new clsLensletArray(StandardLensletArray.Thor_MLA300_14AR), new clsCameraSensor(100.0, 100.0), 1.0, 1.0, 0.55);
             Assert.Throws<Exception>(() => new clsShackHartmannReconstruction(Spots(0), info, Path.Combine(Path.GetTempPath(), "no_such_calibration.bin")));
         }
+
+        [Fact]
+        public void LensletArrayField_IsAThinLensPerLenslet_AndTakesOnTheWavefront()
+        {
+            // Each lenslet (pitch 0.3 mm, f 7.6 mm) adds -pi r^2/(lambda f) about its own centre;
+            // multiplying by a wavefront field adds -2 pi W/lambda.
+            var lenslets = new clsLensletArray(StandardLensletArray.AOA_0300_7o6_S);
+            double lambda = 0.55, lambdaMm = 0.00055;
+            double[] xs = { 0.0, 0.1, 0.35, 15.3 };
+            double[] ys = { 0.0, 0.05 };
+            var lens = new clsEfield(lenslets, xs, ys, lambda, 0.01);
+            // Tilt a1 Z1 = a1 * 2y/R on a 20 mm radius.
+            var tilt = new clsEfield(new clsZernike(new double[] { 0, 1e-4 }, 20.0), xs, ys, lambda, 0.01);
+            clsEfield product = clsEfield.Multiply(lens, tilt);
+
+            Func<double, double, double> lensPhase = (dx, dy) => -Math.PI * (dx * dx + dy * dy) / (lambdaMm * 7.6);
+            Assert.Equal(0.0, Math.IEEERemainder(lens.Field[1, 1].Phase - lensPhase(0.1, 0.05), 2 * Math.PI), 9);
+            Assert.Equal(0.0, Math.IEEERemainder(lens.Field[2, 0].Phase - lensPhase(0.05, 0), 2 * Math.PI), 9);
+            Assert.Equal(0.0, lens.Field[3, 0].Magnitude);                       // lenslet 51: beyond the array
+            Assert.Equal(1.0, lens.Irradiance[2, 1], 12);
+            double w = 1e-4 * 2 * 0.05 / 20.0;
+            Assert.Equal(0.0, Math.IEEERemainder(product.Field[1, 1].Phase - lensPhase(0.1, 0.05) + 2 * Math.PI * w / lambdaMm, 2 * Math.PI), 9);
+        }
     }
 }
