@@ -48,10 +48,10 @@ namespace Theta
         /// <returns></returns>
         public static double Xi(int n, int m, int np, int mp, double Phi, double r, double phi)
         {
-            // At r == 0 the general formula divides by zero. Here the diagonal (n == np) is taken
-            // as 1 and every other pair as 0.
-            if ((r == 0) && (n == np))
-                return 1;
+            // At r == 0 the general formula divides by zero. Its limit, J1(2 pi r)^2 / r^2 ->
+            // pi^2, is taken for the piston pair and 0 for every other pair.
+            if ((r == 0) && (n == 0) && (np == 0))
+                return Math.PI * Math.PI;
             if (r == 0) // n <> np
                 return 0;
             // Omega is the argument to BESSJP, 2*Pi*r.

@@ -121,5 +121,18 @@ namespace Theta.Tests
             Assert.InRange(fit.ACoef[4] / (w040 / (2 * Math.Sqrt(3))), 0.99, 1.01);
             Assert.Equal(0.0, fit.ACoef[3], 12);                          // no astigmatism on axis
         }
+
+        [Fact]
+        public void PsfExpansionOfAClearPupil_IsTheAiryPattern()
+        {
+            // Piston alone: I(r) = [J1(2 pi r) / (pi r)]^2, r in units of lambda/NA: 1 at the
+            // centre, first zero at 3.8317/(2 pi) = 0.6098.
+            var piston = new List<clsComplex> { new clsComplex(1.0, 0.0) };
+            Assert.Equal(1.0, clsPSFExpansion.Reconstruct(piston, 0.0, 0.0), 12);
+            Assert.Equal(1.0, clsPSFExpansion.Reconstruct(piston, 1e-5, 0.0), 8);
+            Assert.Equal(0.0, clsPSFExpansion.Reconstruct(piston, 3.8317 / (2 * Math.PI), 0.0), 8);
+            double j1 = clsSpecialFunctions.jn(1, 2 * Math.PI * 0.3);
+            Assert.Equal(Math.Pow(j1 / (Math.PI * 0.3), 2), clsPSFExpansion.Reconstruct(piston, 0.3, 1.0), 12);
+        }
     }
 }
