@@ -135,6 +135,7 @@ namespace Theta
                     if (MECAngle(cpts, q0, q1, q2) <= Math.PI / 2.0)
                     {
                         bMinFound = true;
+                        if (cpts.Count > 3) min_EncloseCircle = new clsCircle(cpts[q0].X, cpts[q0].Y, cpts[q1].X, cpts[q1].Y, cpts[q2].X, cpts[q2].Y);
                     }
                     else
                     {

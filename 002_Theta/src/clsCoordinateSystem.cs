@@ -97,7 +97,7 @@ namespace Theta
 			// Rows 0-2 hold a 3x3 rotation built from the three angles in radians; row 3 and
 			// column 3 stay zero apart from element (3,3), so the matrix moves no point.
 			mat.SetElement(0,0,  (cosOfZ*cosOfY) + (sinOfX*sinOfY*sinOfZ)	);
-			mat.SetElement(0,1,  (sinOfZ*cosOfY) + (sinOfX*sinOfY*cosOfZ));
+			mat.SetElement(0,1,  (sinOfZ*cosOfY) - (sinOfX*sinOfY*cosOfZ));
 			mat.SetElement(0,2,		(cosOfX*sinOfY)	  );
 
 			mat.SetElement(1,0,  (-sinOfZ*cosOfX) 	);

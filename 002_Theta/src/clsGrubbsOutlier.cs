@@ -76,7 +76,7 @@ namespace Theta
                 (n - 2.0 + tValue * tValue));
             z = new double[(int)n];
             double zMean = clsStatistics.Average(data);
-            double zSigma = clsStatistics.StandardDeviation(data);
+            double zSigma = clsStatistics.StandardDeviation(data, StandardDeviationType.corrected);
             clsExtremum extremum = new clsExtremum(data);
             double zAbsMax = 0.0;
             int index = 0;

@@ -110,6 +110,7 @@ namespace Theta
                         val[extr.iMax[0] + i] = 0.0;
                     }
                 }
+                zMax = new clsExtremum(val).Max;
             }
             double[] p = new double[peakPositions.Count];
             for (int i = 0; i < peakPositions.Count; i++)
