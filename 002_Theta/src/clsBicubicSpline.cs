@@ -233,17 +233,15 @@ namespace Theta
                     {
                         if (x == 0 || x == w - 1)
                         {
-                            // The test y < h - 2, not y < h - 1, leaves fxy at 0 on the last
-                            // interior row of the x edges; the x test on the y edges below does
-                            // the same.
-                            if (y > 0 && y < h - 2)
+                            // Every interior row of the x edges, and column of the y edges below.
+                            if (y > 0 && y < h - 1)
                             {
                                 fxy[x, y] = 0.5 * (fx[x, y + 1] - fx[x, y - 1]);
                             }
                         }
                         if (y == 0 || y == h - 1)
                         {
-                            if (x > 0 && x < w - 2)
+                            if (x > 0 && x < w - 1)
                             {
                                 fxy[x, y] = 0.5 * (fy[x + 1, y] - fy[x - 1, y]);
                             }
