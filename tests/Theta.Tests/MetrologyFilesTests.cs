@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Theta;
+using Xunit;
+
+namespace Theta.Tests
+{
+    // Each test writes a tiny file in the layout its reader expects into a temp folder.
+    public class MetrologyFilesTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "theta-metrology-" + Guid.NewGuid().ToString("N"));
+
+        public MetrologyFilesTests() { Directory.CreateDirectory(dir); }
+
+        public void Dispose() { Directory.Delete(dir, true); }
+
+        static double Sag(double x, double y) { return 10 + (x * x + y * y) / (2 * 20.0); }
+
+        string UA3P(string name)
+        {
+            // "index :(x,y,z)" lines after a header; a paraboloid of apex radius 20 mm, z offset 10.
+            var sb = new StringBuilder("UA3P measurement\nUnit: mm\n\n");
+            int k = 1;
+            for (double x = -2; x <= 2.001; x += 0.25)
+                for (double y = -2; y <= 2.001; y += 0.25)
+                    if (x * x + y * y <= 4.0001)
+                        sb.AppendFormat("{0} :({1},{2},{3})\n", k++, x, y, Sag(x, y).ToString("R"));
+            string path = Path.Combine(dir, name);
+            File.WriteAllText(path, sb.ToString());
+            return path;
+        }
+
+        [Fact]
+        public void UA3PPointsAreReadRelativeToTheLowestPointAndZernikeFitted()
+        {
+            var ua3p = new clsUA3PReader(UA3P("surface.txt"));
+            Assert.Equal(197, ua3p.Pts.Count);
+            Assert.Equal(0.0, ua3p.Pts[98].Z, 12);                   // the apex (0, 0) is the lowest
+            Assert.Equal(0.1, ua3p.Pts[0].Z, 12);             // (-2, 0): 4 / 40
+            // The fit over the largest radius (2 mm) gives the sag back between the samples.
+            Assert.Equal(Sag(0.6, 0.9) - 10, ua3p.ZFit.GetSag(new clsPolarPoint2D(Math.Sqrt(0.6 * 0.6 + 0.9 * 0.9), Math.Atan2(0.9, 0.6))), 8);
+            // A file named CV is inverted about its highest point.
+            var cv = new clsUA3PReader(UA3P("lens CV.txt"));
+            Assert.Equal(0.1, cv.Pts[98].Z, 12);
+            Assert.Equal(0.0, cv.Pts[0].Z, 12);
+        }
+
+        [Fact]
+        public void STLBinaryAndTextFilesRoundTrip()
+        {
+            var facets = new List<clsFacet>
+            {
+                new clsFacet(new clsVector3D(0, 0, 1), new[] { new clsPoint3D(0, 0, 0), new clsPoint3D(1, 0, 0), new clsPoint3D(0, 1, 0) }),
+                new clsFacet(new clsVector3D(0, 0, -1), new[] { new clsPoint3D(0.5, 0.25, -2), new clsPoint3D(1, 1, -2), new clsPoint3D(1, 0, -2) })
+            };
+            var stl = new clsSTLParser(facets);
+            string bin = Path.Combine(dir, "part.stl"), txt = Path.Combine(dir, "part-ascii.stl");
+            stl.WriteBinary(bin);
+            stl.WriteAscii(txt);
+            Assert.Equal(80 + 4 + 2 * 50, new FileInfo(bin).Length);
+            foreach (string f in new[] { bin, txt })
+            {
+                var back = new clsSTLParser(f);
+                Assert.Equal(2, back.Facets.Count);
+                Assert.Equal(-1.0, back.Facets[1].Normal.Z, 6);
+                Assert.Equal(0.25, back.Facets[1].Vertices[0].Y, 6);
+                Assert.Equal(-2.0, back.Facets[1].Vertices[2].Z, 6);
+            }
+            Assert.StartsWith("solid part-ascii.stl", File.ReadAllText(txt));
+            // Nothing is written for an empty mesh.
+            new clsSTLParser(new List<clsFacet>()).WriteBinary(Path.Combine(dir, "empty.stl"));
+            Assert.False(File.Exists(Path.Combine(dir, "empty.stl")));
+        }
+
+        [Fact]
+        public void ProfileAndPointFilesSkipLinesOutsideTheirLayout()
+        {
+            string mahr = Path.Combine(dir, "profile.txt");
+            File.WriteAllText(mahr, "[HEADER]\nX=1\n[PROFILE_VALUES]\n[Scale 1]\nPt0=0.000 = 0.5\nPt1=0.125 = -0.25\nnot a point\n");
+            clsPoint2D[] p = new clsMahrProfilometry(mahr).Points;
+            Assert.Equal(2, p.Length);
+            Assert.Equal(0.125, p[1].X);
+            Assert.Equal(-0.25, p[1].Y);
+
+            string ren = Path.Combine(dir, "renishaw.txt");
+            File.WriteAllText(ren, "Renishaw scan\n1.0   2.0  0.003\n 4 5\n-1.5 0.5 -0.002\n");
+            List<clsPoint3D> pts = new clsRenishawReader(ren).Points;
+            Assert.Equal(2, pts.Count);
+            Assert.Equal(-0.002, pts[1].Z);
+        }
+    }
+}
