@@ -253,11 +253,11 @@ namespace Theta
                         int numberOfBytes2 = 0;
                         long curPos = br.BaseStream.Position;
                         byte[] test = new byte[2];
-                        test = br.ReadBytes(2);
+                        test = br.ReadBytes(4).Skip(2).ToArray();
                         br.BaseStream.Position = curPos;
-                        // Two zero bytes mark a full 8-byte tag; otherwise the tag is in compact
-                        // form with a size of 0, so the position moves forward only by the 4 bytes
-                        // read.
+                        // Two zero bytes in the upper half of the (little-endian) tag mark a full
+                        // 8-byte tag; otherwise the tag is in compact form with a size of 0, so
+                        // the position moves forward only by the 4 bytes read.
                         if (test[0] == 0 && test[1] == 0)
                         {
                             dataType2 = br.ReadInt32();
@@ -320,10 +320,8 @@ namespace Theta
                                 {
                                     br.ReadInt16();
                                     nBytes = CheckLength(br, br.ReadInt16());
-                                    // Compact names fit in 4 bytes; startPos = 4 - nBytes, but the
-                                    // padding loop runs from nBytes up to startPos, so it skips
-                                    // bytes only when nBytes is below 2.
-                                    startPos = 4 - nBytes;
+                                    // Compact names fit in 4 bytes, padded up to the 4th.
+                                    startPos = 4;
                                     header2 = new char[nBytes];
                                     for (int j = 0; j < nBytes; j++)
                                     {
@@ -429,20 +427,19 @@ namespace Theta
         }
 
         /// <summary>
-        /// Two leading zero bytes mean a full tag, and its first 4 bytes are consumed; otherwise
-        /// nothing is consumed and the caller reads the compact tag.
+        /// Two zero bytes in the tag's upper half mean a full tag. Nothing is consumed; the caller
+        /// reads the full or the compact tag.
         /// </summary>
         private bool IsCompressed(BinaryReader br)
         {
             bool isCompressed=true;
             long curPos = br.BaseStream.Position;
             byte[] test = new byte[2];
-            test = br.ReadBytes(2);
+            test = br.ReadBytes(4).Skip(2).ToArray();
             br.BaseStream.Position = curPos;
             if (test[0] == 0 && test[1] == 0)
             {
                 isCompressed = false;
-                test = br.ReadBytes(4);
             }
             return isCompressed;
         }

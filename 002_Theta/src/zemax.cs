@@ -171,9 +171,8 @@ namespace Theta
 
 		public void SetOperand(Theta.ZemaxOperand operandData)
 		{
-			// This check compares against maxRows, but writing to index rows + 1 overflows the
-			// array once rows reaches maxRows - 1.
-			if (rows == maxRows)
+			// Rows are stored from index 1, so the array holds maxRows - 1 of them.
+			if (rows + 1 == maxRows)
 				throw new SystemException("Maximum number of rows reached.");
 			else
 			{

@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Text;
+using Theta;
+using Xunit;
+
+namespace Theta.Tests
+{
+    // Level 5 MAT files written by hand (little-endian): a 128-byte header ending in the
+    // version 0x0100 and "IM", then one miMATRIX element holding a 2 x 3 double matrix:
+    // array flags, dimensions, the name (compact tag when it fits in 4 bytes), the real part.
+    public class MATFileTests
+    {
+        static string Write(string name)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "theta-" + Guid.NewGuid().ToString("N") + ".mat");
+            int nameBytes = name.Length <= 4 ? 8 : 8 + 8 * ((name.Length + 7) / 8);
+            using (var w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write(Encoding.ASCII.GetBytes("MATLAB 5.0 MAT-file, written by hand".PadRight(124)));
+                w.Write((short)0x0100);
+                w.Write(Encoding.ASCII.GetBytes("IM"));
+                w.Write(14); w.Write(16 + 16 + nameBytes + 8 + 48);
+                w.Write(6); w.Write(8); w.Write(6); w.Write(0);          // flags: mxDOUBLE_CLASS
+                w.Write(5); w.Write(8); w.Write(2); w.Write(3);          // dimensions 2 x 3
+                if (name.Length <= 4)
+                {
+                    w.Write((short)1); w.Write((short)name.Length);    // compact miINT8 tag
+                    w.Write(Encoding.ASCII.GetBytes(name.PadRight(4, '\0')));
+                }
+                else
+                {
+                    w.Write(1); w.Write(name.Length);
+                    w.Write(Encoding.ASCII.GetBytes(name.PadRight(nameBytes - 8, '\0')));
+                }
+                w.Write(9); w.Write(48);                                 // miDOUBLE, column-major
+                foreach (double v in new double[] { 1, 4, 2, 5, 3, 6 }) w.Write(v);
+            }
+            return path;
+        }
+
+        [Theory]
+        [InlineData("A")]
+        [InlineData("image")]
+        public void DoubleMatrixIsReadBackRowByColumn(string name)
+        {
+            string path = Write(name);
+            try
+            {
+                var mat = new clsMatReader(path);
+                Assert.StartsWith("MATLAB 5.0", mat.Header);
+                Assert.Single(mat.Data);
+                Assert.Equal(new[] { 2, 3 }, mat.Data[0].Dimensions);
+                Assert.Equal(new double[,] { { 1, 2, 3 }, { 4, 5, 6 } }, (double[,])mat.Data[0].GetData());
+            }
+            finally { File.Delete(path); }
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using Theta;
+using Xunit;
+
+namespace Theta.Tests
+{
+    public class ZemaxTests
+    {
+        [Fact]
+        public void MeritFunctionRowsRunFromOneWithoutGaps()
+        {
+            var mf = new ZemaxMeritFunction("design");
+            Assert.Equal("design.mf", mf.MeritFunctionName);
+            Assert.Equal("old.MF", new ZemaxMeritFunction("old.MF").MeritFunctionName);
+            var op = new ZemaxOperand { OperandType = "EFFL", Target = 100, Weight = 1 };
+            mf.SetOperand(op);
+            mf.SetOperand(2, new ZemaxOperand { OperandType = "TOTR" });
+            op.Target = 50;                                               // rows are copies
+            Assert.Equal(100.0, mf.GetOperand(1).Target);
+            Assert.Equal(2, mf.Rows);
+            mf.SetOperand(1, new ZemaxOperand { OperandType = "REAY" }); // replaces row 1
+            Assert.Equal("REAY", mf.GetOperand(1).OperandType);
+            Assert.Equal(2, mf.Rows);
+            Assert.Throws<SystemException>(() => mf.SetOperand(4, op));   // a gap
+            Assert.Throws<SystemException>(() => mf.GetOperand(0));
+            Assert.Throws<SystemException>(() => mf.GetOperand(3));
+        }
+
+        [Fact]
+        public void MeritFunctionHolds2047RowsThenRefusesMore()
+        {
+            var mf = new ZemaxMeritFunction("full");
+            var op = new ZemaxOperand { OperandType = "BLNK" };
+            for (int i = 0; i < 2047; i++) mf.SetOperand(op);
+            Assert.Equal(2047, mf.Rows);
+            Assert.Equal("Maximum number of rows reached.", Assert.Throws<SystemException>(() => mf.SetOperand(op)).Message);
+            Assert.Equal("Maximum number of rows reached.", Assert.Throws<SystemException>(() => mf.SetOperand(2048, op)).Message);
+        }
+    }
+}
