@@ -106,11 +106,9 @@ namespace Theta
                     // below the last surface index.
                     double surfaceAfterRadius_mm = opticalSystem.Surfaces[surfNum + 1]
                         .GetRadius();
-                    // Primary wavelength is in microns and is multiplied by 1000 here, while the
-                    // other cases multiply by 0.001 and the spectacle model passes 0.00055, so the
-                    // unit RefractiveIndex expects has to be checked before changing any of these
-                    // scalings.
-                    n2 = opticalSystem.Surfaces[surfNum].MaterialPost.RefractiveIndex(1000.0 *
+                    // Primary wavelength is in microns; RefractiveIndex takes millimetres, as in
+                    // the other cases.
+                    n2 = opticalSystem.Surfaces[surfNum].MaterialPost.RefractiveIndex(0.001 *
                         opticalSystem.Wavelengths.PrimaryWavelength_um);
                     // Target power is in diopters (1/m) and radii are in mm, so 0.001 converts it
                     // to 1/mm; a 5 D target gives phi_1 = 0.005.

@@ -69,5 +69,49 @@ namespace Theta.Tests
             Assert.Equal(0.5 + 0.1 * Math.Log(6), eye.GetThickness(1, 2), 12);
             Assert.Equal(1, raised);
         }
+
+        // A BK7 singlet in air: object at infinity, front surface R1 at z = 0 (the stop, 5 mm
+        // semi-diameter), back surface R2 at z = 5, image plane at z = 100.
+        static clsOpticalSystem2 Singlet(double R1, double R2)
+        {
+            var bk7 = new clsOpticalMaterial(OpticalMaterialName.BK7);
+            var air = new clsOpticalMaterial(OpticalMaterialName.Air);
+            var obj = new clsPlaneSurface(new clsPoint3D(0, 0, double.NegativeInfinity), new clsVector3D(0, 0, 1), surfaceInterfaceType.refractive);
+            obj.MaterialPost = air;
+            var s1 = new clsConicSurface(new clsCoordinateSystem(new clsPoint3D(0, 0, 0)), R1, 0) { MaterialPost = bk7 };
+            var s2 = new clsConicSurface(new clsCoordinateSystem(new clsPoint3D(0, 0, 5)), R2, 0) { MaterialPost = air };
+            var img = new clsPlaneSurface(new clsPoint3D(0, 0, 100), new clsVector3D(0, 0, 1), surfaceInterfaceType.refractive);
+            img.MaterialPost = air;
+            foreach (clsOpticalSurface s in new clsOpticalSurface[] { obj, s2, img }) s.SurfaceAperture = new clsAperture(0.0);
+            s1.SurfaceAperture = new clsAperture(5.0);
+            var stop = new clsApertureStop(new clsAperture(5), 1, ApertureStopType.EntrancePupil) { TargetValue = 10 };
+            return new clsOpticalSystem2(new List<clsOpticalSurface> { obj, s1, s2, img }, new clsFieldGroup(FieldType.ObjectAngle),
+                                         new clsWavelengthGroup(standardWavelengths.nd), stop);
+        }
+
+        // Thick lens power phi = (n-1)(1/R1 - 1/R2) + t (n-1)^2 / (n R1 R2).
+        static double Power(double n, double R1, double R2, double t)
+        {
+            return (n - 1) * (1 / R1 - 1 / R2) + t * (n - 1) * (n - 1) / (n * R1 * R2);
+        }
+
+        [Fact]
+        public void SolvesSetRadiusForPowerOrFNumber_AndThicknessToTheParaxialFocus()
+        {
+            double n = new clsOpticalMaterial(OpticalMaterialName.BK7).RefractiveIndex(0.001 * 0.5875618);
+            clsOpticalSystem2 lens = Singlet(80, -50);
+            new clsSolve(RaytraceSolveType.PowerSolve, 1, 25.0, SolveVariableType.Radius).UpdateSolve(lens);
+            double R1 = lens.Surfaces[1].GetRadius();
+            Assert.Equal(0.025, Power(n, R1, -50, 5), 9);                 // 25 D
+
+            // Back focal distance of the 40 mm lens: f (1 - t (n-1) / (n R1)).
+            new clsSolve(RaytraceSolveType.MarginalRay, 2, 0, SolveVariableType.Thickness).UpdateSolve(lens);
+            Assert.Equal(40 * (1 - 5 * (n - 1) / (n * R1)), lens.GetThickness(2, 3), 6);
+
+            // F/5 with a 10 mm entrance pupil: u' = -0.1, so the power must be 0.1 / 5 = 0.02 / mm.
+            clsOpticalSystem2 fast = Singlet(80, -50);
+            new clsSolve(RaytraceSolveType.FNumber, 2, 5.0, SolveVariableType.Radius).UpdateSolve(fast);
+            Assert.Equal(0.02, Power(n, 80, fast.Surfaces[2].GetRadius(), 5), 9);
+        }
     }
 }
