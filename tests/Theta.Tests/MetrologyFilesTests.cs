@@ -90,5 +90,33 @@ namespace Theta.Tests
             Assert.Equal(2, pts.Count);
             Assert.Equal(-0.002, pts[1].Z);
         }
+
+        [Fact]
+        public void DACLatheFileSurfacesAndRingsAreParsedInOrder()
+        {
+            // Front surface file: header, symmetry flag, 2 surfaces, optic zone radii and
+            // diameter, overall diameter, parts, centre thickness, diagnostic marks; then a
+            // symmetric surface (spec 0, x range, blend radius, rings of x z) and a
+            // non-symmetric one (spec 1, direction token, rings of x z nAngles rotation offsets).
+            string dac = Path.Combine(dir, "lens.dac");
+            File.WriteAllText(dac, "F \\ front surface\n0\n2\n6.0 6.0 12.0 14.0 1\n0.2 0\n" +
+                                   "0 0.0 6.0 0 2\n0.0 0.0\n3.0 0.5 \\ ring 2\n" +
+                                   "1 6.0 7.0 1 0.1 1\n7.0 0.6 2 45.0 0.01 -0.01\n");
+            var r = new clsDACReader(dac);
+            Assert.Equal(14.0, r.OverallDiameter);
+            Assert.Equal(2, r.Surfaces.Length);
+            Assert.Equal(0.5, r.Surfaces[0].Rings[1].Zavg);
+            Assert.True(r.Surfaces[0].DirectionFlag);
+            Assert.False(r.Surfaces[1].DirectionFlag);
+            Assert.False(r.Surfaces[1].IsRotationallySymmetric);
+            Assert.Equal(new[] { 0.01, -0.01 }, r.Surfaces[1].Rings[0].ZOffsets);
+            Assert.Equal(new List<string> { "Surface 1", "0\t0", "3\t0.5", "Surface 2", "7\t0.6\t0.01\t-0.01" }, r.Summary);
+
+            // Tagged files ("S") carry a tag token before each surface and ring.
+            File.WriteAllText(dac, "SF\n0\n1\n6 6 12 14 1\n0.2 0\nT1 0 0 6 0 1\nR1 2.5 0.4\n");
+            Assert.Equal(0.4, new clsDACReader(dac).Surfaces[0].Rings[0].Zavg);
+            File.WriteAllText(dac, "FL\n0\n");
+            Assert.Equal("Options LTCVH not supported in this reader", Assert.Throws<SystemException>(() => new clsDACReader(dac)).Message);
+        }
     }
 }
