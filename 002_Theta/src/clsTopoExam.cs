@@ -430,6 +430,9 @@ namespace Theta
             clsPlaneSurface surf2 = new clsPlaneSurface(new clsPoint3D(0, 0, radius_from_wf_system_to_image_plane), normal1, surfaceInterfaceType.refractive);
             surf2.MaterialPost = cornea;
             surfs.Add(surf2);
+            // Semi-diameter 0: no vignetting test on any surface; the pupil is the maxr zone.
+            foreach (clsOpticalSurface surf in surfs) surf.SurfaceAperture = new clsAperture(0.0);
+            aperture.TargetValue = 2 * maxr;
             // Trace reference ray along the axis
             clsOpticalSystem2 opsys = new clsOpticalSystem2(surfs, fields, wavelengths, aperture);
             // The on-axis ray is the reference path that GetOPD subtracts from every other ray.

@@ -85,5 +85,31 @@ namespace Theta.Tests
             Assert.Equal(8.0, fit.Ry, 9);
             Assert.Equal(th, fit.Theta0, 9);
         }
+
+        [Fact]
+        public void CornealAberrationOfASphereIsSphericalAberrationOnly()
+        {
+            // Sphere R = 7.8 mm measured to 4 mm; 6 mm zone, 4th order, OSA-normalised terms in um.
+            // Third-order estimate for a refracting sphere from infinity: W040 = h^4 (n-1) / (8 n^2 R^3),
+            // and c(4,0) = W040 / (6 sqrt 5); the higher orders add a few per cent at h / R = 0.38.
+            var pts = new List<clsPolarPoint2D>();
+            for (int i = 1; i <= 16; i++)
+                for (int k = 0; k < 36; k++)
+                    pts.Add(new clsPolarPoint2D(0.25 * i, k * Math.PI / 18));
+            var exam = new clsTopoExam(pts.ToArray(), 16, 36, NoData, TopoType.Medmont);
+            var sag = new double[pts.Count];
+            for (int n = 0; n < sag.Length; n++)
+                sag[n] = -7.8 + Math.Sqrt(7.8 * 7.8 - pts[n].R * pts[n].R);
+            exam.Sag = sag;
+
+            clsZernike w = clsTopoExam.GetCornealAberration(exam);
+            double nc = new clsOpticalMaterial(OpticalMaterialName.CorneaHuman_Atchison).RefractiveIndex(0.001 * 0.5875618);
+            double c40 = 1000 * Math.Pow(3, 4) * (nc - 1) / (8 * nc * nc * Math.Pow(7.8, 3)) / (6 * Math.Sqrt(5));
+            Assert.Equal(15, w.ACoef.Length);
+            Assert.InRange(w.ACoef[12], c40, 1.15 * c40);
+            for (int j = 1; j < 15; j++)
+                if (j != 4 && j != 12)
+                    Assert.Equal(0.0, w.ACoef[j], 6);
+        }
     }
 }
