@@ -118,5 +118,25 @@ namespace Theta.Tests
             File.WriteAllText(dac, "FL\n0\n");
             Assert.Equal("Options LTCVH not supported in this reader", Assert.Throws<SystemException>(() => new clsDACReader(dac)).Message);
         }
+
+        [Fact]
+        public void ClearwaveMapsAreIndexedXYWithZeroAsNoDataAndPhaseScaled()
+        {
+            // Wavefront sensor export: scalars "key = value;", vectors and maps "[ ... ];",
+            // map rows ending in ";" + CRLF.
+            string cw = Path.Combine(dir, "exam.txt");
+            File.WriteAllText(cw, "deltax = 0.1;\r\ndeltay = 0.2;\r\nnx = 2;\r\nny = 2;\r\n" +
+                                  "xpos = [ -0.05 0.05 ];\r\nypos = [ -0.1 0.1 ];\r\n" +
+                                  "intens = [ 1 2;\r\n3 0 ];\r\nphase = [ 0.001 0.002;\r\n0.003 0 ];\r\n" +
+                                  "dvx = [ 5 6;\r\n7 8 ];\r\ndvy = [ 9 10;\r\n11 12 ];\r\n");
+            var c = new clsClearwaveReader(cw);
+            Assert.Equal(2.0, c.Intensity[1, 0]);               // [x, y]: row 0, second value
+            Assert.Equal(3.0, c.Intensity[0, 1]);
+            Assert.Equal(c.NoData, c.Intensity[1, 1]);
+            Assert.Equal(3.0, c.Phase[0, 1], 12);               // phase is scaled by 1000
+            Assert.Equal(c.NoData, c.Phase[1, 1]);
+            Assert.Equal(7.0, c.XDerivative[0, 1]);
+            Assert.Equal(12.0, c.YDerivative[1, 1]);
+        }
     }
 }
