@@ -621,7 +621,7 @@ namespace Theta{
                         // A semi-diameter of 0 switches the aperture test off. The last surface
                         // (the image) is never vignetted, so every ray that reaches it lands
                         // there.
-                        if (this.surfaces[iSurf].SurfaceAperture != null && this.surfaces[iSurf].SurfaceAperture.SemiDiameter > 0){  //if the semi-diameter is 0, it is undefined, so we don't check for vignetting.
+                        if (this.surfaces[iSurf].SurfaceAperture.SemiDiameter > 0){  //if the semi-diameter is 0, it is undefined, so we don't check for vignetting.
                             double RHit = Math.Sqrt(raytrace[iRay, iSurf].xo * raytrace[iRay, iSurf].xo
                                                        + raytrace[iRay, iSurf].yo * raytrace[iRay, iSurf].yo);
                             if (iSurf != nSurfs - 1){
