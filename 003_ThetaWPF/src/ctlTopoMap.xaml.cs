@@ -610,9 +610,9 @@ namespace ThetaWPF
 			bool isCartesian = true;
 			clsPoint3D[,] X;
 			double[,] map;
-			// isCartesian ends up false exactly when CoorType is cartesian, so a cartesian exam
-			// takes the polar branch below and any other type takes the grid branch; swapping the
-			// test would change which arrays are read.
+			// isCartesian ends up false exactly when CoorType is polar, so a polar exam takes the
+			// polar branch below (Rings by Merid) and a cartesian exam the grid branch (Rows by
+			// Columns); swapping the test would change which arrays are read.
 			if (topo.AnteriorCornea.CoorType == TopoCoorType.polar)
 				isCartesian = false;
 
