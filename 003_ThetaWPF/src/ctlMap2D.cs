@@ -90,9 +90,9 @@ namespace ThetaWPF
         /// The colour range is the range of the scaled data, leaving out noData.
         /// </summary>
         public ctlMap2D(double[,] mapData, double[] x, double[] y, double noData, string units, double scaleBy, ColorTableName colortable)
-            : this(mapData, x, y, noData, units, scaleBy, colortable,
-                  scaleBy * new clsExtremum(mapData, noData).Min, scaleBy * new clsExtremum(mapData, noData).Max)
         {
+            clsExtremum ex = new clsExtremum(mapData, noData);
+            HandleConstruction(mapData, x, y, noData, units, scaleBy, colortable, scaleBy * ex.Min, scaleBy * ex.Max);
         }
 
         /// <param name="mapData">data[i, j] at (x[i], y[j])</param>
