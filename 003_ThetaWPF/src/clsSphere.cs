@@ -25,13 +25,11 @@ namespace ThetaWPF
         public clsPoint3D Center
         {
             get { return center; }
-            set { center = value; }
         }
 
         public double Radius
         {
             get { return radius; }
-            set { radius = value; }
         }
     }
 }
