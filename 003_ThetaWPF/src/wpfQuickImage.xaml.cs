@@ -9,8 +9,6 @@ namespace ThetaWPF
     /// </summary>
     public partial class wpfQuickImage : Window
     {
-        private ctlImageViewer imageViewer;
-
         public wpfQuickImage()
         {
             InitializeComponent();
@@ -22,13 +20,7 @@ namespace ThetaWPF
         public wpfQuickImage(double[,] data, bool scale, bool falseColor)
             : this()
         {
-            imageViewer = new ctlImageViewer(clsImage.Double2Bitmap(data, scale, falseColor));
-            grid.Children.Add(imageViewer);
-        }
-
-        public ctlImageViewer ImageViewer
-        {
-            get { return imageViewer; }
+            grid.Children.Add(new ctlImageViewer(clsImage.Double2Bitmap(data, scale, falseColor)));
         }
     }
 }
