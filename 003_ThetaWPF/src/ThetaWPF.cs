@@ -1,3 +1,4 @@
+using HelixToolkit.Wpf;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -18,6 +19,7 @@ using System.Drawing;
 using System.Xml;
 using System.IO;
 using System.Xml.Serialization;
+using HelixToolkit;
 using System.Windows.Threading;
 using System.Diagnostics.Eventing.Reader;
 using System.Drawing.Drawing2D;

@@ -7,6 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using HelixToolkit.Wpf;
 
 namespace ThetaWPF
 {

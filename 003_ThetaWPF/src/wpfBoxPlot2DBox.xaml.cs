@@ -1,5 +1,6 @@
 namespace ThetaWPF
 {
+    using HelixToolkit.Wpf;
     using System;
     using System.Collections.Generic;
     using System.Data;
