@@ -2,6 +2,7 @@ namespace ThetaWPF
 {
 	using System.Linq;
 	using Theta;
+	using HelixToolkit;
 	using System;
 	using System.Windows;
 	using System.Windows.Media;
