@@ -733,8 +733,8 @@ namespace Theta
             int order = CalculateOrder(terms);
             int nr = order + 2;
             int nt = 2 * order + 2;
-            double[] t, w;
-            GaussLegendre(nr, out t, out w);
+            MathNet.Numerics.Integration.GaussLegendreRule rule = new MathNet.Numerics.Integration.GaussLegendreRule(-1.0, 1.0, nr);
+            double[] t = rule.Abscissas, w = rule.Weights;
             double[] c = new double[terms];
             int last = dropTopOrder ? Math.Min(terms, CalculateTerms(order - 1)) : terms;
             for (int i = 0; i < nr; i++)
@@ -750,39 +750,6 @@ namespace Theta
                 }
             }
             return c;
-        }
-
-        /// <summary>
-        /// Gauss-Legendre nodes and weights on [-1, 1] (Newton iteration on P_n).
-        /// </summary>
-        static void GaussLegendre(int n, out double[] x, out double[] w)
-        {
-            x = new double[n];
-            w = new double[n];
-            for (int i = 0; i < (n + 1) / 2; i++)
-            {
-                double z = Math.Cos(Math.PI * (i + 0.75) / (n + 0.5));
-                double pp = 0;
-                for (int iter = 0; iter < 100; iter++)
-                {
-                    double p1 = 1.0, p2 = 0.0;
-                    for (int k = 1; k <= n; k++)
-                    {
-                        double p3 = p2;
-                        p2 = p1;
-                        p1 = ((2.0 * k - 1.0) * z * p2 - (k - 1.0) * p3) / k;
-                    }
-                    pp = n * (z * p1 - p2) / (z * z - 1.0);
-                    double dz = p1 / pp;
-                    z -= dz;
-                    if (Math.Abs(dz) < 1e-15)
-                        break;
-                }
-                x[i] = -z;
-                x[n - 1 - i] = z;
-                w[i] = 2.0 / ((1.0 - z * z) * pp * pp);
-                w[n - 1 - i] = w[i];
-            }
         }
 
         #endregion Private helpers
