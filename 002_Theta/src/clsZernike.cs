@@ -198,13 +198,8 @@ namespace Theta
         /// </summary>
         public clsVector3D Normal(clsPoint2D p)
         {
-            double gx = 0, gy = 0;
-            for (int j = 0; j < aCoef.Length; j++)
-            {
-                if (aCoef[j] == 0) continue;
-                gx += aCoef[j] * dZnm_dx(j, p.X, p.Y);
-                gy += aCoef[j] * dZnm_dy(j, p.X, p.Y);
-            }
+            double gx = Sum(aCoef, j => dZnm_dx(j, p.X, p.Y));
+            double gy = Sum(aCoef, j => dZnm_dy(j, p.X, p.Y));
             return clsVector3D.UnitVector(new clsVector3D(-gx / maxr, -gy / maxr, 1.0));
         }
 
@@ -701,11 +696,7 @@ namespace Theta
 
         static double Evaluate(double[] a, double rho, double theta)
         {
-            double sum = 0;
-            for (int j = 0; j < a.Length; j++)
-                if (a[j] != 0)
-                    sum += a[j] * Zernike(j, rho, theta);
-            return sum;
+            return Sum(a, j => Zernike(j, rho, theta));
         }
 
         static double EvaluateXY(double[] a, double x, double y)
