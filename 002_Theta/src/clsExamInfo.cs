@@ -18,8 +18,6 @@ namespace Theta
 		private clsPoint2D examCenterPix;
 		private double pixPermm;
 
-		public clsExamInfo() { }
-
 		public clsExamInfo(eyeType eye, DateTime examDate)
 		{
 			this.eye = eye;
@@ -29,13 +27,11 @@ namespace Theta
 		public eyeType Eye
 		{
 			get { return eye; }
-			set { eye = value; }
 		}
 
 		public DateTime ExamDate
 		{
 			get { return examDate; }
-			set { examDate = value; }
 		}
 
 		public clsPrescription DevicePrescription
@@ -47,19 +43,16 @@ namespace Theta
 		public List<System.Drawing.Image> Images
 		{
 			get { return images; }
-			set { images = value; }
 		}
 
 		public clsPoint2D ExamCenterPix
 		{
 			get { return examCenterPix; }
-			set { examCenterPix = value; }
 		}
 
 		public double PixPermm
 		{
 			get { return pixPermm; }
-			set { pixPermm = value; }
 		}
 	}
 }

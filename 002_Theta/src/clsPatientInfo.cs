@@ -14,17 +14,6 @@ namespace Theta
 		private DateTime dob;
 		private string dobWeak = "";
 
-		public clsPatientInfo() { }
-
-		public clsPatientInfo(string firstName, string lastName, string idNum, DateTime dob, string dobWeak)
-		{
-			FirstName = firstName;
-			LastName = lastName;
-			IDNum = idNum;
-			DOB = dob;
-			DOBWeak = dobWeak;
-		}
-
 		public string FirstName
 		{
 			get { return firstName; }
