@@ -20,12 +20,6 @@ namespace Theta
         /// </summary>
         protected double[,] local2global, global2local;
 
-        public long ID
-        {
-            get { return id; }
-            set { id = value; }
-        }
-
         public clsPoint3D Origin
         {
             get { return origin; }

@@ -27,25 +27,21 @@ namespace Theta
 		public double X
 		{
 			get { return this.x; }
-			set { this.x = value; }
 		}
 
 		public double Y
 		{
 			get { return this.y; }
-			set { this.y = value; }
 		}
 
 		public double Z
 		{
 			get { return this.z; }
-			set { this.z = value; }
 		}
 
 		public double W
 		{
 			get { return this.w; }
-			set { this.w = value; }
 		}
 	}
 }
