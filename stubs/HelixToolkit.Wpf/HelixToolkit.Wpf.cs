@@ -8,10 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 
-namespace HelixToolkit
-{
-}
-
 namespace HelixToolkit.Wpf
 {
     public class HelixViewport3D : UserControl
