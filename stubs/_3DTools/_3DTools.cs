@@ -53,16 +53,16 @@ namespace _3DTools
 
         private void Rebuild()
         {
-            bool ok;
-            Matrix3D toScreen = MathUtils.TryWorldToViewportTransform(VisualTreeHelper.GetParent(this) as Viewport3DVisual, out ok);
             Viewport3DVisual vpv = VisualTreeHelper.GetParent(this) as Viewport3DVisual;
+            bool ok;
+            Matrix3D toScreen = MathUtils.TryWorldToViewportTransform(vpv, out ok);
             ProjectionCamera cam = vpv != null ? vpv.Camera as ProjectionCamera : null;
+            Vector3D view = cam != null ? cam.LookDirection : new Vector3D(0, 0, -1);
             MeshGeometry3D mesh = new MeshGeometry3D();
             for (int i = 0; i + 1 < points.Count; i += 2)
             {
                 Point3D a = points[i], b = points[i + 1];
                 Vector3D along = b - a;
-                Vector3D view = cam != null ? cam.LookDirection : new Vector3D(0, 0, -1);
                 Vector3D side = Vector3D.CrossProduct(along, view);
                 if (side.Length == 0) side = Vector3D.CrossProduct(along, new Vector3D(0, 0, 1));
                 if (side.Length == 0) side = new Vector3D(1, 0, 0);
