@@ -31,7 +31,7 @@ namespace Exocortex.DSP
             if (data == null) throw new ArgumentNullException("data");
             if (data.Length < length) throw new ArgumentOutOfRangeException("length", length, "must be at most data.Length");
             CheckPowerOfTwo("length", length);
-            Transform(data, length, 1, length, direction);
+            Transform(data, length, 1, direction);
         }
 
         /// <summary>In-place 2-D transform, x-fastest layout; both sizes must be powers of 2.</summary>
@@ -41,7 +41,7 @@ namespace Exocortex.DSP
             if (data.Length < xLength * yLength) throw new ArgumentOutOfRangeException("data", data.Length, "must hold xLength * yLength elements");
             CheckPowerOfTwo("xLength", xLength);
             CheckPowerOfTwo("yLength", yLength);
-            Transform(data, yLength, xLength, xLength * yLength, direction);
+            Transform(data, yLength, xLength, direction);
         }
 
         private static void CheckPowerOfTwo(string name, int n)
@@ -57,8 +57,9 @@ namespace Exocortex.DSP
         }
 
         // rows x columns, row-major (columns fastest); columns == 1 is the 1-D case.
-        private static void Transform(Complex[] data, int rows, int columns, int count, FourierDirection direction)
+        private static void Transform(Complex[] data, int rows, int columns, FourierDirection direction)
         {
+            int count = rows * columns;
             System.Numerics.Complex[] samples = new System.Numerics.Complex[count];
             for (int i = 0; i < count; i++)
                 samples[i] = new System.Numerics.Complex(data[i].Re, data[i].Im);
