@@ -432,7 +432,6 @@ namespace Theta
             surfs.Add(surf2);
             // Semi-diameter 0: no vignetting test on any surface; the pupil is the maxr zone.
             foreach (clsOpticalSurface surf in surfs) surf.SurfaceAperture = new clsAperture(0.0);
-            aperture.TargetValue = 2 * maxr;
             // Trace reference ray along the axis
             clsOpticalSystem2 opsys = new clsOpticalSystem2(surfs, fields, wavelengths, aperture);
             // The on-axis ray is the reference path that GetOPD subtracts from every other ray.
