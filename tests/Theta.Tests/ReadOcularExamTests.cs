@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Theta;
 using Xunit;
@@ -19,37 +20,21 @@ namespace Theta.Tests
 		}
 
 		/// <summary>
-		/// Apex radius along the x (alongX) or y axis: least-squares fit of z = a r² + b r⁴ + c r⁶ to
-		/// the sag points on that axis with r ≤ 2 mm; R = -1 / (2a).
+		/// Apex radius along the x (alongX) or y axis: least-squares fit of z = a0 + a1 r² + a2 r⁴ + a3 r⁶
+		/// to the sag points on that axis with r ≤ 2 mm; R = -1 / (2 a1).
 		/// </summary>
 		static double ApexRadius(clsTopoExam exam, bool alongX)
 		{
-			double[,] m = new double[3, 4];
+			var points = new List<clsPoint2D>();
 			for (int n = 0; n < exam.Sag.Length; n++)
 			{
 				double x = exam.Coord[n].X, y = exam.Coord[n].Y;
-				double across = alongX ? y : x, r2 = x * x + y * y;
-				if (Math.Abs(across) > 1e-9 || r2 > 4.0001 || r2 < 1e-12 || exam.Sag[n] == exam.NoData)
+				double along = alongX ? x : y, across = alongX ? y : x;
+				if (Math.Abs(across) > 1e-9 || Math.Abs(along) > 2.00001 || exam.Sag[n] == exam.NoData)
 					continue;
-				double[] f = { r2, r2 * r2, r2 * r2 * r2 };
-				for (int i = 0; i < 3; i++)
-				{
-					for (int j = 0; j < 3; j++)
-						m[i, j] += f[i] * f[j];
-					m[i, 3] += f[i] * exam.Sag[n];
-				}
+				points.Add(new clsPoint2D(along, exam.Sag[n]));
 			}
-			for (int i = 0; i < 3; i++)
-				for (int k = i + 1; k < 3; k++)
-				{
-					double q = m[k, i] / m[i, i];
-					for (int j = i; j < 4; j++)
-						m[k, j] -= q * m[i, j];
-				}
-			double c = m[2, 3] / m[2, 2];
-			double b = (m[1, 3] - m[1, 2] * c) / m[1, 1];
-			double a = (m[0, 3] - m[0, 1] * b - m[0, 2] * c) / m[0, 0];
-			return -1 / (2 * a);
+			return -1 / (2 * new clsPolynomialFit(points.ToArray(), 6, polynomialFitType.even).A[1]);
 		}
 
 		static double AxialPowerAt(clsTopoExam exam, double x, double y)
