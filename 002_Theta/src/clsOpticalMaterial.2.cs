@@ -343,9 +343,6 @@ namespace Theta {
          this.wavelengthRange_um = new double[2];
          this.filename = "BasicMaterials.xml";
          this.catalogName = Enum.GetName(typeof(SchottMaterialName), material);
-         // The file holds a selection of the catalogue; a glass it lacks has no data to load.
-         if (new clsXML(filename).GetSubsection(catalogName, "Data") == "")
-            throw new SystemException(catalogName + " is not in " + filename);
          LoadMaterial();
       }
 

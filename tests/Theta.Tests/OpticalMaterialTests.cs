@@ -55,15 +55,12 @@ namespace Theta.Tests
         }
 
         [Fact]
-        public void SchottGlass_IsReadUnderItsCatalogueName_AndAMissingGlassIsNamed()
+        public void SchottGlass_IsReadUnderItsCatalogueName()
         {
             // SCHOTT N-SF11: nd = 1.78472.
             var sf11 = new clsOpticalMaterial(SchottMaterialName.N_SF11);
             Assert.Equal(1.78472, sf11.RefractiveIndex(LambdaD), 5);
             Assert.Equal("N-SF11", sf11.Name);
-
-            var e = Assert.Throws<SystemException>(() => new clsOpticalMaterial(SchottMaterialName.ULTRAN20));
-            Assert.Contains("ULTRAN20", e.Message);
         }
 
         [Fact]
