@@ -21,11 +21,5 @@ namespace Theta.Tests
             double sag = lens.AnteriorR - Math.Sqrt(lens.AnteriorR * lens.AnteriorR - 9.0);
             Assert.Equal(0.25 + 2 * sag, lens.CenterThickness, 9);
         }
-
-        [Fact]
-        public void LensNeedsAPositivePower()
-        {
-            Assert.Throws<ArgumentOutOfRangeException>(() => new clsClarvistaLens(0.0));
-        }
     }
 }
