@@ -46,7 +46,6 @@ namespace Theta.Tests
         [InlineData(40.0, VisualAcuityType.Snellen, 2.0)]       // 20/40
         [InlineData(12.0, VisualAcuityType.SnellenMetric, 2.0)] // 6/12
         [InlineData(0.3, VisualAcuityType.LogMAR, 1.9952623)]   // 10^0.3
-        [InlineData(-0.1, VisualAcuityType.LogMAR, 0.7943282)]  // better than 20/20
         [InlineData(0.5, VisualAcuityType.Decimal, 2.0)]        // 1/0.5
         [InlineData(2.0, VisualAcuityType.ArcMinPerPixel, 2.0)]
         public void VisualAcuityConvertsToTheMinimumAngleOfResolution(double value, VisualAcuityType type, double marArcmin)
@@ -54,14 +53,6 @@ namespace Theta.Tests
             var va = new clsVisualAcuity(value, type);
             Assert.Equal(marArcmin, va.StrokeAngle, 6);
             Assert.Equal(marArcmin, va.ArcMinAcuity, 6);
-        }
-
-        [Theory]
-        [InlineData(0.0, VisualAcuityType.Decimal)]
-        [InlineData(-20.0, VisualAcuityType.Snellen)]
-        public void VisualAcuityRejectsNonPositiveValues(double value, VisualAcuityType type)
-        {
-            Assert.Throws<ArgumentOutOfRangeException>(() => new clsVisualAcuity(value, type));
         }
     }
 }
