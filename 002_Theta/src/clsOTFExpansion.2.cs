@@ -473,8 +473,6 @@ namespace Theta
                     }
                     start += count;
                 }
-                if (l == 0)
-                    throw new SystemException("Coefficient index out of range");
             }
             int S = (l + m) / 2;
             int d = Math.Abs(l - m) / 2;
