@@ -476,11 +476,11 @@ namespace Theta
             }
             int S = (l + m) / 2;
             int d = Math.Abs(l - m) / 2;
-            BigInteger[] half = { 1, 2 };
+            clsRational half = Rat(1, 2);
 
             // g series: G_0 = 2/l for l = m, else 0; G_k = 2 g0even(k) for k = 1..d.
-            BigInteger[][] G = new BigInteger[d + 1][];
-            G[0] = (l == m) ? RatMake(2, l) : RatMake(0, 1);
+            clsRational[] G = new clsRational[d + 1];
+            G[0] = (l == m) ? Rat(2, l) : new clsRational();
             for (int k = 1; k <= d; k++)
             {
                 // Gamma(1/2-k)/sqrt(pi) = (-4)^k k!/(2k)!
@@ -490,42 +490,42 @@ namespace Theta
                 for (int j = 0; j < d - 1; j++)
                     poch *= 1 - d - k + j;
                 num *= poch * ((k - 1) % 2 == 0 ? 1 : -1) * 2;
-                G[k] = RatMake(num, den);
+                G[k] = Rat(num, den);
             }
 
             // f series: F_k = pi f0even(k) + sum_j G_j (2k-2j)!/(4^(k-j) ((k-j)!)^2 (2k-2j+1))
             //                 - sum_n (-1)^(k-n) C(1/2, k-n) F_n,  F_0 gets G_0 added.
-            BigInteger[][] F = new BigInteger[S + 1][];
+            clsRational[] F = new clsRational[S + 1];
             for (int k = 0; k <= S; k++)
             {
                 // pi f0even(k) = -4 (-1)^d (1/2+S)_k (1/2-S)_k (1/2+d)_k (1/2-d)_k / ((3/2)_k^2 (1/2)_k k!)
-                BigInteger[] f = RatMake(d % 2 == 0 ? -4 : 4, 1);
-                f = RatMul(f, RatPoch(RatMake(2 * S + 1, 2), k));
-                f = RatMul(f, RatPoch(RatMake(1 - 2 * S, 2), k));
-                f = RatMul(f, RatPoch(RatMake(2 * d + 1, 2), k));
-                f = RatMul(f, RatPoch(RatMake(1 - 2 * d, 2), k));
-                BigInteger[] den = RatMul(RatMul(RatPoch(RatMake(3, 2), k), RatPoch(RatMake(3, 2), k)), RatPoch(half, k));
-                den = RatMul(den, RatMake(Fact(k), 1));
-                f = RatMul(f, RatMake(den[1], den[0]));
+                clsRational f = Rat(d % 2 == 0 ? -4 : 4, 1);
+                f = clsRational.Multiply(f, RatPoch(Rat(2 * S + 1, 2), k));
+                f = clsRational.Multiply(f, RatPoch(Rat(1 - 2 * S, 2), k));
+                f = clsRational.Multiply(f, RatPoch(Rat(2 * d + 1, 2), k));
+                f = clsRational.Multiply(f, RatPoch(Rat(1 - 2 * d, 2), k));
+                clsRational den = clsRational.Multiply(clsRational.Multiply(RatPoch(Rat(3, 2), k), RatPoch(Rat(3, 2), k)), RatPoch(half, k));
+                den = clsRational.Multiply(den, Rat(Fact(k), 1));
+                f = clsRational.Divide(f, den);
                 if (k == 0)
                 {
                     if (l == m)
-                        f = RatAdd(f, G[0]);
+                        f = clsRational.Add(f, G[0]);
                 }
                 else
                 {
                     for (int j = 0; j <= Math.Min(k, d); j++)
                     {
                         int r = k - j;
-                        f = RatAdd(f, RatMul(G[j], RatMake(Fact(2 * r), BigInteger.Pow(4, r) * Fact(r) * Fact(r) * (2 * r + 1))));
+                        f = clsRational.Add(f, clsRational.Multiply(G[j], Rat(Fact(2 * r), BigInteger.Pow(4, r) * Fact(r) * Fact(r) * (2 * r + 1))));
                     }
                     for (int n = 0; n <= k - 1; n++)
                     {
-                        BigInteger[] c = RatMul(RatBinomialHalf(k - n), F[n]);
+                        clsRational c = clsRational.Multiply(RatBinomialHalf(k - n), F[n]);
                         if ((k - n) % 2 == 0)
-                            f = RatAdd(f, RatMake(-c[0], c[1]));
+                            f = clsRational.Subtract(f, c);
                         else
-                            f = RatAdd(f, c);
+                            f = clsRational.Add(f, c);
                     }
                 }
                 F[k] = f;
@@ -535,63 +535,42 @@ namespace Theta
             q0 = new BigInteger[S + 1];
             for (int i = 0; i <= S; i++)
             {
-                BigInteger[] c = RatMul(F[i], RatMake(1, BigInteger.Pow(4, i)));
-                p0[i] = c[0];
-                q0[i] = c[1];
+                clsRational c = clsRational.Multiply(F[i], Rat(1, BigInteger.Pow(4, i)));
+                p0[i] = c.Numerator;
+                q0[i] = c.Denominator;
             }
             p1 = new BigInteger[d + 1];
             q1 = new BigInteger[d + 1];
             for (int i = 0; i <= d; i++)
             {
-                BigInteger[] c = RatMul(G[i], RatMake(1, BigInteger.Pow(4, i)));
-                p1[i] = c[0];
-                q1[i] = c[1];
+                clsRational c = clsRational.Multiply(G[i], Rat(1, BigInteger.Pow(4, i)));
+                p1[i] = c.Numerator;
+                q1[i] = c.Denominator;
             }
         }
 
-        // Exact fractions as {numerator, denominator}, reduced, denominator > 0.
-        private static BigInteger[] RatMake(BigInteger num, BigInteger den)
+        // A reduced exact fraction.
+        private static clsRational Rat(BigInteger num, BigInteger den)
         {
-            if (den.Sign < 0)
-            {
-                num = -num;
-                den = -den;
-            }
-            BigInteger g = BigInteger.GreatestCommonDivisor(num, den);
-            if (g > 1)
-            {
-                num /= g;
-                den /= g;
-            }
-            return new BigInteger[] { num, den };
-        }
-
-        private static BigInteger[] RatMul(BigInteger[] a, BigInteger[] b)
-        {
-            return RatMake(a[0] * b[0], a[1] * b[1]);
-        }
-
-        private static BigInteger[] RatAdd(BigInteger[] a, BigInteger[] b)
-        {
-            return RatMake(a[0] * b[1] + b[0] * a[1], a[1] * b[1]);
+            return clsRational.Reduce(new clsRational(num, den));
         }
 
         // Rising factorial (x)_k.
-        private static BigInteger[] RatPoch(BigInteger[] x, int k)
+        private static clsRational RatPoch(clsRational x, int k)
         {
-            BigInteger[] p = RatMake(1, 1);
+            clsRational p = Rat(1, 1);
             for (int j = 0; j < k; j++)
-                p = RatMul(p, RatAdd(x, RatMake(j, 1)));
+                p = clsRational.Multiply(p, clsRational.Add(x, Rat(j, 1)));
             return p;
         }
 
         // Binomial(1/2, r) = (1/2)(1/2 - 1)...(1/2 - r + 1)/r!.
-        private static BigInteger[] RatBinomialHalf(int r)
+        private static clsRational RatBinomialHalf(int r)
         {
-            BigInteger[] p = RatMake(1, 1);
+            clsRational p = Rat(1, 1);
             for (int j = 0; j < r; j++)
-                p = RatMul(p, RatMake(1 - 2 * j, 2));
-            return RatMul(p, RatMake(1, Fact(r)));
+                p = clsRational.Multiply(p, Rat(1 - 2 * j, 2));
+            return clsRational.Divide(p, Rat(Fact(r), 1));
         }
 
         private static BigInteger Fact(int n)
