@@ -556,20 +556,8 @@ namespace Theta
                     }
                     break;
                 case ZernikeLaTexOptions.Thetam:
-                    switch (absm)
-                    {
-                        case 0:
-                            break;
-                        case 1:
-                            if (m < 0) { str += @"sin" + arg2; }
-                            else { str += @"cos" + arg2; }
-                            break;
-                        default:
-                            if (m < 0) { str += String.Format(@"sin{0}{1}", absm, arg2); }
-                            else { str += String.Format(@"cos{0}{1}", absm, arg2); }
-                            break;
-                    }
-                    break;
+                    // The angular factor is the one the pseudo-Zernike polynomials share.
+                    return clsPseudoZernike.LaTexString(n, m, arg1, arg2, options);
                 case ZernikeLaTexOptions.Znm:
                     if (n == 0)
                         tmpstr = "1";
