@@ -204,11 +204,11 @@ namespace Theta
                 // vertices NaN.
                 double t1 = 4 * b + c * c;
                 rs[0] = -0.5 * Math.Sqrt(t1) / a;
-                // Both vertex roots are written in the form 2/(-c ± sqrt) rather than (-c ±
+                // Both vertex roots are written in the form 2/(c ∓ sqrt) rather than (-c ±
                 // sqrt)/2b to stay finite when b is near zero.
-                yos[0] = 2 / (-c + Math.Sqrt(t1));
+                yos[0] = 2 / (c - Math.Sqrt(t1));
                 rs[1] = -rs[0];
-                yos[1] = -2 / (c + Math.Sqrt(t1));
+                yos[1] = 2 / (c + Math.Sqrt(t1));
             }
         }
     }

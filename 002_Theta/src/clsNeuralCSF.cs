@@ -174,15 +174,15 @@ namespace Theta
             {
                 for (int j = 0; j < dim; j++)
                 {
-                    double x = j - (dim / 2) + 1;
+                    double x = j - (dim / 2);
                     double y = (dim / 2) - i;
                     double sqrRad = x * x + y * y;
                     spatialFreqs_cpd[j, i] = Math.Sqrt(sqrRad);
                 }
 
             }
-            // This builds the same centred 128x128 frequency grid as GetThibosNeuralCSFFit(), then
-            // transforms its CSF to the spatial domain.
+            // This builds a centred 128x128 frequency grid with zero at (64, 64), where
+            // clsFourier.FFTW's swap puts it, then transforms its CSF to the spatial domain.
             double[,] spectrum = GetThibosNeuralCSFFit(spatialFreqs_cpd);
 
 

@@ -32,6 +32,7 @@ namespace Theta
             this.a = new double[10];
 
             CoordSystem = coordinateSystem;
+            UpdateConversionMatrices();
             // When false, Sag and Intersect take the root nearest the vertex. When true, they take
             // the other sheet.
             useAlternate = false;

@@ -604,9 +604,9 @@ namespace Theta
 		public double[] Local2Global(double[] localCoordinates)
 		{
 			double[] globalCoordinates = { 0, 0, 0 };
-			globalCoordinates[0] = (rotationMatrix[0, 0] * localCoordinates[0]) + (rotationMatrix[0, 1] * localCoordinates[1]) + (rotationMatrix[0, 2] * localCoordinates[2]);
-			globalCoordinates[1] = (rotationMatrix[1, 0] * localCoordinates[0]) + (rotationMatrix[1, 1] * localCoordinates[1]) + (rotationMatrix[1, 2] * localCoordinates[2]);
-			globalCoordinates[2] = (rotationMatrix[2, 0] * localCoordinates[0]) + (rotationMatrix[2, 1] * localCoordinates[1]) + (rotationMatrix[2, 2] * localCoordinates[2]);
+			globalCoordinates[0] = (rotationMatrix[0, 0] * localCoordinates[0]) + (rotationMatrix[0, 1] * localCoordinates[1]) + (rotationMatrix[0, 2] * localCoordinates[2]) + offsetVector[0];
+			globalCoordinates[1] = (rotationMatrix[1, 0] * localCoordinates[0]) + (rotationMatrix[1, 1] * localCoordinates[1]) + (rotationMatrix[1, 2] * localCoordinates[2]) + offsetVector[1];
+			globalCoordinates[2] = (rotationMatrix[2, 0] * localCoordinates[0]) + (rotationMatrix[2, 1] * localCoordinates[1]) + (rotationMatrix[2, 2] * localCoordinates[2]) + offsetVector[2];
 			return globalCoordinates;
 		}
 	}

@@ -70,6 +70,8 @@ namespace Theta.Tests
             var ray = new clsRay(new clsVector3D(0, h, -10), new clsVector3D(0, 0, 1));
             Assert.Equal(10 + sag, new clsSphereSurface(new clsCoordinateSystem(), R).Intersect(ray).Length, 9);
             Assert.Equal(10 + h * h / (2 * R), new clsConicSurface(new clsCoordinateSystem(), R, -1).Intersect(ray).Length, 9);
+            // As the quadric x^2 + y^2 + z^2 - 2Rz = 0.
+            Assert.Equal(10 + sag, new clsQuadricSurface(new clsCoordinateSystem(), new double[] { 1, 1, 1, 0, 0, 0, 0, 0, -2 * R, 0 }).Intersect(ray).Length, 9);
         }
 
         [Fact]

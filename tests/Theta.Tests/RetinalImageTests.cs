@@ -49,6 +49,7 @@ namespace Theta.Tests
             Assert.Equal(1.0, w[64, 64], 12);
             Assert.Equal(w[63, 64], w[65, 64], 12);
             Assert.Equal(w[64, 63], w[64, 65], 12);
+            Assert.Equal(w[104, 64], w[64, 104], 12);   // the same 40 px out along x and along y
         }
 
         [Fact]

@@ -27,6 +27,15 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void GlobalMatrixData_RotatesThenOffsetsALocalPoint()
+        {
+            var m = new zlinkGlobalMatrixData();
+            m.RotationMatrix = new double[,] { { 0, -1, 0 }, { 1, 0, 0 }, { 0, 0, 1 } };   // 90 deg about z
+            m.OffsetVector = new double[] { 10, 20, 30 };
+            Assert.Equal(new double[] { 8, 21, 33 }, m.Local2Global(new double[] { 1, 2, 3 }));
+        }
+
+        [Fact]
         public void MeritFunctionHolds2047RowsThenRefusesMore()
         {
             var mf = new ZemaxMeritFunction("full");
