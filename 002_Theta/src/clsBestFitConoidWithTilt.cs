@@ -40,8 +40,8 @@ namespace Theta
                     double y = topo.Coord[i].Y;
                     double s = topo.Sag[i];
                     double r = x * x + y * y;
-                    C.SetElement(k1, 0, x * x);
-                    C.SetElement(k1, 1, y * y);
+                    C.SetElement(k1, 0, x * x - y * y);
+                    C.SetElement(k1, 1, 1.0);
                     C.SetElement(k1, 2, s * s);
                     C.SetElement(k1, 3, x * y);
                     C.SetElement(k1, 4, x * s);

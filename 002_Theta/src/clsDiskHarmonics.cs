@@ -134,8 +134,8 @@ namespace Theta {
         /// <param name="normalizedPoint"></param>
         /// <returns></returns>
         public static double DiskHarmonic(int n, int m, clsPolarPoint2D normalizedPoint) {
-            // For m = 0 the (n+1)th zero is used, so n = 0 still selects a valid nonzero radial
-            // frequency.
+            // For m = 0 the (n+1)th zero is used; x = 0 is the first zero of J0', so n = 0 is the
+            // constant term.
             int j = Math.Abs(m);
 
             double v = 0;

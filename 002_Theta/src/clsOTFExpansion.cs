@@ -903,11 +903,11 @@ namespace Theta
 
         public clsComplex[] Reconstruct(double[] beta, double[] phi)
         {
-            // A rotationally symmetric pupil returns null here, and callers must use
-            // ReconstructRotational instead.
+            // A rotationally symmetric pupil goes to ReconstructRotational: its OTF is real and
+            // does not depend on phi.
             if (pupil.Symmetry == PupilSymmetry.rotational)
             {
-                return null;
+                return Array.ConvertAll(ReconstructRotational(beta), h => new clsComplex(h, 0));
             }
             else
             {

@@ -56,19 +56,17 @@ namespace Theta
                 return 0;
             // Omega is the argument to BESSJP, 2*Pi*r.
             double omega = 2 * Math.PI * r;
-            // (np - n)/2 is integer division. An odd difference truncates toward zero before the
-            // power is taken.
-            double Xi = Math.Pow(-1, (np - n) / 2) * clsSpecialFunctions.BESSJP(n + 1, omega) * clsSpecialFunctions.BESSJP(np + 1, omega) / (r * r);
-            // For m == mp there is no angular factor. Otherwise the factor is 2cos for an even
-            // difference and 2sin for an odd one, and the doubling accounts for the symmetric
-            // pair.
-            if (m != mp)
+            // The sign is (-1)^floor((n - np)/2), rounding an odd difference down.
+            double Xi = Math.Pow(-1, Math.Floor((n - np) / 2.0)) * clsSpecialFunctions.BESSJP(n + 1, omega) * clsSpecialFunctions.BESSJP(np + 1, omega) / (r * r);
+            // Off the diagonal the factor is 2cos for an even m - mp (2cos(Phi) for m == mp) and
+            // 2sin for an odd one, and the doubling accounts for the symmetric pair.
+            if ((n != np) || (m != mp))
                 if (clsSpecialFunctions.Even(m - mp))
                     Xi *= 2 * Math.Cos((m - mp) * phi + Phi);
                 else
                     Xi *= 2 * Math.Sin((m - mp) * phi + Phi);
-            // Diagonal terms (m == mp) stay unscaled because the doubling applies only off the
-            // diagonal.
+            // Diagonal terms (n == np and m == mp) stay unscaled because the doubling applies only
+            // off the diagonal.
             return Xi;
         }
 

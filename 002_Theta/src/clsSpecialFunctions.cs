@@ -202,8 +202,8 @@ namespace Theta
         }
 
         /// <summary>
-        /// The k-th positive zero (k = 1, 2, ...) of the derivative J'_n, x = 0 not counted;
-        /// e.g. (0, 1) gives 3.8317 and (1, 1) gives 1.8412.
+        /// The k-th zero (k = 1, 2, ...) of the derivative J'_n; for n = 0 the first is x = 0,
+        /// e.g. (0, 1) gives 0, (0, 2) gives 3.8317 and (1, 1) gives 1.8412.
         /// </summary>
         public static double KthZeroOfBesselDerivative(int n, int k)
         {
@@ -211,11 +211,16 @@ namespace Theta
             {
                 throw new ArgumentOutOfRangeException("k", "k counts the zeros from 1.");
             }
+            if ((n == 0) && (k == 1))
+            {
+                return 0;
+            }
             Func<double, double> dJ = x => n / x * SpecialFunctions.BesselJ(n, x) - SpecialFunctions.BesselJ(n + 1, x);
             // J'_n keeps one sign up to its first positive zero, which lies above sqrt(n(n+2));
             // consecutive zeros are about pi apart, so steps of 0.25 bracket each one.
             double a = 0.5 * Math.Sqrt(n * (n + 2.0)) + 0.25;
-            int found = 0;
+            // For n = 0, x = 0 is already counted as the first zero.
+            int found = (n == 0) ? 1 : 0;
             while (true)
             {
                 double b = a + 0.25;

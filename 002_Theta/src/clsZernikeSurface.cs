@@ -143,9 +143,10 @@ namespace Theta
             {
                 //first approximation
                 double sag = this.zernikeFit.GetSag(inRay.Origin.X, inRay.Origin.Y);
-                // The starting guess comes from the height difference between origin and surface
-                // at the origin's x and y.
-                double d = inRay.Origin.Z - sag;
+                // The starting guess is the height difference between surface and origin at the
+                // origin's x and y, over the ray's z direction; d then steps by the sign of
+                // Trajectory.Z, so rays travelling +z or -z both close in.
+                double d = (sag - inRay.Origin.Z) / inRay.Trajectory.Z;
 
                 double p1 = inRay.Origin.X + d * inRay.Trajectory.X;
                 double p2 = inRay.Origin.Y + d * inRay.Trajectory.Y;
@@ -168,11 +169,11 @@ namespace Theta
                 {
                     if (increase)
                     {
-                        d -= step;
+                        d += Math.Sign(inRay.Trajectory.Z) * step;
                     }
                     else
                     {
-                        d += step;
+                        d -= Math.Sign(inRay.Trajectory.Z) * step;
                     }
                     p1 = inRay.Origin.X + d * inRay.Trajectory.X;
                     p2 = inRay.Origin.Y + d * inRay.Trajectory.Y;
@@ -246,7 +247,7 @@ namespace Theta
             {
                 //first approximation
                 double sag = this.zernikeFit.GetSag(inRayGlobal.Origin.X, inRayGlobal.Origin.Y);
-                double d = inRayGlobal.Origin.Z - sag;
+                double d = (sag - inRayGlobal.Origin.Z) / inRayGlobal.Trajectory.Z;
 
                 double p1 = inRayGlobal.Origin.X + d * inRayGlobal.Trajectory.X;
                 double p2 = inRayGlobal.Origin.Y + d * inRayGlobal.Trajectory.Y;
@@ -265,11 +266,11 @@ namespace Theta
                 {
                     if (increase)
                     {
-                        d -= step;
+                        d += Math.Sign(inRayGlobal.Trajectory.Z) * step;
                     }
                     else
                     {
-                        d += step;
+                        d -= Math.Sign(inRayGlobal.Trajectory.Z) * step;
                     }
                     p1 = inRayGlobal.Origin.X + d * inRayGlobal.Trajectory.X;
                     p2 = inRayGlobal.Origin.Y + d * inRayGlobal.Trajectory.Y;
@@ -346,7 +347,7 @@ namespace Theta
             {
                 //first approximation
                 double sag = this.zernikeFit.GetSag(CurrentRay.Origin.X, CurrentRay.Origin.Y);
-                double d = CurrentRay.Origin.Z - sag;
+                double d = (sag - CurrentRay.Origin.Z) / CurrentRay.Trajectory.Z;
 
                 double p1 = CurrentRay.Origin.X + d * CurrentRay.Trajectory.X;
                 double p2 = CurrentRay.Origin.Y + d * CurrentRay.Trajectory.Y;
@@ -365,11 +366,11 @@ namespace Theta
                 {
                     if (increase)
                     {
-                        d -= step;
+                        d += Math.Sign(CurrentRay.Trajectory.Z) * step;
                     }
                     else
                     {
-                        d += step;
+                        d -= Math.Sign(CurrentRay.Trajectory.Z) * step;
                     }
                     p1 = CurrentRay.Origin.X + d * CurrentRay.Trajectory.X;
                     p2 = CurrentRay.Origin.Y + d * CurrentRay.Trajectory.Y;
@@ -447,7 +448,7 @@ namespace Theta
             {
                 //first approximation
                 double sag = zfit.GetSag(inRayGlobal.Origin.X, inRayGlobal.Origin.Y);
-                double d = inRayGlobal.Origin.Z - sag;
+                double d = (sag - inRayGlobal.Origin.Z) / inRayGlobal.Trajectory.Z;
 
                 double p1 = inRayGlobal.Origin.X + d * inRayGlobal.Trajectory.X;
                 double p2 = inRayGlobal.Origin.Y + d * inRayGlobal.Trajectory.Y;
@@ -466,11 +467,11 @@ namespace Theta
                 {
                     if (increase)
                     {
-                        d -= step;
+                        d += Math.Sign(inRayGlobal.Trajectory.Z) * step;
                     }
                     else
                     {
-                        d += step;
+                        d -= Math.Sign(inRayGlobal.Trajectory.Z) * step;
                     }
                     p1 = inRayGlobal.Origin.X + d * inRayGlobal.Trajectory.X;
                     p2 = inRayGlobal.Origin.Y + d * inRayGlobal.Trajectory.Y;

@@ -7,34 +7,37 @@ using Xunit;
 namespace Theta.Tests
 {
     // Level 5 MAT files written by hand (little-endian): a 128-byte header ending in the
-    // version 0x0100 and "IM", then one miMATRIX element holding a 2 x 3 double matrix:
+    // version 0x0100 and "IM", then one miMATRIX element per variable holding a double matrix:
     // array flags, dimensions, the name (compact tag when it fits in 4 bytes), the real part.
     public class MATFileTests
     {
-        static string Write(string name)
+        static string Write(params (string name, int rows, double[] values)[] variables)
         {
             string path = Path.Combine(Path.GetTempPath(), "theta-" + Guid.NewGuid().ToString("N") + ".mat");
-            int nameBytes = name.Length <= 4 ? 8 : 8 + 8 * ((name.Length + 7) / 8);
             using (var w = new BinaryWriter(File.Create(path)))
             {
                 w.Write(Encoding.ASCII.GetBytes("MATLAB 5.0 MAT-file, written by hand".PadRight(124)));
                 w.Write((short)0x0100);
                 w.Write(Encoding.ASCII.GetBytes("IM"));
-                w.Write(14); w.Write(16 + 16 + nameBytes + 8 + 48);
-                w.Write(6); w.Write(8); w.Write(6); w.Write(0);          // flags: mxDOUBLE_CLASS
-                w.Write(5); w.Write(8); w.Write(2); w.Write(3);          // dimensions 2 x 3
-                if (name.Length <= 4)
+                foreach (var (name, rows, values) in variables)
                 {
-                    w.Write((short)1); w.Write((short)name.Length);    // compact miINT8 tag
-                    w.Write(Encoding.ASCII.GetBytes(name.PadRight(4, '\0')));
+                    int nameBytes = name.Length <= 4 ? 8 : 8 + 8 * ((name.Length + 7) / 8);
+                    w.Write(14); w.Write(16 + 16 + nameBytes + 8 + 8 * values.Length);
+                    w.Write(6); w.Write(8); w.Write(6); w.Write(0);          // flags: mxDOUBLE_CLASS
+                    w.Write(5); w.Write(8); w.Write(rows); w.Write(values.Length / rows);
+                    if (name.Length <= 4)
+                    {
+                        w.Write((short)1); w.Write((short)name.Length);    // compact miINT8 tag
+                        w.Write(Encoding.ASCII.GetBytes(name.PadRight(4, '\0')));
+                    }
+                    else
+                    {
+                        w.Write(1); w.Write(name.Length);
+                        w.Write(Encoding.ASCII.GetBytes(name.PadRight(nameBytes - 8, '\0')));
+                    }
+                    w.Write(9); w.Write(8 * values.Length);                 // miDOUBLE, column-major
+                    foreach (double v in values) w.Write(v);
                 }
-                else
-                {
-                    w.Write(1); w.Write(name.Length);
-                    w.Write(Encoding.ASCII.GetBytes(name.PadRight(nameBytes - 8, '\0')));
-                }
-                w.Write(9); w.Write(48);                                 // miDOUBLE, column-major
-                foreach (double v in new double[] { 1, 4, 2, 5, 3, 6 }) w.Write(v);
             }
             return path;
         }
@@ -44,7 +47,7 @@ namespace Theta.Tests
         [InlineData("image")]
         public void DoubleMatrixIsReadBackRowByColumn(string name)
         {
-            string path = Write(name);
+            string path = Write((name, 2, new double[] { 1, 4, 2, 5, 3, 6 }));
             try
             {
                 var mat = new clsMatReader(path);
@@ -52,6 +55,20 @@ namespace Theta.Tests
                 Assert.Single(mat.Data);
                 Assert.Equal(new[] { 2, 3 }, mat.Data[0].Dimensions);
                 Assert.Equal(new double[,] { { 1, 2, 3 }, { 4, 5, 6 } }, (double[,])mat.Data[0].GetData());
+            }
+            finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void EveryVariableOfTheFileIsRead()
+        {
+            string path = Write(("A", 2, new double[] { 1, 4, 2, 5, 3, 6 }), ("weights", 3, new double[] { 0.5, 0.25, 0.25 }));
+            try
+            {
+                var mat = new clsMatReader(path);
+                Assert.Equal(2, mat.Data.Count);
+                Assert.Equal(new[] { 3, 1 }, mat.Data[1].Dimensions);
+                Assert.Equal(new double[,] { { 0.5 }, { 0.25 }, { 0.25 } }, (double[,])mat.Data[1].GetData());
             }
             finally { File.Delete(path); }
         }

@@ -16,6 +16,14 @@ namespace Theta.Tests
 
         static double Sinc2(double x) { return Math.Pow(Math.Sin(x) / x, 2); }
 
+        static double Simpson(Func<double, double> f, double a, double b)
+        {
+            int n = 2000;
+            double h = (b - a) / n, sum = f(a) + f(b);
+            for (int i = 1; i < n; i++) sum += (i % 2 == 1 ? 4 : 2) * f(a + i * h);
+            return sum * h / 3;
+        }
+
         // Radius (in pixels) of the first minimum of the horizontal radial PSF profile.
         static int FirstMinimum(List<clsPoint2D> profile)
         {
@@ -83,6 +91,17 @@ namespace Theta.Tests
             Assert.Equal(1.0, sum, 9);
             // A clear pupil without defocus is the piston term alone.
             Assert.Single(new clsPupilDecomposition(8, 0.0, 0.0).Bnm);
+
+            // Its OTF expansion against the overlap integral of the two shifted pupils, shift
+            // beta (cutoff 2): H = (4/pi) int cos(4 pi W20 beta (sin t - beta/2)) cos^2 t dt from
+            // asin(beta/2) to pi/2.
+            clsPoint2D[] mtf = new clsOTFExpansion(dec).Profile(9, mtfProfileType.horizontalRadialSectionMTF);
+            for (int i = 1; i < 8; i++)
+            {
+                double beta = 0.25 * i;
+                double h = Simpson(t => Math.Cos(4 * Math.PI * w20 * beta * (Math.Sin(t) - beta / 2)) * Math.Pow(Math.Cos(t), 2), Math.Asin(beta / 2), Math.PI / 2);
+                Assert.Equal(Math.Abs(4 / Math.PI * h), mtf[i].Y, 4);
+            }
         }
 
         [Fact]
@@ -123,7 +142,7 @@ namespace Theta.Tests
         }
 
         [Fact]
-        public void PsfExpansionOfAClearPupil_IsTheAiryPattern()
+        public void PsfExpansion_IsTheAiryPattern_DefocusedOrMoved()
         {
             // Piston alone: I(r) = [J1(2 pi r) / (pi r)]^2, r in units of lambda/NA: 1 at the
             // centre, first zero at 3.8317/(2 pi) = 0.6098.
@@ -133,6 +152,16 @@ namespace Theta.Tests
             Assert.Equal(0.0, clsPSFExpansion.Reconstruct(piston, 3.8317 / (2 * Math.PI), 0.0), 8);
             double j1 = clsSpecialFunctions.jn(1, 2 * Math.PI * 0.3);
             Assert.Equal(Math.Pow(j1 / (Math.PI * 0.3), 2), clsPSFExpansion.Reconstruct(piston, 0.3, 1.0), 12);
+
+            // 0.3 waves of defocus, fitted to order 6: I(r) = |2 int J0(2 pi r rho) exp(i 2 pi W rho^2) rho drho|^2.
+            var defocus = new clsPupilDecomposition((rho, th) => new clsComplex(Math.Cos(0.6 * Math.PI * rho * rho), Math.Sin(0.6 * Math.PI * rho * rho)), 16, 32, 6, PupilSymmetry.none);
+            double re = 2 * Simpson(rho => clsSpecialFunctions.jn(0, 0.8 * Math.PI * rho) * Math.Cos(0.6 * Math.PI * rho * rho) * rho, 0, 1);
+            double im = 2 * Simpson(rho => clsSpecialFunctions.jn(0, 0.8 * Math.PI * rho) * Math.Sin(0.6 * Math.PI * rho * rho) * rho, 0, 1);
+            Assert.Equal(re * re + im * im, clsPSFExpansion.Reconstruct(new List<clsComplex>(defocus.Bnm), 0.4, 0.0), 5);
+            // 0.3 waves of tilt, 0.3 rho sin(theta), moves the Airy pattern to (0, 0.3).
+            var tilt = new clsPupilDecomposition((rho, th) => new clsComplex(Math.Cos(0.6 * Math.PI * rho * Math.Sin(th)), Math.Sin(0.6 * Math.PI * rho * Math.Sin(th))), 16, 32, 6, PupilSymmetry.none);
+            double d = Math.Sqrt(Math.Pow(0.3 * Math.Cos(0.4), 2) + Math.Pow(0.3 * Math.Sin(0.4) - 0.3, 2));
+            Assert.Equal(Math.Pow(clsSpecialFunctions.jn(1, 2 * Math.PI * d) / (Math.PI * d), 2), clsPSFExpansion.Reconstruct(new List<clsComplex>(tilt.Bnm), 0.3, 0.4), 5);
         }
     }
 }

@@ -45,8 +45,10 @@ namespace Theta.Tests
             Assert.Equal(-1.0, e.A[1], 10);
             Assert.Equal(0.5, e.A[2], 10);
             Assert.Equal(1.0, e.RSquared, 12);
+            Assert.Equal(2 - 1.69 + 0.5 * Math.Pow(1.3, 4), e.EvaluateAt(1.3), 10);
             var o = new clsPolynomialFit(odd.ToArray(), 4, polynomialFitType.odd);
             Assert.Equal(new[] { 1.0, -1.0 }, new[] { Math.Round(o.A[0], 10), Math.Round(o.A[1], 10) });
+            Assert.Equal(1.3 - Math.Pow(1.3, 3), o.EvaluateAt(1.3), 10);
         }
 
         [Fact]

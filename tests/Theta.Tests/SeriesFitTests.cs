@@ -52,11 +52,12 @@ namespace Theta.Tests
         }
 
         [Fact]
-        public void DiskHarmonicsHaveZeroSlopeAtTheRim()
+        public void DiskHarmonicsArePistonOrHaveZeroSlopeAtTheRim()
         {
-            // The (0,0) term is J0(j'_{0,1} r) with j'_{0,1} = 3.8317060 the first positive zero of
-            // J0' = -J1; at the rim J0(3.8317060) = -0.4027594 (tables of J0).
-            Assert.Equal(-0.4027594, clsDiskHarmonics.DiskHarmonic(0, 0, new clsPolarPoint2D(1.0, 0.0)), 6);
+            // The zeros of J0' = -J1 are j'_{0,1} = 0, then 3.8317060: the (0,0) term is the constant
+            // 1, and the (1,0) term J0(3.8317060 r) is -0.4027594 at the rim (tables of J0).
+            Assert.Equal(1.0, clsDiskHarmonics.DiskHarmonic(0, 0, new clsPolarPoint2D(0.7, 0.3)), 12);
+            Assert.Equal(-0.4027594, clsDiskHarmonics.DiskHarmonic(1, 0, new clsPolarPoint2D(1.0, 0.0)), 6);
             // The (1,1) term is J1(1.8411838 r) cos(theta); its radial slope vanishes at r = 1.
             double h = 1e-5;
             double slope = (clsDiskHarmonics.DiskHarmonic(1, 1, new clsPolarPoint2D(1 + h, 0))
