@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using MathNet.Numerics;
 using Theta;
 using Xunit;
 
@@ -15,14 +16,6 @@ namespace Theta.Tests
         }
 
         static double Sinc2(double x) { return Math.Pow(Math.Sin(x) / x, 2); }
-
-        static double Simpson(Func<double, double> f, double a, double b)
-        {
-            int n = 2000;
-            double h = (b - a) / n, sum = f(a) + f(b);
-            for (int i = 1; i < n; i++) sum += (i % 2 == 1 ? 4 : 2) * f(a + i * h);
-            return sum * h / 3;
-        }
 
         // Radius (in pixels) of the first minimum of the horizontal radial PSF profile.
         static int FirstMinimum(List<clsPoint2D> profile)
@@ -99,7 +92,7 @@ namespace Theta.Tests
             for (int i = 1; i < 8; i++)
             {
                 double beta = 0.25 * i;
-                double h = Simpson(t => Math.Cos(4 * Math.PI * w20 * beta * (Math.Sin(t) - beta / 2)) * Math.Pow(Math.Cos(t), 2), Math.Asin(beta / 2), Math.PI / 2);
+                double h = Integrate.OnClosedInterval(t => Math.Cos(4 * Math.PI * w20 * beta * (Math.Sin(t) - beta / 2)) * Math.Pow(Math.Cos(t), 2), Math.Asin(beta / 2), Math.PI / 2);
                 Assert.Equal(Math.Abs(4 / Math.PI * h), mtf[i].Y, 4);
             }
         }
@@ -155,8 +148,8 @@ namespace Theta.Tests
 
             // 0.3 waves of defocus, fitted to order 6: I(r) = |2 int J0(2 pi r rho) exp(i 2 pi W rho^2) rho drho|^2.
             var defocus = new clsPupilDecomposition((rho, th) => new clsComplex(Math.Cos(0.6 * Math.PI * rho * rho), Math.Sin(0.6 * Math.PI * rho * rho)), 16, 32, 6, PupilSymmetry.none);
-            double re = 2 * Simpson(rho => clsSpecialFunctions.jn(0, 0.8 * Math.PI * rho) * Math.Cos(0.6 * Math.PI * rho * rho) * rho, 0, 1);
-            double im = 2 * Simpson(rho => clsSpecialFunctions.jn(0, 0.8 * Math.PI * rho) * Math.Sin(0.6 * Math.PI * rho * rho) * rho, 0, 1);
+            double re = 2 * Integrate.OnClosedInterval(rho => clsSpecialFunctions.jn(0, 0.8 * Math.PI * rho) * Math.Cos(0.6 * Math.PI * rho * rho) * rho, 0, 1);
+            double im = 2 * Integrate.OnClosedInterval(rho => clsSpecialFunctions.jn(0, 0.8 * Math.PI * rho) * Math.Sin(0.6 * Math.PI * rho * rho) * rho, 0, 1);
             Assert.Equal(re * re + im * im, clsPSFExpansion.Reconstruct(new List<clsComplex>(defocus.Bnm), 0.4, 0.0), 5);
             // 0.3 waves of tilt, 0.3 rho sin(theta), moves the Airy pattern to (0, 0.3).
             var tilt = new clsPupilDecomposition((rho, th) => new clsComplex(Math.Cos(0.6 * Math.PI * rho * Math.Sin(th)), Math.Sin(0.6 * Math.PI * rho * Math.Sin(th))), 16, 32, 6, PupilSymmetry.none);
