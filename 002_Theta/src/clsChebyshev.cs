@@ -21,7 +21,7 @@ namespace Theta
         }
         public clsChebyshev(double[] rhox, double[] rhoy, double[] z, int order, double noData)
         {
-
+            Fit(new List<double>(rhox), new List<double>(rhoy), new List<double>(z), order, noData);
         }
         public clsChebyshev(double[] aCoef, double maxx, double maxy)
         {

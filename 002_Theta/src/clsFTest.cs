@@ -21,9 +21,9 @@ namespace Theta
             double Variance1 = clsStatistics.Variance(data1, VarianceType.corrected);
             double Variance2 = clsStatistics.Variance(data2, VarianceType.corrected);
             fStatistic = Variance1 / Variance2;
-            // The p-value doubles the lower-tail CDF, so it is two-sided only when the first
-            // variance is the smaller; a larger first variance gives a doubled value near 2.
-            pValue = 2 * CDF(dfNumerator, dfDenominator, fStatistic);
+            // Two-sided: the smaller tail is doubled, whichever variance is the larger.
+            double cdf = CDF(dfNumerator, dfDenominator, fStatistic);
+            pValue = 2 * Math.Min(cdf, 1 - cdf);
             // The 0.05 cut-off is fixed, so result always speaks at the 5% level, matching the
             // 0.025 and 0.975 quantiles used for the interval below.
             if (pValue < 0.05)
@@ -46,6 +46,31 @@ namespace Theta
         public double FStatistic
         {
             get { return fStatistic; }
+        }
+
+        public double PValue
+        {
+            get { return pValue; }
+        }
+
+        public string Result
+        {
+            get { return result; }
+        }
+
+        public double[] ConfidenceInterval
+        {
+            get { return confidenceInterval; }
+        }
+
+        public double DfNumerator
+        {
+            get { return dfNumerator; }
+        }
+
+        public double DfDenominator
+        {
+            get { return dfDenominator; }
         }
 
         public static double PDF(double nu1, double nu2, double f)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
@@ -10,7 +11,7 @@ namespace Theta
         private string[,] data;
 
         /// <summary>
-        /// Opens and closes the given delimited text file; no data is read yet
+        /// Reads the given delimited text file into Data, a row per line and a column per field
         /// </summary>
         public clsQuickTextReader(string filename, string delimiter)
         {
@@ -19,6 +20,21 @@ namespace Theta
             StreamReader sr = new StreamReader(fs);
 
             List<string> stuff = new List<string>();
+            string line;
+            while ((line = sr.ReadLine()) != null)
+            {
+                stuff.Add(line);
+            }
+            string[] delimiters = new string[] { delimiter };
+            data = new string[stuff.Count, stuff.Select(l => l.Split(delimiters, StringSplitOptions.None).Length).DefaultIfEmpty(0).Max()];
+            for (int i = 0; i < stuff.Count; i++)
+            {
+                string[] fields = stuff[i].Split(delimiters, StringSplitOptions.None);
+                for (int j = 0; j < fields.Length; j++)
+                {
+                    data[i, j] = fields[j];
+                }
+            }
 
             sr.Close();
             fs.Dispose();

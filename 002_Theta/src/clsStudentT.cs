@@ -186,6 +186,43 @@ namespace Theta
 
         // ~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*
 
+        public double Df
+        {
+            get { return df; }
+        }
+
+        public double PValue
+        {
+            get { return pValue; }
+        }
+
+        public double TStatistic
+        {
+            get { return tStatistic; }
+        }
+
+        public string Result
+        {
+            get { return result; }
+        }
+
+        public double[] ConfidenceInterval
+        {
+            get { return confidenceInterval; }
+        }
+
+        public double[] Mean
+        {
+            get { return mean; }
+        }
+
+        public double StandardError
+        {
+            get { return standardError; }
+        }
+
+        // ~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*~*
+
         public static double PDF(double nu, double t)
         {
             return PDF(nu, t, 0.0, 1.0);

@@ -21,10 +21,11 @@ namespace Theta
         }
 
         /// <summary>
-        /// Class constructor for array input. No fit is performed.
+        /// Class constructor for array input; fits as the List constructor does.
         /// </summary>
         public clsXYPolynomial(double[] rhox, double[] rhoy, double[] z, int order, double noData)
         {
+            Fit(new System.Collections.Generic.List<double>(rhox), new System.Collections.Generic.List<double>(rhoy), new System.Collections.Generic.List<double>(z), order, noData);
         }
 
         /// <summary>

@@ -104,6 +104,25 @@ namespace ThetaWPF
             this.zfit = new clsZernike(topo.AnteriorCornea, 0);
             // show the topomap
             topomap = new ctlTopoMap(topo, topoMapType, R, K, xo, yo, zo);
+
+            // put the given conoid and the exam's best-fit sphere in the textboxes
+            ConoidRBox.Text = String.Format("{0:f3}", R);
+            ConoidKBox.Text = String.Format("{0:f3}", K);
+            ConoidXoBox.Text = String.Format("{0:f3}", xo);
+            ConoidYoBox.Text = String.Format("{0:f3}", yo);
+            ConoidZoBox.Text = String.Format("{0:f3}", zo);
+
+            clsBestFitSphere sphere = new clsBestFitSphere(topo.AnteriorCornea,
+                zfit.MaxR, topo.AnteriorCornea.NoData);
+            SphereBox.Text = String.Format("{0:f3}", sphere.R);
+            SphereXoBox.Text = String.Format("{0:f3}", sphere.X0);
+            SphereYoBox.Text = String.Format("{0:f3}", sphere.Y0);
+            SphereZoBox.Text = String.Format("{0:f3}", sphere.Z0);
+
+            // ConoidRadioButton_Checked parses the conoid boxes and inserts the map it builds.
+            ConoidRadioButton.IsChecked = true;
+
+            SetButtonGlow(false);
         }
 
 

@@ -73,6 +73,30 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void QuadraticCurveFittedToPoints_IsTheirConic()
+        {
+            // An ellipse centred (1, -2), semi-axes 3 and 2, turned 30 degrees; then xy = 1.
+            double phi = Math.PI / 6;
+            var pts = new List<clsPoint2D>();
+            var hyp = new List<clsPoint2D>();
+            for (int k = 0; k < 12; k++)
+            {
+                double t = k * Math.PI / 6;
+                pts.Add(new clsPoint2D(1 + 3 * Math.Cos(t) * Math.Cos(phi) - 2 * Math.Sin(t) * Math.Sin(phi),
+                                       -2 + 3 * Math.Cos(t) * Math.Sin(phi) + 2 * Math.Sin(t) * Math.Cos(phi)));
+                hyp.Add(new clsPoint2D(k - 5.5, 1 / (k - 5.5)));
+            }
+            var curve = new clsQuadraticCurve(pts.ToArray());
+            Assert.Equal(QuadraticCurveType.Ellipse, curve.Type);
+            var ellipse = new clsEllipse(curve);
+            Assert.Equal(1.0, ellipse.Origin.X, 9);
+            Assert.Equal(-2.0, ellipse.Origin.Y, 9);
+            Assert.Equal(3.0, ellipse.SemiMajorAxis, 9);
+            Assert.Equal(2.0, ellipse.SemiMinorAxis, 9);
+            Assert.Equal(QuadraticCurveType.Hyperbola, new clsQuadraticCurve(hyp).Type);
+        }
+
+        [Fact]
         public void XYPolynomialFitRecoversTheMonomialCoefficients()
         {
             // Order 2 terms run 1, x, y, x^2, xy, y^2 (m rising within an order).
@@ -88,6 +112,8 @@ namespace Theta.Tests
             double[] expected = { 1, 2, -1, 0, 0.5, -3 };
             for (int j = 0; j < 6; j++)
                 Assert.Equal(expected[j], p.ACoef[j], 10);
+            // The array constructor fits the same points alike.
+            Assert.Equal(p.ACoef, new clsXYPolynomial(x.ToArray(), y.ToArray(), z.ToArray(), 2, -9999).ACoef);
             Assert.Equal(new[] { 1, 1 }, clsXYPolynomial.nm_Given_j(4));
             Assert.Equal(9, clsXYPolynomial.j_Given_nm(0, 3));
         }

@@ -8,6 +8,25 @@ namespace Theta.Tests
     public class ImageTests
     {
         [Fact]
+        public void LineSpreadFunctionOfAGaussianLine_GivesItsMtfOverTheSlitTransfer()
+        {
+            // A vertical Gaussian line, sigma 2 px, at 100 px/mm through a 10 um slit.
+            double sigma = 2;
+            var img = new double[128, 128];
+            for (int x = 0; x < 128; x++)
+                for (int y = 0; y < 128; y++)
+                    img[x, y] = 255 * Math.Exp(-(x - 64) * (x - 64) / (2 * sigma * sigma));
+            clsPoint2D[] mtf = new clsLineSpreadFunction(10000, 1, 100).GetMTF(clsImage.Double2Bitmap(img));
+
+            Assert.Equal(128, mtf.Length);
+            Assert.Equal(1.0, mtf[0].Y, 12);
+            double f = mtf[10].X, slit = Math.Sin(Math.PI * 0.01 * f) / (Math.PI * 0.01 * f);
+            Assert.Equal(10 * 100 / 128.0, f, 12);
+            // 8-bit levels leave about 0.002; without the slit term it would be 0.006 off.
+            Assert.Equal(Math.Exp(-2 * Math.PI * Math.PI * sigma * sigma * Math.Pow(10 / 128.0, 2)) / slit, mtf[10].Y, 0.004);
+        }
+
+        [Fact]
         public void ColourImageRoundTripsThroughBitmap2DoubleAndMerge()
         {
             // 3 wide, 2 high, indexed [x, y]; a transposition or channel swap would show.

@@ -157,6 +157,25 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void ChromaticDefocusOfASinglet_IsItsAxialChromaticAsAWavefront()
+        {
+            // W020lambda = n' u'^2 dl' / 2 for the F-C focus shift dl' (n' = 1 in air).
+            var air = new clsOpticalMaterial(OpticalMaterialName.Air);
+            var bk7 = new clsOpticalMaterial(OpticalMaterialName.BK7);
+            var sys = System(new clsApertureStop(new clsAperture(5), 1, ApertureStopType.EntrancePupil), 5, 60,
+                Sphere(0, 60, air, bk7), Sphere(6, -60, bk7, air));
+            clsParaxialRay[] marginal = new clsParaxialRaytrace(sys).MarginalRay;
+            double u = marginal[marginal.Length - 1].u;
+
+            var seidel = new clsSeidelAberrations(sys);
+
+            double total = seidel.W020lambda[seidel.W020lambda.Length - 1];
+            Assert.True(total > 0, "W020lambda total: " + total);
+            Assert.Equal(1.0, total / (0.5 * u * u * Math.Abs(clsOpticalSystem2.GetAxialChromatic(sys))), 0.02);
+            Assert.NotEqual(seidel.W311, seidel.W111lambda);
+        }
+
+        [Fact]
         public void ThibosChromaticEye_IsInFocusNear589nm_AndTwoDioptresMoreMyopicAt400()
         {
             // Thibos et al. (1992): Rx(lambda) = 1.68524 - 633.46/(lambda - 214.1), lambda in nm.

@@ -75,6 +75,19 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void CylinderAlongY_IsTheQuadricOfItsRadius_AndSoIsItsCopy()
+        {
+            // x^2 + z^2 - 60z = 0: curved in x, straight along y.
+            var cyl = new clsCylindricalSurface(new clsCoordinateSystem(), 30, CylinderOrientation.AxisAlongY);
+            double sag = 30 - Math.Sqrt(875);
+            Assert.Equal(sag, cyl.Sag(new clsPoint2D(5, 0)), 9);
+            Assert.Equal(0.0, cyl.Sag(new clsPoint2D(0, 5)), 12);
+            var ray = new clsRay(new clsVector3D(5, 0, -10), new clsVector3D(0, 0, 1));
+            Assert.Equal(10 + sag, cyl.Intersect(ray).Length, 9);
+            Assert.Equal(sag, cyl.Copy().Sag(new clsPoint2D(5, 0)), 9);
+        }
+
+        [Fact]
         public void RayMissingASurface_IsFlagged_AndTheLaterSegmentsStayEmpty()
         {
             var sphere = new clsConicSurface(new clsCoordinateSystem(), 1, 0);

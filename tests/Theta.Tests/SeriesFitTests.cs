@@ -26,6 +26,8 @@ namespace Theta.Tests
             double[] expected = { 3, 0, 0, -0.5, 2, 0 };
             for (int j = 0; j < expected.Length; j++)
                 Assert.Equal(expected[j], fit.ACoef[j], 10);
+            // The array constructor fits the same points alike.
+            Assert.Equal(fit.ACoef, new clsChebyshev(x.ToArray(), y.ToArray(), z.ToArray(), 2, -9999).ACoef);
         }
 
         [Fact]

@@ -37,6 +37,29 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void OneSampleTTestOutcomeIsReadable()
+        {
+            var t = new clsStudentT(new[] { 5.1, 4.9, 5.6, 5.8, 6.0, 5.4 }, 5.0);
+            Assert.Equal(5.466667, t.Mean[0], 6);
+            Assert.Equal(2.735126, t.TStatistic, 6);
+            Assert.Equal(5.0, t.Df);
+            Assert.Equal(clsStudentT.CDF(5, t.TStatistic), t.PValue, 15);
+            Assert.Equal(t.Mean[0], (t.ConfidenceInterval[0] + t.ConfidenceInterval[1]) / 2, 12);
+            Assert.Equal("The true mean is not likely equal to 5", t.Result);
+        }
+
+        [Fact]
+        public void FTestWithTheLargerVarianceFirst_DoublesTheUpperTail()
+        {
+            // Corrected variances 10 and 2.5.
+            var f = new clsFTest(new double[] { 1, 3, 5, 7, 9 }, new double[] { 2, 3, 4, 5, 6 });
+            Assert.Equal(4.0, f.FStatistic, 12);
+            Assert.Equal(2 * (1 - clsFTest.CDF(4, 4, 4)), f.PValue, 12);
+            Assert.Equal(0.208, f.PValue, 3);
+            Assert.Equal("The difference in the variances is not significant", f.Result);
+        }
+
+        [Fact]
         public void KolmogorovSmirnovAgainstANormalDistribution()
         {
             // Sorted data 0.5, 1, 1.5, 2 against N(0, 1): the largest gap is at the first step,

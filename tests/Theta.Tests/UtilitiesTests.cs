@@ -62,6 +62,16 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void QuickTextReaderSplitsEachLineAtTheDelimiter()
+        {
+            string file = Path.Combine(dir, "data.csv");
+            File.WriteAllText(file, "1,2,3\n4,5,6\n");
+            var reader = new clsQuickTextReader(file, ",");
+            Assert.Equal(new[,] { { "1", "2", "3" }, { "4", "5", "6" } }, reader.Data);
+            Assert.Equal(6.0, reader.DataAsDouble[1, 2]);
+        }
+
+        [Fact]
         public void FolderSearchAndCopyWalkTheWholeTree()
         {
             string src = Path.Combine(dir, "src");
