@@ -1033,7 +1033,8 @@ namespace CallaNia
                 {
                     // The files are moved rather than copied, so the source folder is empty on the
                     // next launch.
-                    File.Move(keratronFiles[i].FullName, tempPath + keratronFiles[i].Name);
+                    File.Copy(keratronFiles[i].FullName, tempPath + keratronFiles[i].Name, true);
+                    File.Delete(keratronFiles[i].FullName);
 
                 }
             }
@@ -1071,7 +1072,7 @@ namespace CallaNia
                                 FileInfo fi2 = new FileInfo(fi.DirectoryName + "\\" + otherFiles[j]);
                                 if (fi2.Exists)
                                 {
-                                    File.Copy(fi.DirectoryName + "\\" + otherFiles[j], tempPath + otherFiles[j]);
+                                    File.Copy(fi.DirectoryName + "\\" + otherFiles[j], tempPath + otherFiles[j], true);
                                 }
                             }
                         }
@@ -1091,6 +1092,7 @@ namespace CallaNia
                     tempFilenames[i] = tempPath + finfo[i].Name;
                 }
 
+                bool csvTried = false;
                 for (int i = 0; i < temp; i++)
                 {
                     // Some Local Files need to checked for multiple exams
@@ -1103,22 +1105,25 @@ namespace CallaNia
 
                         if (currentExam != -1) // currentExam = -1 means that the loadFile failed
                         {
-                            if (temp > 1)
+                            int fileIndex = i;
+                            if (temp > 1 && !csvTried)
                             {
 
-                                // When several files are present, the loader is given the Pentacam
-                                // elevation matrix CSV if there is one, whatever file the loop is
-                                // on.
-                                i = CheckForPentacamCSVFiles(tempFilenames, i);
+                                // When several files are present, the loader is first given the
+                                // Pentacam elevation matrix CSV if there is one, whatever file the
+                                // loop is on.
+                                csvTried = true;
+                                fileIndex = CheckForPentacamCSVFiles(tempFilenames, i);
+                                if (fileIndex != i) i--;
                             }
                             bool decimalPoint = false;
                             decimalPoint = !radixIsPeriod;
 
-                            topoExam = new clsReadOcularExam(tempFilenames[i], currentExam, decimalPoint);
+                            topoExam = new clsReadOcularExam(tempFilenames[fileIndex], currentExam, decimalPoint);
 
                             if (topoExam != null)
                             {
-                                UpdateLog(string.Format("Success opening {0}", tempFilenames[i]));
+                                UpdateLog(string.Format("Success opening {0}", tempFilenames[fileIndex]));
                                 clinicInfo.PatientName = String.Format("{0} {1}", topoExam.PatientInfo.FirstName, topoExam.PatientInfo.LastName);
                                 clinicInfo.PatientReference = topoExam.PatientInfo.IDNum;
                                 clinicInfo.PatientEye = Enum.GetName(typeof(eyeType), topoExam.ExamInfo.Eye);
@@ -1636,7 +1641,7 @@ namespace CallaNia
                 if (oldDesignString !=newDesignString)
                 {
                     this.Cursor = Cursors.Wait;
-                    UpdateLenDesigns();
+                    if (topoExam != null && rx != null) UpdateLenDesigns();
                     this.Cursor = Cursors.Arrow;
                     
                     if (newDesignString == "CRT")
