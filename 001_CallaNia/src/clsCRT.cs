@@ -97,12 +97,13 @@ namespace CallaNia
          {
             // Keeps the edge band width fixed when the diameter changes. With the defaults the
             // delta is 10.5 - 10.41576 = 0.08424, so setting 11.0 moves the edge return to
-            // 10.91576. The landing zone diameter is reduced by that same delta on every set,
-            // whatever the new value is.
+            // 10.91576. The landing zone diameter moves by the same amount as the overall
+            // diameter.
             double delta = overallDiameter - edgeReturnDiameter;
+            double change = value - overallDiameter;
             overallDiameter = value;
             edgeReturnDiameter = overallDiameter - delta;
-            lzaDiameter -= delta;
+            lzaDiameter += change;
          }
       }
 
@@ -192,6 +193,9 @@ namespace CallaNia
          // Built from Type only; the values are assigned afterwards.
          clsCRT crt = new clsCRT(Type);
 
+         // OverallDiameter is set first through its setter, because the setter changes
+         // LZADiameter and EdgeReturnDiameter; those are then assigned from the source.
+         crt.OverallDiameter = overallDiameter;
          crt.BaseCurve = baseCurve;
          crt.BaseCurveDiameter = baseCurveDiameter;
          crt.RZDDiameter = rzdDiameter;
@@ -200,9 +204,7 @@ namespace CallaNia
          crt.Delta8 = delta8;
          crt.Delta8Axis = delta8Axis;         
          crt.Rotation = rotation;
-         // OverallDiameter is set last through its setter. The setter changes LZADiameter again,
-         // so the copy's landing zone diameter can differ from the source.
-         crt.OverallDiameter = overallDiameter;
+         crt.LensPower = lensPower;
 
          for (int n = 0; n < returnZoneDepth.Length; n++)
          {
