@@ -86,11 +86,7 @@ namespace CallaNia
             UpdateLog(string.Format("Window_Loaded: Visual factor {0}", ratioM11));
 
             UpdateLog("Window_Loaded: Add Image");
-            // When the exam carries no image list at all, scale stays zero and the lens circle,
-            // grids and profiles all collapse to zero size.
-            if (cornea.ExamInfo.Images != null)
-            {
-                if (cornea.ExamInfo.Images.Count > 0 && cornea.ExamInfo.ExamCenterPix != null)
+                if (cornea.ExamInfo.Images != null && cornea.ExamInfo.Images.Count > 0 && cornea.ExamInfo.ExamCenterPix != null)
                 {
                     System.Drawing.Image image = cornea.ExamInfo.Images[0];
                     System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
@@ -138,7 +134,6 @@ namespace CallaNia
                     // grids can be drawn if it was already set.
                     usePolarGrid = true;
                 }
-            }
 
             UpdateLog("Window_Loaded: Profile Fills");
             VerticalProfile = new Rectangle();
@@ -525,9 +520,8 @@ namespace CallaNia
                 if (diamSlider.Value == diamSlider.Minimum) { UpdateLensCircle(0.0); }
                 originalDiameter = contact.OverallDiameter;
 
-                // Assigning the stored correction directly means its sign is used as-is here.
-                // Reset, by contrast, assigns -originalRx.
-                rxSlider.Value = (contact as clsRG4).DesiredCorrection;
+                // The slider holds the negated correction, as in Reset, which assigns -originalRx.
+                rxSlider.Value = -(contact as clsRG4).DesiredCorrection;
                 rxSlider.HighlightLabel = IndexFromRx((contact as clsRG4).DesiredCorrection);
                 originalRx = (contact as clsRG4).DesiredCorrection;
 
@@ -690,8 +684,8 @@ namespace CallaNia
                     if ((contact as clsCRT).Delta8 >= 25.0) { delta8Label.Foreground = Brushes.Red; }
                 }
                 eyeLabel.Text = System.Enum.GetName(typeof(eyeType), cornea.ExamInfo.Eye);
-                // This snapshot is the reference point for drag deltas. It is never updated
-                // afterwards, so every drag is measured from the initial placement.
+                // This snapshot is the reference point for drag deltas. Afterwards it moves only
+                // with diameter changes, so every drag is measured from the initial placement.
                 oldCircleOffset = new Point(circleOffset.X, circleOffset.Y);
                 // Clearing this flag lets later control changes regenerate the fluorescein image,
                 // which was skipped while loading.
@@ -1072,13 +1066,14 @@ namespace CallaNia
             // remove the previous circle first.
             FluorMapCanvas.Children.Insert(1, backgroundCircle);
             circleOffset = new Point(circleOffset.X - dr, circleOffset.Y - dr);
+            oldCircleOffset = new Point(oldCircleOffset.X - dr, oldCircleOffset.Y - dr);
             backgroundCircle.RenderTransform = new TranslateTransform(circleOffset.X, circleOffset.Y);
 
             //resize profile rectangles
             double profileWidth = backgroundCircle.Width - Math.Max(circleOffset.X + backgroundCircle.Width - pictureSize.Width, 0.0);
             double profileHeight = backgroundCircle.Height - Math.Max(circleOffset.Y + backgroundCircle.Height - pictureSize.Height, 0.0);
-            HorizontalProfile.Width = profileWidth;
-            VerticalProfile.Height = profileHeight;
+            HorizontalProfile.Width = Math.Max(profileWidth, 0.0);
+            VerticalProfile.Height = Math.Max(profileHeight, 0.0);
             HorizontalProfile.RenderTransform = new TranslateTransform(circleOffset.X, 0.0);
             VerticalProfile.RenderTransform = new TranslateTransform(0.0, circleOffset.Y);
 
