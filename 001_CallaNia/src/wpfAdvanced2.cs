@@ -128,8 +128,7 @@ namespace CallaNia
         {
             //display the corneal image if it exists
             this.UpdateLog("Window_Loaded: Add Image");
-            if (this.cornea.ExamInfo.Images != null)
-                if (this.cornea.ExamInfo.Images.Count > 0 && this.cornea.ExamInfo.ExamCenterPix != null)
+                if (this.cornea.ExamInfo.Images != null && this.cornea.ExamInfo.Images.Count > 0 && this.cornea.ExamInfo.ExamCenterPix != null)
                     {
 
                         System.Drawing.Image image = this.cornea.ExamInfo.Images[0];
@@ -151,6 +150,7 @@ namespace CallaNia
                         // The image scale is doubled and centred at the image middle, while lens
                         // sizes use zoom once through scale.
                         img.RenderTransform = new ScaleTransform(2 * zoom, 2 * zoom, 0.50, 0.50);
+                        this.FluorMapCanvas.Children.Insert(0, img);
                         this.circleOffset.X = zoom * cornea.ExamInfo.ExamCenterPix.X;
                         // circleOffset is the top left of the lens circle. Taking off 5 mm places
                         // a 10 mm lens centred on the exam centre.
@@ -856,18 +856,19 @@ namespace CallaNia
             // dr moves the top left inward by the same amount on each axis, so a grown circle
             // stays centred.
             this.circleOffset = new Point(this.circleOffset.X - dr, this.circleOffset.Y - dr);
+            this.oldCircleOffset = new Point(this.oldCircleOffset.X - dr, this.oldCircleOffset.Y - dr);
             TranslateTransform tt = new TranslateTransform(this.circleOffset.X, this.circleOffset.Y);
             ellipse.RenderTransform = tt;
             
             // Width of the lens circle still inside the picture: the part past the right edge is
             // cut off. Example: offset 400, width 150, picture 470 gives 150 - 80 = 70 pixels. It
-            // is not clamped at zero here, unlike the drag path.
+            // is clamped at zero when applied, as in the drag path.
             double w = ellipse.Width - Math.Max((this.circleOffset.X + ellipse.Width) - this.pictureSize.Width, 0);  //the statement says to find the positive 'extra' part of the opening then subtract it from e
             double h = ellipse.Height - Math.Max((this.circleOffset.Y + ellipse.Height) - this.pictureSize.Height, 0);  //the statement says to find the positive 'extra' part of the opening then subtract it from e
 
             //the datum line must suit the shape of the backsurface
-            this.HorizontalProfile.Width = w;
-            this.VerticalProfile.Height = h;
+            this.HorizontalProfile.Width = Math.Max(w, 0);
+            this.VerticalProfile.Height = Math.Max(h, 0);
             this.HorizontalProfile.RenderTransform = new TranslateTransform(this.circleOffset.X, 0);
             this.VerticalProfile.RenderTransform = new TranslateTransform(0, this.circleOffset.Y);
 
