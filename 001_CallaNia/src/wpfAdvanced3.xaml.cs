@@ -161,6 +161,16 @@ namespace CallaNia
                     circleOffset.Y -= 5 * scale;
                 }
             }
+            else
+            {
+                // Without an image, the 470 px square stands for 14 mm, and a 10 mm circle is
+                // placed in its middle.
+                scale = pictureSize.Width / 14;
+                circleOffset.X = 0.5 * pictureSize.Width;
+                circleOffset.X -= 5 * scale;
+                circleOffset.Y = 0.5 * pictureSize.Height;
+                circleOffset.Y -= 5 * scale;
+            }
 
             UpdateLog("Window_Loaded: Profile Fills");
             //Profile displays
@@ -810,6 +820,7 @@ namespace CallaNia
             ((Ellipse)FluorMapCanvas.Children[1]).Tag = 1;//indicate that we've already centered the image
 
             circleOffset = new Point(circleOffset.X - dr, circleOffset.Y - dr); //use to keep the lower left corner fixed
+            oldCircleOffset = new Point(oldCircleOffset.X - dr, oldCircleOffset.Y - dr);
             ((Ellipse)FluorMapCanvas.Children[1]).RenderTransform = new TranslateTransform(circleOffset.X, circleOffset.Y);
             // Where the circle runs past the right or bottom edge of the picture, the profile
             // strips are cut to the part that is visible.
@@ -817,8 +828,8 @@ namespace CallaNia
                 Math.Max(circleOffset.X + ((Ellipse)FluorMapCanvas.Children[1]).Width - pictureSize.Width, 0);
             newHeight = ((Ellipse)FluorMapCanvas.Children[1]).Height -
                 Math.Max(circleOffset.Y + ((Ellipse)FluorMapCanvas.Children[1]).Height - pictureSize.Height, 0);
-            HorizontalProfile.Width = newWidth;
-            VerticalProfile.Height = newHeight;
+            HorizontalProfile.Width = Math.Max(newWidth, 0);
+            VerticalProfile.Height = Math.Max(newHeight, 0);
             HorizontalProfile.RenderTransform = new TranslateTransform(circleOffset.X, 0);
             VerticalProfile.RenderTransform = new TranslateTransform(0, circleOffset.Y);
             // The centre dot moves opposite to the corner, so it stays at the lens centre when the
