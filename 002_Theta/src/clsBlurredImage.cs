@@ -402,7 +402,9 @@ namespace Theta
             // PSF shrinks by half and is padded back.
             double scaleFactor = originalAngularScale / angularScale;
 
-            System.Drawing.Bitmap b = clsImage.Resample(clsImage.Double2Bitmap(psf.PSF[0], true), (int)Math.Round(scaleFactor * (double)psfSize), (int)Math.Round(scaleFactor * (double)psfSize), ResamplingType.CubicBSpline);
+            foreach (double[,] channel in psf.PSF)
+            {
+            System.Drawing.Bitmap b = clsImage.Resample(clsImage.Double2Bitmap(channel, true), (int)Math.Round(scaleFactor * (double)psfSize), (int)Math.Round(scaleFactor * (double)psfSize), ResamplingType.CubicBSpline);
             double[,] X2 = clsImage.Bitmap2Double(b, ChannelType.Green);
 
             if (scaleFactor > 1.0)
@@ -422,13 +424,14 @@ namespace Theta
                 X2 = clsImage.Embed(X2, psfSize, psfSize);
             }
 
-            // Copies back into PSF[0] at the original size; other PSF channels are left unscaled.
+            // Copies back into each PSF channel at the original size.
             for (int j = 0; j < psfSize; j++)
             {
                 for (int i = 0; i < psfSize; i++)
                 {
-                    psf.PSF[0][i, j] = X2[i, j];
+                    channel[i, j] = X2[i, j];
                 }
+            }
             }
             
             psf.Scale = angularScale;
