@@ -85,9 +85,10 @@ namespace Theta
             br.BaseStream.Position = pos1;
             ms1.Write(buf1, 0, buf1.Length);
             ms1.Position = 0;
-            // The stream is disposed right after decoding; GDI+ may expect the source stream to
-            // stay open for the image's lifetime, so later use of jpegImage depends on that.
-            this.jpegImage = Image.FromStream(ms1);
+            // The decoded image is copied into a new bitmap, so jpegImage does not depend on the
+            // source stream, which is disposed right after decoding.
+            using (Image decoded = Image.FromStream(ms1))
+                this.jpegImage = new Bitmap(decoded);
             ms1.Dispose();
 
             // Read IFDs 2, 3, and 4
@@ -341,13 +342,11 @@ namespace Theta
                         break;
                     case 0x9290:
                         elementLength = br.ReadInt32();
-                        // The subsecond text is read inline: elementLength - 1 characters then a
-                        // 2-byte read, which together consume more than the 4-byte value field
-                        // when elementLength is not 3, so later entries can go out of step.
+                        // The subsecond text is read inline: the whole 4-byte value field is
+                        // consumed and its first elementLength - 1 characters are kept.
                         charBuf = new char[boundedCount(br, elementLength, 1)];
-                        charBuf = br.ReadChars(elementLength - 1);
-                        br.ReadInt16();
-                        tempString = new String(charBuf);
+                        charBuf = br.ReadChars(4);
+                        tempString = new String(charBuf, 0, Math.Max(0, Math.Min(elementLength - 1, charBuf.Length)));
                         // The text is taken as hundredths of a second, e.g. "45" adds 450 ms. A
                         // parse failure leaves the date as it was.
                         try { this.cameraSettings.ModifyDate = this.cameraSettings.ModifyDate.AddMilliseconds(10 * Double.Parse(tempString)); }
@@ -356,9 +355,8 @@ namespace Theta
                     case 0x9291:
                         elementLength = br.ReadInt32();
                         charBuf = new char[boundedCount(br, elementLength, 1)];
-                        charBuf = br.ReadChars(elementLength - 1);
-                        br.ReadInt16();
-                        tempString = new String(charBuf);
+                        charBuf = br.ReadChars(4);
+                        tempString = new String(charBuf, 0, Math.Max(0, Math.Min(elementLength - 1, charBuf.Length)));
                         // This adjusts CreationDate only if the 0x9003 entry came earlier in the
                         // directory; otherwise it shifts the default date and the later assignment
                         // overwrites it.
@@ -368,9 +366,8 @@ namespace Theta
                     case 0x9292:
                         elementLength = br.ReadInt32();
                         charBuf = new char[boundedCount(br, elementLength, 1)];
-                        charBuf = br.ReadChars(elementLength - 1);
-                        br.ReadInt16();
-                        tempString = new String(charBuf);
+                        charBuf = br.ReadChars(4);
+                        tempString = new String(charBuf, 0, Math.Max(0, Math.Min(elementLength - 1, charBuf.Length)));
                         try { this.cameraSettings.DigitizedDate = this.cameraSettings.DigitizedDate.AddMilliseconds(10 * Double.Parse(tempString)); }
                         catch { }
                         break;
