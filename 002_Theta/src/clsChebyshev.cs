@@ -138,9 +138,8 @@ namespace Theta
 
             double[,] results = new double[dim, dim];
 
-            // j advances by 2 each pass, so only even indices 0,2,4,... are summed; odd terms are
-            // left out of the map.
-            for (int j = 0; j < aCoef.Length; j++, j++)
+            // j advances by 1 each pass, so every term 0,1,2,... is summed into the map.
+            for (int j = 0; j < aCoef.Length; j++)
             {
                 if (aCoef[j] != 0)
                 {
@@ -169,8 +168,8 @@ namespace Theta
 
             double[,] results = new double[dim, dim];
 
-            // Same even-index stepping as the instance map; noData is not used.
-            for (int j = 0; j < coefs.Length; j++, j++)
+            // Same stepping as the instance map; noData is not used.
+            for (int j = 0; j < coefs.Length; j++)
             {
                 if (coefs[j] != 0)
                 {

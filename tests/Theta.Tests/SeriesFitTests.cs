@@ -76,5 +76,15 @@ namespace Theta.Tests
             Assert.Equal(-0.75, clsPseudoZernike.Rnm(2, -1, 0.5), 12);
             Assert.Equal(0.25, clsPseudoZernike.Rnm(2, 2, 0.5), 12);
         }
+
+        [Fact]
+        public void ChebyshevMapSumsTheOddTerms()
+        {
+            // Coefficient 1 on term j = 1, T1(x) = x: the map runs from -1 at column 0 to 1 at column 2.
+            double[,] map = new clsChebyshev(new double[] { 0, 1, 0 }, 1, 1).ChebyshevMap(3);
+            Assert.Equal(-1.0, map[0, 1], 12);
+            Assert.Equal(1.0, map[2, 1], 12);
+            Assert.Equal(1.0, clsChebyshev.ChebyshevMap(new double[] { 0, 1, 0 }, 3, -9999)[2, 0], 12);
+        }
     }
 }
