@@ -2,6 +2,7 @@
 
 using System;
 using System.Drawing.Printing;
+using System.Globalization;
 using System.IO;
 
 #endregion
@@ -100,12 +101,12 @@ namespace Theta
             int ind = data.IndexOf("deltax");
             int ind2 = data.IndexOf(";", ind);
             string[] sub = System.Text.RegularExpressions.Regex.Split(data.Substring(ind, ind2 - ind), "=");
-            dx = Double.Parse(sub[sub.Length - 1]);
+            dx = Double.Parse(sub[sub.Length - 1], CultureInfo.InvariantCulture);
 
             ind = data.IndexOf("deltay");
             ind2 = data.IndexOf(";", ind);
             sub = System.Text.RegularExpressions.Regex.Split(data.Substring(ind, ind2 - ind), "=");
-            dy = Double.Parse(sub[sub.Length - 1]);
+            dy = Double.Parse(sub[sub.Length - 1], CultureInfo.InvariantCulture);
 
             ind = data.IndexOf("nx");
             ind2 = data.IndexOf(";", ind);
@@ -129,7 +130,7 @@ namespace Theta
             xpos = new double[xdim];
             for (int i = 0; i < xdim; i++)
             {
-                xpos[i] = Double.Parse(sub[i]);
+                xpos[i] = Double.Parse(sub[i], CultureInfo.InvariantCulture);
             }
 
 
@@ -141,7 +142,7 @@ namespace Theta
             ypos = new double[ydim];
             for (int i = 0; i < ydim; i++)
             {
-                ypos[i] = Double.Parse(sub[i]);
+                ypos[i] = Double.Parse(sub[i], CultureInfo.InvariantCulture);
             }
 
 
@@ -163,7 +164,7 @@ namespace Theta
                     // row are ignored.
                     if (blocks[i] != "" && n != xdim)
                     {
-                        double num = Double.Parse(blocks[i]);
+                        double num = Double.Parse(blocks[i], CultureInfo.InvariantCulture);
                         if (num != 0.0)
                         {
                             intensity[n, j] = num;
@@ -192,7 +193,7 @@ namespace Theta
                 {
                     if (blocks[i] != "" && n != xdim)
                     {
-                        double num = Double.Parse(blocks[i]);
+                        double num = Double.Parse(blocks[i], CultureInfo.InvariantCulture);
                         if (num != 0.0)
                         {
                             // Phase values are scaled by 1000 on reading; zero still maps to
@@ -226,7 +227,7 @@ namespace Theta
                 {
                     if (blocks[i] != "" && n != xdim)
                     {
-                        double num = Double.Parse(blocks[i]);
+                        double num = Double.Parse(blocks[i], CultureInfo.InvariantCulture);
                         if (num != 0.0)
                         {
                             xDerivative[n, j] = num;
@@ -256,7 +257,7 @@ namespace Theta
                 {
                     if (blocks[i] != "" && n != xdim)
                     {
-                        double num = Double.Parse(blocks[i]);
+                        double num = Double.Parse(blocks[i], CultureInfo.InvariantCulture);
                         if (num != 0.0)
                         {
                             yDerivative[n, j] = num;
