@@ -247,9 +247,9 @@ namespace Theta
                 rgb = new clsRGB(1, ((645 - lambda_nm) / (645 - 580)), 0);
             }
 
-            // Inputs below 380 or at or above 780 match no band and leave rgb null, so the final
+            // Inputs below 380 or above 780 match no band and leave rgb null, so the final
             // line throws NullReferenceException.
-            if ((lambda_nm >= 645) && (lambda_nm < 780))
+            if ((lambda_nm >= 645) && (lambda_nm <= 780))
             {
                 rgb = new clsRGB(1, 0, 0);
             }
@@ -917,20 +917,20 @@ namespace Theta
             // For each instance.
             for (int i = 0; i < len; i++)
             {
-                // Scale the RGB values into the (0, 255) scale.
-                clsRGB scaled = new clsRGB((byte)(255.0 * rgb[i].R), (byte)(255.0 * rgb[i].G), (byte)(255.0 * rgb[i].B));
+                // Quantize the RGB values to 255 levels on the (0, 1) scale.
+                clsRGB scaled = new clsRGB((byte)(255.0 * rgb[i].R) / 255.0, (byte)(255.0 * rgb[i].G) / 255.0, (byte)(255.0 * rgb[i].B) / 255.0);
 
                 // Undo the gamma correction.
                 if (scaled.R > 0.04045)
                 {
-                    // This inverts the sRGB curve; it runs on values already cast to byte, so
-                    // inputs are 0 to 255 here.
+                    // This inverts the sRGB curve; it runs on values quantized to steps of
+                    // 1/255, so inputs are 0 to 1 here.
                     scaled.R = Math.Pow(((scaled.R + 0.055) / (1 + 0.055)), 2.4);
                 }
                 else
                 {
-                    // Only zero reaches this branch, since the byte values are whole numbers above
-                    // 0.04045 otherwise.
+                    // Only values up to 10/255 reach this branch, since the next step is above
+                    // 0.04045.
                     scaled.R = scaled.R / 12.92;
                 }
                 // The same threshold applies per channel.
