@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Linq;
 using System.IO;
+using System.Globalization;
 
 namespace Theta
 {
@@ -156,13 +157,13 @@ namespace Theta
             csd.Remarks = result;
 
             result = xml.GetSubsection(spectrumName, "StartLambda");
-            csd.StartLambda = double.Parse(result);
+            csd.StartLambda = double.Parse(result, CultureInfo.InvariantCulture);
 
             result = xml.GetSubsection(spectrumName, "EndLambda");
-            csd.EndLambda = double.Parse(result);
+            csd.EndLambda = double.Parse(result, CultureInfo.InvariantCulture);
 
             result = xml.GetSubsection(spectrumName, "DeltaLambda");
-            csd.DeltaLambda = double.Parse(result);
+            csd.DeltaLambda = double.Parse(result, CultureInfo.InvariantCulture);
 
             result = xml.GetSubsection(spectrumName, "Type");
             if (result != null)
@@ -208,7 +209,7 @@ namespace Theta
             {
                 // Wavelengths are regenerated from StartLambda and DeltaLambda, so the number of
                 // comma-separated values sets the real end point, whatever EndLambda says.
-                csd.Data[i] = new clsPoint2D(csd.StartLambda + i * csd.DeltaLambda, double.Parse(dats[i]));
+                csd.Data[i] = new clsPoint2D(csd.StartLambda + i * csd.DeltaLambda, double.Parse(dats[i], CultureInfo.InvariantCulture));
             }
             return csd;
         }
