@@ -167,8 +167,8 @@ namespace Theta
         #region Setters
 
         /// <summary>
-        /// Updates only the radius field and not Coefs, so ray intersection keeps the old shape
-        /// until SetRadius or SetOrigin is called.
+        /// Updates the radius field and rebuilds Coefs through SetRadius, so ray intersection
+        /// uses the new shape.
         /// </summary>
         public override void SetCurvature(double curvature)
         {
@@ -180,6 +180,7 @@ namespace Theta
             {
                 radius = 1.0 / curvature;
             }
+            SetRadius(radius);
         }
 
         public override void SetRadius(double radius)
@@ -193,12 +194,15 @@ namespace Theta
             double r = radius;
             double k = conic;
 
-            // Turning into a plane zeroes the x^2 and y^2 terms but leaves the z^2 term. Setting a
+            // Turning into a plane zeroes the square terms and the linear x and y terms. Setting a
             // finite radius afterwards restores all of them.
             if (double.IsInfinity(r))
             {
                 Coefs[0] = 0.0; // x^2
                 Coefs[1] = 0.0; // y^2
+                Coefs[2] = 0.0; // z^2
+                Coefs[6] = 0.0; // x
+                Coefs[7] = 0.0; // y
                 Coefs[8] = 1.0; // z
                 Coefs[9] = -z0;
                 return;
@@ -207,6 +211,8 @@ namespace Theta
             {
                 Coefs[0] = 1.0; // x^2
                 Coefs[1] = 1.0; // y^2
+                Coefs[6] = -2.0 * x0; // x
+                Coefs[7] = -2.0 * y0; // y
             }
             Coefs[2] = k + 1.0; // z^2
             Coefs[8] = -2.0 * ((k + 1.0) * z0 + r); // z
@@ -226,6 +232,8 @@ namespace Theta
 
             // Only the terms that depend on k are rebuilt; x^2, y^2 and the linear x and y terms
             // do not.
+            if (double.IsInfinity(r))
+                return;
             Coefs[2] = k + 1.0; // z^2
             Coefs[8] = -2.0 * ((k + 1.0) * z0 + r); // z
             Coefs[9] = (k + 1.0) * z0 * z0 + 2.0 * r * z0 + x0 * x0 + y0 * y0;
@@ -272,8 +280,8 @@ namespace Theta
 
         public override double Sag(clsPoint2D globalPoint)
         {
-            double x = globalPoint.X;
-            double y = globalPoint.Y;
+            double x = globalPoint.X - CoordSystem.Origin.X;
+            double y = globalPoint.Y - CoordSystem.Origin.Y;
 
             double r2 = x * x + y * y;
 
@@ -295,7 +303,7 @@ namespace Theta
             {
                 // The alternate root gives the far branch of the conic, matching Intersect's
                 // choice of the larger positive root.
-                z = c * r2 / (1.0 - Math.Sqrt(temp));
+                z = (1.0 + Math.Sqrt(temp)) / ((k + 1.0) * c);
             }
             else
             {
@@ -332,8 +340,8 @@ namespace Theta
                 double[] roots = clsMath.QuadraticRoots(a, b, c);
                 if (a == 0) roots[0] = roots[1]; // a = 0 leaves a single root, in roots[1]
                 // When both hits lie ahead of the ray, the nearer one is taken unless the
-                // alternate branch is set. Otherwise the larger root is used, and it may be
-                // negative, meaning the surface lies behind the ray.
+                // alternate branch is set. Otherwise the larger root is used; when it is negative
+                // too, the surface lies behind the ray and is missed.
                 if (roots[0] > 0 && roots[1] > 0)
                 {
                     if (useAlternate)
@@ -348,6 +356,11 @@ namespace Theta
                 else
                 {
                     inRayLength = Math.Max(roots[0], roots[1]);
+                    if (inRayLength < 0)
+                    {
+                        inRayLength = double.PositiveInfinity;
+                        rayHitsSurface = false;
+                    }
                 }
             }
 

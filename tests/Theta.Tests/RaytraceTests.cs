@@ -102,5 +102,14 @@ namespace Theta.Tests
             Assert.Equal(rayFailureType.MissedSurface, rt.Rayz[0].FailureType);
             Assert.Equal(0.0, rt.Rayz[1].length);
         }
+
+        [Fact]
+        public void ConicSurface_SetCurvature_ChangesTheTracedShape()
+        {
+            var conic = new clsConicSurface(new clsCoordinateSystem(), 10, 0);
+            conic.SetCurvature(0.05);
+            var ray = new clsRay(new clsVector3D(0, 5, -10), new clsVector3D(0, 0, 1));
+            Assert.Equal(10 + 20 - Math.Sqrt(400 - 25), conic.Intersect(ray).Length, 9);
+        }
     }
 }
