@@ -172,17 +172,17 @@ namespace Theta
                     {
                         if (tri.Vertices[0].X == sortedPoints[p].X && tri.Vertices[0].Y == sortedPoints[p].Y)
                         {
-                            interpPoints[point] = sortedPoints[p];
+                            interpPoints[0] = sortedPoints[p];
                             point = point + 1;
                         }
                         if (tri.Vertices[1].X == sortedPoints[p].X && tri.Vertices[1].Y == sortedPoints[p].Y)
                         {
-                            interpPoints[point] = sortedPoints[p];
+                            interpPoints[1] = sortedPoints[p];
                             point = point + 1;
                         }
                         if (tri.Vertices[2].X == sortedPoints[p].X && tri.Vertices[2].Y == sortedPoints[p].Y)
                         {
-                            interpPoints[point] = sortedPoints[p];
+                            interpPoints[2] = sortedPoints[p];
                             point = point + 1;
                         }
 
