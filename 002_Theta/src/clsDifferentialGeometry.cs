@@ -220,7 +220,7 @@ namespace Theta {
             x = new double[dim1];
             y = new double[dim2];
 
-            noDataMap = new double[dim1, dim2];
+            noDataMap = clsArray.DCOffset(dim1, dim2, this.noData);
 
             double dr1 = xwidth / (dim1 - 1);
             double dr2 = ywidth / (dim2 - 1);
@@ -235,10 +235,11 @@ namespace Theta {
                     if (j == 1) {
                         x[i] = -0.5 * xwidth + i * dr1;
                     }
+                    noDataMap[i, j] = 0;
 
                     // Neighbours are compared with the class sentinel -9999, not with the noData
                     // parameter. The parameter is used only for the initial fill.
-                    if (z[i - 1, j] != this.noData && z[i + 1, j] != this.noData) {
+                    if (z[i - 1, j] != this.noData && z[i + 1, j] != this.noData && z[i, j] != this.noData) {
                         dzdx[i, j] = 0.5 * (z[i + 1, j] - z[i - 1, j]) / dr1;
                         d2zdx2[i, j] = (z[i + 1, j] + z[i - 1, j] - 2 * z[i, j]) / (dr1 * dr1);
                     }
@@ -246,7 +247,7 @@ namespace Theta {
                         noDataMap[i, j] = this.noData;
                     }
 
-                    if (z[i, j - 1] != this.noData && z[i, j + 1] != this.noData) {
+                    if (z[i, j - 1] != this.noData && z[i, j + 1] != this.noData && z[i, j] != this.noData) {
                         // Row index j increases downward while y decreases, so the forward
                         // neighbour in y is j - 1. This is why the difference is z[j-1] - z[j+1].
                         dzdy[i, j] = 0.5 * (z[i, j - 1] - z[i, j + 1]) / dr2;
@@ -256,9 +257,10 @@ namespace Theta {
                         noDataMap[i, j] = this.noData;
                     }
 
-                    if (z[i - 1, j] != this.noData && z[i + 1, j] != this.noData && z[i, j - 1] != this.noData && z[i, j + 1] != this.noData) {
+                    if (z[i - 1, j] != this.noData && z[i + 1, j] != this.noData && z[i, j - 1] != this.noData && z[i, j + 1] != this.noData
+                        && z[i + 1, j - 1] != this.noData && z[i + 1, j + 1] != this.noData && z[i - 1, j - 1] != this.noData && z[i - 1, j + 1] != this.noData) {
                         // The four-corner mixed-derivative stencil reads the diagonal neighbours.
-                        // Only the four edge neighbours are checked for noData, not the corners.
+                        // The four edge neighbours and the four corners are checked for noData.
                         d2zdxdy[i, j] = 0.25 * (z[i + 1, j - 1] - z[i + 1, j + 1] - z[i - 1, j - 1] + z[i - 1, j + 1]) / (dr1 * dr2);
                     }
                     else {
@@ -271,27 +273,27 @@ namespace Theta {
         }
 
         private void HandleConstruction() {
-            // Sizes every output as dim x dim from the first dimension of dzdx, which assumes a
-            // square grid.
+            // Sizes every output as dim x dim2 from both dimensions of dzdx.
             int dim = dzdx.GetLength(0);
-            e = new double[dim, dim];
-            f = new double[dim, dim];
-            g = new double[dim, dim];
+            int dim2 = dzdx.GetLength(1);
+            e = new double[dim, dim2];
+            f = new double[dim, dim2];
+            g = new double[dim, dim2];
 
-            l = new double[dim, dim];
-            m = new double[dim, dim];
-            n = new double[dim, dim];
+            l = new double[dim, dim2];
+            m = new double[dim, dim2];
+            n = new double[dim, dim2];
 
-            h = new double[dim, dim];
-            k = new double[dim, dim];
+            h = new double[dim, dim2];
+            k = new double[dim, dim2];
 
-            kappa1 = new double[dim, dim];
-            kappa2 = new double[dim, dim];
-            meanCurvature = new double[dim, dim];
-            astigmatism = new double[dim, dim];
-            orientation = new clsVector2D[dim, dim];
+            kappa1 = new double[dim, dim2];
+            kappa2 = new double[dim, dim2];
+            meanCurvature = new double[dim, dim2];
+            astigmatism = new double[dim, dim2];
+            orientation = new clsVector2D[dim, dim2];
 
-            for (int j = 0; j < dim; j++) {
+            for (int j = 0; j < dim2; j++) {
                 for (int i = 0; i < dim; i++) {
                     if (noDataMap[i, j] == noData) {
                         e[i, j] = noData;
@@ -331,7 +333,7 @@ namespace Theta {
                         k[i, j] = tempscalar1 * (l[i, j] * n[i, j] - m[i, j] * m[i, j]);
 
                         //6.8b (4)
-                        double tempscalar3 = Math.Sqrt(h[i, j] * h[i, j] - k[i, j]);
+                        double tempscalar3 = Math.Sqrt(Math.Max(0.0, h[i, j] * h[i, j] - k[i, j]));
                         kappa1[i, j] = h[i, j] + tempscalar3;
                         kappa2[i, j] = h[i, j] - tempscalar3;
                         // This equals h by construction. The astigmatism kappa1 - kappa2 equals
@@ -343,8 +345,8 @@ namespace Theta {
                         double magprefix = (m[i, j] - kappa1[i, j] * f[i, j]);
                         double magpostfix = (l[i, j] - kappa1[i, j] * e[i, j]);
                         double temp5 = Math.Sqrt(magprefix * magprefix + magpostfix * magpostfix);
-                        double xcos = magprefix / temp5;
-                        double ysin = -1.0 * magpostfix / temp5;
+                        double xcos = temp5 != 0 ? magprefix / temp5 : 0.0;
+                        double ysin = temp5 != 0 ? -1.0 * magpostfix / temp5 : 0.0;
 
                         orientation[i, j] = new clsVector2D(xcos, ysin);
                     }
@@ -492,7 +494,7 @@ namespace Theta {
                 double h = 0.5 * tempscalar1 * (e * n + g * l - 2.0 * f * m);
                 double k = tempscalar1 * (l * n - m * m);
 
-                double tempscalar3 = Math.Sqrt(h * h - k);
+                double tempscalar3 = Math.Sqrt(Math.Max(0.0, h * h - k));
                 double kappa1 = h + tempscalar3;
                 double kappa2 = h - tempscalar3;
                 meanCurvatures.Add(0.5 * (kappa1 + kappa2));
@@ -557,7 +559,7 @@ namespace Theta {
                 double h = 0.5 * tempscalar1 * (e * n + g * l - 2.0 * f * m);
                 double k = tempscalar1 * (l * n - m * m);
 
-                double tempscalar3 = Math.Sqrt(h * h - k);
+                double tempscalar3 = Math.Sqrt(Math.Max(0.0, h * h - k));
                 Kappa1.Add(h + tempscalar3);
                 Kappa2.Add(h - tempscalar3);
             }
