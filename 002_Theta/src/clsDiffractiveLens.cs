@@ -273,9 +273,9 @@ namespace Theta
                 {
                     profile.Insert(i + 1, new clsPoint2D(rjList[j], alphaj[j - 1] + betaj[j - 1]));
                     profile.Insert(i + 2, new clsPoint2D(rjList[j], betaj[j]));
-                    // Skips past the inserted points so they are not tested again as sample
-                    // intervals.
-                    i += 2;
+                    // Skips past the first inserted point; the interval from the new zone's start
+                    // to the next sample is still tested for further edges.
+                    i += 1;
                     j++;
                 }
                 // An edge that falls exactly on a sample already has the outgoing sag there, so
