@@ -48,6 +48,8 @@ namespace Theta
             // Fresnel number of one lenslet: (D/2)^2 / (f * lambda). For D = 0.2 mm, f = 5 mm and
             // 0.5 um this is 4, so the edge phase is -8 pi.
             double constC = 0.125 * lensletD * lensletD / (lensletF * lambda);
+            double ox = 0.5 * (lenslet.NxLenslets - 1);
+            double oy = 0.5 * (lenslet.NyLenslets - 1);
             clsComplex[,] eField = new clsComplex[Nx, Ny];
             for (int j = 0; j < Ny; j++)
             {
@@ -55,16 +57,15 @@ namespace Theta
                 {
                     double x = xcoor[i];
                     double y = ycoor[j];
-                    // Rounding assigns each point to the nearest lenslet centre, with lenslets
-                    // centred at integer multiples of D about the origin.
-                    int col = (int)Math.Round(x / lensletD);
-                    int row = (int)Math.Round(y / lensletD);
-                    // Integer division means an even lenslet count still allows centres from -N/2
-                    // to N/2, one more lenslet than N.
-                    if ((Math.Abs(col) <= lenslet.NxLenslets / 2) && (Math.Abs(row) <= lenslet.NyLenslets / 2))
+                    // Rounding assigns each point to the nearest lenslet centre, with lenslet
+                    // centres spaced by D and symmetric about the origin.
+                    int col = (int)Math.Round(x / lensletD + ox);
+                    int row = (int)Math.Round(y / lensletD + oy);
+                    // Lenslet indices run from 0 to N-1 along each axis.
+                    if ((col >= 0) && (col < lenslet.NxLenslets) && (row >= 0) && (row < lenslet.NyLenslets))
                     {
-                        double dx = x - col * lensletD;
-                        double dy = y - row * lensletD;
+                        double dx = x - (col - ox) * lensletD;
+                        double dy = y - (row - oy) * lensletD;
                         double r = Math.Sqrt(dx * dx + dy * dy);
                         double r0 = 2 * r / lensletD;
                         // Quadratic phase of a thin converging lens, normalised so r0 is 1 at the

@@ -74,6 +74,7 @@ namespace Theta.Tests
         public void LensletArrayField_IsAThinLensPerLenslet_AndTakesOnTheWavefront()
         {
             // Each lenslet (pitch 0.3 mm, f 7.6 mm) adds -pi r^2/(lambda f) about its own centre;
+            // 100 x 100 lenslets lie symmetric about the origin, centres at odd multiples of 0.15 mm;
             // multiplying by a wavefront field adds -2 pi W/lambda.
             var lenslets = new clsLensletArray(StandardLensletArray.AOA_0300_7o6_S);
             double lambda = 0.55, lambdaMm = 0.00055;
@@ -85,12 +86,12 @@ namespace Theta.Tests
             clsEfield product = clsEfield.Multiply(lens, tilt);
 
             Func<double, double, double> lensPhase = (dx, dy) => -Math.PI * (dx * dx + dy * dy) / (lambdaMm * 7.6);
-            Assert.Equal(0.0, Math.IEEERemainder(lens.Field[1, 1].Phase - lensPhase(0.1, 0.05), 2 * Math.PI), 9);
-            Assert.Equal(0.0, Math.IEEERemainder(lens.Field[2, 0].Phase - lensPhase(0.05, 0), 2 * Math.PI), 9);
-            Assert.Equal(0.0, lens.Field[3, 0].Magnitude);                       // lenslet 51: beyond the array
+            Assert.Equal(0.0, Math.IEEERemainder(lens.Field[1, 1].Phase - lensPhase(-0.05, -0.1), 2 * Math.PI), 9);
+            Assert.Equal(0.0, Math.IEEERemainder(lens.Field[2, 0].Phase - lensPhase(-0.1, 0.15), 2 * Math.PI), 9);
+            Assert.Equal(0.0, lens.Field[3, 0].Magnitude);                       // beyond the outer lenslet's edge at 15 mm
             Assert.Equal(1.0, lens.Irradiance[2, 1], 12);
             double w = 1e-4 * 2 * 0.05 / 20.0;
-            Assert.Equal(0.0, Math.IEEERemainder(product.Field[1, 1].Phase - lensPhase(0.1, 0.05) + 2 * Math.PI * w / lambdaMm, 2 * Math.PI), 9);
+            Assert.Equal(0.0, Math.IEEERemainder(product.Field[1, 1].Phase - lensPhase(-0.05, -0.1) + 2 * Math.PI * w / lambdaMm, 2 * Math.PI), 9);
             // Plano-convex BK7 lenslet, f 24 mm: R = (n - 1) f with n = 1.5151 at 632.8 nm.
             var bk7Lenslets = new clsLensletArray(StandardLensletArray.AOA_0400_24_S) { Material = new clsOpticalMaterial(OpticalMaterialName.BK7) };
             Assert.Equal(0.5151 * 24, bk7Lenslets.GetRadius(), 2);
