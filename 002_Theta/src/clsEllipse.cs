@@ -109,6 +109,15 @@ namespace Theta
                 den = (b * b - a * c) * ((a - c) * Math.Sqrt(1 + 4 * b * b /
                     Math.Pow(a - c, 2.0)) - (c + a));
                 semiMinorAxis = Math.Sqrt(num / den);
+                // Keeps major ≥ minor. Swapping the axes turns the major direction by 90 degrees.
+                if (semiMinorAxis > semiMajorAxis)
+                {
+                    double sT = semiMajorAxis;
+                    semiMajorAxis = semiMinorAxis;
+                    semiMinorAxis = sT;
+
+                    phi = phi + (Math.PI / 2);
+                }
 
                 UpdateEllipse();
             }
@@ -447,8 +456,8 @@ namespace Theta
             // Coefficients of a quadratic in the y offset from the centre. The two roots become
             // the two returned points, and poly must therefore hold at least two values.
             double c2 = (sinPhi * sinPhi) / (a * a) + (cosPhi * cosPhi) / (b * b);
-            double c1 = xValue * sin2Phi * (1 / (a * a) - 1 / (b * b));
-            double c0 = xValue * xValue * ((cosPhi * cosPhi) / (a * a) +
+            double c1 = (xValue - xO) * sin2Phi * (1 / (a * a) - 1 / (b * b));
+            double c0 = (xValue - xO) * (xValue - xO) * ((cosPhi * cosPhi) / (a * a) +
             (sinPhi * sinPhi) / (b * b)) - 1.0;
             double[] poly = clsMath.QuadraticRoots(c2, c1, c0);
             return new List<clsPoint2D>()
