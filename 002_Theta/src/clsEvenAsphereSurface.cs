@@ -74,8 +74,8 @@ namespace Theta
 
         public override clsVector3D Normal(clsPoint3D globalPoint)
         {
-            double x = globalPoint.X;
-            double y = globalPoint.Y;
+            double x = globalPoint.X - CoordSystem.Origin.X;
+            double y = globalPoint.Y - CoordSystem.Origin.Y;
 
             double r = Math.Sqrt(x * x + y * y);
 
@@ -94,9 +94,9 @@ namespace Theta
             double dy = 0.0;
             for (int i = 0; i < nonZeroIndices.Count; i++)
             {
-                // Index i maps to power 2i + 4 in the derivative, which does not match Sag's power
+                // Index i maps to power 2i + 2 in the derivative, which matches Sag's power
                 // 2i + 2.
-                double n = 4.0 + 2.0 * nonZeroIndices[i];
+                double n = 2.0 + 2.0 * nonZeroIndices[i];
                 dx += n * asphericCoefs[nonZeroIndices[i]] * x * Math.Pow(r2, 0.5 * n - 1.0);
                 dy += n * asphericCoefs[nonZeroIndices[i]] * y * Math.Pow(r2, 0.5 * n - 1.0);
             }
@@ -111,8 +111,8 @@ namespace Theta
         {
             double z = base.Sag(globalPoint);
 
-            double x = globalPoint.X;
-            double y = globalPoint.Y;
+            double x = globalPoint.X - CoordSystem.Origin.X;
+            double y = globalPoint.Y - CoordSystem.Origin.Y;
             double r = Math.Sqrt(x * x + y * y);
 
             double z2 = 0;

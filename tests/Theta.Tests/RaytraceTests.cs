@@ -111,5 +111,20 @@ namespace Theta.Tests
             var ray = new clsRay(new clsVector3D(0, 5, -10), new clsVector3D(0, 0, 1));
             Assert.Equal(10 + 20 - Math.Sqrt(400 - 25), conic.Intersect(ray).Length, 9);
         }
+
+        [Fact]
+        public void EvenAsphereNormalMatchesTheSagGradient()
+        {
+            // Coefficient 1 is the r^4 term of Sag, so the normal must carry 4 A r^2 (x, y).
+            var surf = new clsEvenAsphereSurface(new clsCoordinateSystem(), 10.0, 0.0, new[] { 0.0, 1e-3 });
+            double x = 1.0, y = 2.0, h = 1e-5;
+            double dzdx = (surf.Sag(new clsPoint2D(x + h, y)) - surf.Sag(new clsPoint2D(x - h, y))) / (2 * h);
+            double dzdy = (surf.Sag(new clsPoint2D(x, y + h)) - surf.Sag(new clsPoint2D(x, y - h))) / (2 * h);
+            clsVector3D expected = clsVector3D.UnitVector(new clsVector3D(dzdx, dzdy, -1.0));
+            clsVector3D n = surf.Normal(new clsPoint3D(x, y, surf.Sag(new clsPoint2D(x, y))));
+            Assert.Equal(expected.X, n.X, 8);
+            Assert.Equal(expected.Y, n.Y, 8);
+            Assert.Equal(expected.Z, n.Z, 8);
+        }
     }
 }
