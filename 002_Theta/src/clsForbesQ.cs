@@ -49,7 +49,8 @@ namespace Theta
             this.nMax = nMax;
             this.mMax = mMax;
             this.maxr = maxr;
-            this.bestFitR = bestFitR;
+            this.bestFitR = double.PositiveInfinity;
+            if (bestFitR != 0) { this.bestFitR = bestFitR; }
 
             this.coor = coor;
             this.z = z;
@@ -77,9 +78,10 @@ namespace Theta
                     }
                 }
 
-                // Sag of the base sphere at this radius. If bestFitR is infinite this gives
-                // infinity minus infinity, and if R exceeds |bestFitR| the square root goes NaN.
-                double bestFit = this.bestFitR - Math.Sqrt(this.bestFitR * this.bestFitR - coor[i].R * coor[i].R);
+                // Sag of the base sphere at this radius. A flat base (infinite bestFitR) has zero
+                // sag, and if R exceeds |bestFitR| the square root goes NaN.
+                double bestFit = 0;
+                if (!double.IsInfinity(this.bestFitR)) { bestFit = this.bestFitR - Math.Sqrt(this.bestFitR * this.bestFitR - coor[i].R * coor[i].R); }
 
                 matZ.SetElement(i, 0, this.z[i] - bestFit);
             }
