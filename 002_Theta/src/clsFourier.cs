@@ -1279,8 +1279,8 @@ namespace Theta
                 {
                     // The source chirp is proportional to (1 - m) and vanishes when m is 1.
                     clsComplex num1 = new clsComplex(0.0, 0.5 * k * (1.0 - delta2d_over_delta1) * (x[col] * x[col] + y[row] * y[row]) / deltaz);
-                    // The transfer function -4π²z(fx²+fy²)/(m k) is applied in frequency space.
-                    clsComplex num2 = new clsComplex(0.0, -4.0 * Math.PI * Math.PI * deltaz * (x2[col] * x2[col] + y2[row] * y2[row]) / (delta2d_over_delta1 * k));
+                    // The transfer function -2π²z(fx²+fy²)/(m k) is applied in frequency space.
+                    clsComplex num2 = new clsComplex(0.0, -2.0 * Math.PI * Math.PI * deltaz * (x2[col] * x2[col] + y2[row] * y2[row]) / (delta2d_over_delta1 * k));
                     // The output chirp is proportional to (m - 1)/m and also vanishes when m is 1.
                     clsComplex num3 = new clsComplex(0.0, 0.5 * k * (delta2d_over_delta1 - 1.0) * (x3[col] * x3[col] + y3[row] * y3[row]) / (delta2d_over_delta1 * deltaz));
 

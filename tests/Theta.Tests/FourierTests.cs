@@ -74,5 +74,25 @@ namespace Theta.Tests
             Assert.Equal(16.0, sa.Peaks[0].X, 6);
             Assert.Equal(16.0, sa.FundamentalFrequency, 6);
         }
+
+        [Fact]
+        public void AngularSpectrumPropagatorSpreadsAGaussianBeamOverOneRayleighRange()
+        {
+            // w0 = 0.3 mm at 0.5 um: zR = pi w0^2 / lambda = 565.5 mm, where the peak irradiance halves.
+            int n = 256;
+            double delta = 0.02, w0 = 0.3;
+            var field = new clsComplex[n, n];
+            var x = new double[n];
+            var y = new double[n];
+            for (int i = 0; i < n; i++) { x[i] = (i - n / 2) * delta; y[i] = (n / 2 - i) * delta; }
+            for (int i = 0; i < n; i++)
+                for (int j = 0; j < n; j++)
+                    field[i, j] = new clsComplex(System.Math.Exp(-(x[i] * x[i] + y[j] * y[j]) / (w0 * w0)), 0.0);
+            var uin = new clsEfield(field, x, y, 0.5, delta);
+            double zR = System.Math.PI * w0 * w0 / 0.0005;
+            clsEfield uout = clsFourier.AngularSpectrumPropagator(uin, delta, zR);
+            clsComplex c = uout.Field[n / 2, n / 2];
+            Assert.Equal(0.5, c.RealPart * c.RealPart + c.ImagPart * c.ImagPart, 3);
+        }
     }
 }
