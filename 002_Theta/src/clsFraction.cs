@@ -81,7 +81,7 @@ namespace Theta
         /// <remarks>
         /// String s = f.ToString();
         /// </remarks>
-        public string ToString()
+        public override string ToString()
         {
             // This uses the stored values, not the reduced ones; for example 2/4 prints as "2/4".
             return string.Format("{0}/{1}", numerator, denominator);
