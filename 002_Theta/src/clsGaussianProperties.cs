@@ -151,8 +151,8 @@ namespace Theta
 
             // Gaussian Pupil points, magnification
             double frontPupilDistance = -raytrace.AltChiefRay[1].y / raytrace.AltChiefRay[1].u;
-            // Unlike the exit pupil, this position is not offset by the first surface's vertex z.
-            entrancePupilPosition = new clsPoint3D(0, 0, frontPupilDistance);
+            // Like the exit pupil, this position is offset by the first surface's vertex z.
+            entrancePupilPosition = new clsPoint3D(0, 0, surfaceVertices[1].Z + frontPupilDistance);
 
             double rearPupilDistance = -raytrace.AltChiefRay[numberOfSurfaces - 2].y / raytrace.AltChiefRay[numberOfSurfaces - 1].u;
             exitPupilPosition = new clsPoint3D(0, 0, surfaceVertices[numberOfSurfaces - 2].Z + rearPupilDistance);
