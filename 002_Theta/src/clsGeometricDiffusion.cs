@@ -63,7 +63,8 @@ namespace Theta
                         Color c = images[i].GetPixel(a, b);
                         // The first image to cover a pixel keeps it; later overlapping tiles do
                         // not overwrite, and zero-valued pixels stay open to later tiles.
-                        if (image[x - w / 2 + a, y - h / 2 + b] == 0)
+                        if (x - w / 2 + a >= 0 && x - w / 2 + a < dim && y - h / 2 + b >= 0 && y - h / 2 + b < dim
+                            && image[x - w / 2 + a, y - h / 2 + b] == 0)
                         {
                             image[x - w / 2 + a, y - h / 2 + b] = c.G;
                         }
@@ -139,20 +140,27 @@ namespace Theta
             eigenVectors = ed.GetV();
             eigenValues = ed.RealEigenvalues;
 
-            // Column 0 is skipped as the trivial constant direction; at least three inputs are
-            // needed for indices 1 and 2 to exist.
-            double lambda1 = eigenValues[1];
+            int[] order = new int[n];
+            for (int i = 0; i < n; i++)
+            {
+                order[i] = i;
+            }
+            Array.Sort(order, (a, b) => eigenValues[b].CompareTo(eigenValues[a]));
+
+            // The largest-eigenvalue column is skipped as the trivial constant direction; at least
+            // three inputs are needed for the next two to exist.
+            double lambda1 = eigenValues[order[1]];
             clsVectorND p1 = new clsVectorND(n);
             for (int i = 0; i < n; i++)
             {
-                p1.Xn[i] = eigenVectors.GetElement(i, 1);
+                p1.Xn[i] = eigenVectors.GetElement(i, order[1]);
             }
 
-            double lambda2 = eigenValues[2];
+            double lambda2 = eigenValues[order[2]];
             clsVectorND p2 = new clsVectorND(n);
             for (int i = 0; i < n; i++)
             {
-                p2.Xn[i] = eigenVectors.GetElement(i, 2);
+                p2.Xn[i] = eigenVectors.GetElement(i, order[2]);
             }
 
             double[] x = new double[n];
