@@ -227,7 +227,11 @@ namespace Theta
         {
             double a = line.Slope;
             // Distance |a*x - y + b|/sqrt(1 + a^2) from y = a*x + b; a vertical line has infinite
-            // slope and gives no usable value here.
+            // slope, so its distance is measured horizontally to its X intercept.
+            if (double.IsInfinity(a))
+            {
+                return Math.Abs(point.X - line.XIntercept);
+            }
             return Math.Abs(a*point.X - point.Y + line.YIntercept)/Math.Sqrt(1 + a*a);
         }
 
