@@ -36,9 +36,9 @@ namespace Theta
         {
             int n;
             int p;
-            // The grid is taken as square with side equal to the first dimension of the source;
+            // The grid is taken as square with side equal to the smaller dimension of the source;
             // the target must be at least that size.
-            dim = sourceIntensity.GetLength(0);
+            dim = Math.Min(sourceIntensity.GetLength(0), sourceIntensity.GetLength(1));
 
             sourceAmp = new double[dim, dim];
             targetAmp = new double[dim, dim];
