@@ -64,7 +64,7 @@ namespace Theta
                     for (int i = 0; i < xbinNum; i++)
                     {
 
-                        if (points[p].X >= (xmin + i * xbinWidth) && points[p].X <= xmin + (i + 1) * xbinWidth
+                        if (points[p].X >= (xmin + i * xbinWidth) && (points[p].X < xmin + (i + 1) * xbinWidth || (i == xbinNum - 1 && points[p].X <= xmin + (i + 1) * xbinWidth))
                             && (points[p].Y >= (ymin + j * ybinHeight)) && (points[p].Y <= ymin + (j + 1) * ybinHeight))
                         {
                             frequencyMap[i, j] = frequencyMap[i, j] + 1;
@@ -81,7 +81,7 @@ namespace Theta
                     int i = xbinNum - 1;
                     for (int j = 0; j < ybinNum - 1; j++)
                     {
-                        if (points[p].X >= (xmin + i * xbinWidth) && points[p].X <= xmin + (i + 1) * xbinWidth && (points[p].Y >= (ymin + j * ybinHeight)) && (points[p].Y <= ymin + (j + 1) * ybinHeight))
+                        if (points[p].X >= (xmin + i * xbinWidth) && points[p].X <= xmin + (i + 1) * xbinWidth && (points[p].Y >= (ymin + j * ybinHeight)) && (points[p].Y < ymin + (j + 1) * ybinHeight))
                         {
                             frequencyMap[i, j] = frequencyMap[i, j] + 1;
                             total++;
