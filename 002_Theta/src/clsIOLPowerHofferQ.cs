@@ -130,8 +130,8 @@ namespace Theta
         }
 
         /// <summary>
-        /// Solves the quadratic for the ACD that would give Rx with this IOL power. 0.05 is removed
-        /// to match the offset added elsewhere.
+        /// Solves the quadratic for the ACD that would give Rx with this IOL power and returns the
+        /// personalized ACD behind it. 0.05 is removed to match the offset added elsewhere.
         /// </summary>
         public double IdealpACD(double IOLPower, double Rx)
         {
@@ -139,7 +139,8 @@ namespace Theta
             double a = Rx / (1 - 0.012 * Rx);
             double b = 1336 / (averageK + a);
             double c = IOLPower;
-            return (A + b - Math.Sqrt(Math.Pow(A - b, 2) + 4 * ((b - A) / (c / 1336)))) / 2 - 0.05;
+            double elp = (A + b - Math.Sqrt(Math.Pow(A - b, 2) + 4 * ((b - A) / (c / 1336)))) / 2 - 0.05;
+            return elp - (ACD - personalizedACD);
         }
     }
 }

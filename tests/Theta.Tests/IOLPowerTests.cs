@@ -33,5 +33,14 @@ namespace Theta.Tests
             V = V / (1 - V / 1.46) + (P - P1) / (1 - P1 / 1.46);
             Assert.Equal(23.5 - 5.8, 1.336 / V, 6);
         }
+
+        [Fact]
+        public void HofferQIdealpACDRecoversThePersonalizedACD()
+        {
+            // The IOL that gives -0.5 D with pACD 5.2 must lead back to pACD 5.2.
+            var hq = new clsIOLPowerHofferQ(43.5, 24.0, 5.2);
+            double P = hq.IOLPower(-0.5);
+            Assert.Equal(5.2, hq.IdealpACD(P, -0.5), 6);
+        }
     }
 }
