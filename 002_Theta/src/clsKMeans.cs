@@ -104,10 +104,11 @@ namespace Theta
             }
             for (int i = 0; i < dim; i++)
             {
-                // Population sigma (divides by N, not N-1). A constant variable gives sigma 0, and
-                // its normalized values become NaN or infinite.
+                // Population sigma (divides by N, not N-1). A constant variable gives sigma 0, which
+                // is replaced by 1 so its normalized values are all 0.
                 variableSigma[i] /= npoints;
                 variableSigma[i] = Math.Sqrt(variableSigma[i]); //sigma
+                if (variableSigma[i] == 0) variableSigma[i] = 1;
             }
 
             //normalize
@@ -202,7 +203,7 @@ namespace Theta
                         dist += (normData[j][k] - mpt[k]) * (normData[j][k] - mpt[k]);
                     }
                     dist = Math.Sqrt(dist);
-                    double mindist = dist;
+                    double mindist = double.IsNaN(dist) ? double.PositiveInfinity : dist;
                     clusterAssignment[j] = 0;
 
 

@@ -120,5 +120,16 @@ namespace Theta.Tests
             Assert.Equal(1.0 / 3.0, low[0], 12);
             Assert.Equal(31.0 / 3.0, km.ClusterMeans[km.ClusterAssignment[4]][1], 12);
         }
+
+        [Fact]
+        public void KMeansSeparatesClustersWhenOneVariableIsConstant()
+        {
+            var data = new List<double[]> { new[] { 0.0, 0.0, 5.0 }, new[] { 0.0, 1.0, 5.0 }, new[] { 1.0, 0.0, 5.0 },
+                                            new[] { 10.0, 10.0, 5.0 }, new[] { 10.0, 11.0, 5.0 }, new[] { 11.0, 10.0, 5.0 } };
+            var km = new clsKMeans(data, 2, 20);
+            Assert.NotEqual(km.ClusterAssignment[0], km.ClusterAssignment[3]);
+            Assert.Equal(1.0 / 3.0, km.ClusterMeans[km.ClusterAssignment[0]][0], 12);
+            Assert.Equal(5.0, km.ClusterMeans[km.ClusterAssignment[0]][2], 12);
+        }
     }
 }
