@@ -312,9 +312,9 @@ namespace Theta {
                 {
                     double R = -baseSurfaces[baseSurfaceCount - 1 - srfIndx].GetRadius();
                     double Q = baseSurfaces[baseSurfaceCount - 1 - srfIndx].GetConicConstant();
-                    // The asphere coefficient array is passed on as it is, with the radius sign
-                    // flipped; the coefficient signs are not changed.
-                    double[] asphereCoeffs = ((clsEvenAsphereSurface)baseSurfaces[baseSurfaceCount - 1 - srfIndx]).AsphericCoefs;
+                    // The asphere coefficients are negated along with the radius sign, so the
+                    // whole sag profile is mirrored.
+                    double[] asphereCoeffs = Array.ConvertAll(((clsEvenAsphereSurface)baseSurfaces[baseSurfaceCount - 1 - srfIndx]).AsphericCoefs, c => -c);
 
                     clsEvenAsphereSurface surf = new clsEvenAsphereSurface(cs, R, Q, asphereCoeffs);
                     surf.SurfaceAperture = new clsAperture(baseSurfaces[baseSurfaceCount - 1 - srfIndx].SurfaceAperture.SemiDiameter);
