@@ -72,10 +72,11 @@ namespace Theta
             // the white maps to u* = v* = 0.
             double unprime = 4 * Xn / (Xn + 15 * Yn + 3 * Zn);
             double vnprime = 9 * Yn / (Xn + 15 * Yn + 3 * Zn);
-            // A sample with X + 15Y + 3Z = 0 (pure black) divides by zero, so u' and v' become NaN
-            // and so do u* and v*.
-            uprime = (4 * X) / (X + 15 * Y + 3 * Z);
-            vprime = (9 * Y) / (X + 15 * Y + 3 * Z);
+            // A sample with X + 15Y + 3Z = 0 (pure black) has no defined chromaticity, so u' and v'
+            // are set to zero, and u* and v* are then zero too.
+            double denom = X + 15 * Y + 3 * Z;
+            uprime = denom == 0 ? 0 : (4 * X) / denom;
+            vprime = denom == 0 ? 0 : (9 * Y) / denom;
 
 
             // u* and v* scale with L*, so the same chromaticity offset gives smaller values for
