@@ -79,20 +79,20 @@ namespace Theta
                     for (int counterSpeedUP = 0; counterSpeedUP < counterMAX; counterSpeedUP++)
                     {
                         //calculation of pow/factorial(maxIterations)
-                        int fac = counter;
-                        // Dividing pow by counter first and then by 2..counter-1 gives
-                        // pow/counter! without forming a factorial above 27!, which would overflow
-                        // decimal.
+                        int fac = maxIterations;
+                        // pow already holds x^counter divided by the factors above 27, so dividing
+                        // it by maxIterations and then by 2..maxIterations-1 gives x^counter/counter!
+                        // without forming a factorial above 27!, which would overflow decimal.
                         decimal item = pow / fac;
                         fac = 2;
-                        while (fac < counter)
+                        while (fac < maxIterations)
                         {
                             item = item / fac;
                             fac = fac + 1;
                         }//of 2
                         counter = counter + 1;
                         sumtotal = sumtotal + item;
-                        pow = pow * x;
+                        pow = pow * x / counter;
                         if (item > 0.0M)
                             modul = item;
                         else
@@ -118,9 +118,13 @@ namespace Theta
         {
             decimal res = 0;
             // Log(0) would be undefined, so zero returns 0 directly; since Log only converges on
-            // (0, 2], larger x inherits its inaccuracy.
+            // (0, 2], larger x is first scaled down by powers of 4 into that range.
             if (x != 0.0M)
-                res = Exp(0.5M * Log(x));
+            {
+                decimal scale = 1.0M;
+                while (x > 1.5M) { x = x / 4.0M; scale = scale * 2.0M; }
+                res = scale * Exp(0.5M * Log(x));
+            }
             return res;
         }
         /// <summary>
@@ -155,11 +159,15 @@ namespace Theta
             decimal res = 0;
             if (x != 0)
             {
+                if (x < 0.0M)
+                    return -Atan(-x);
+                // Near 1 both series converge slowly, so atan(x) = pi/4 + atan((x-1)/(x+1)) is used.
+                if (x > 0.5M && x < 2.0M)
+                    return PI / 4.0M + Atan((x - 1.0M) / (x + 1.0M));
                 int maxIterations = 10000;
                 int counter = 0;
                 // For x <= 1 the Taylor series x - x^3/3 + x^5/5 - ... is used; it converges only
-                // for |x| <= 1, so inputs below -1 also take this branch and stop at the
-                // 10000-term cap.
+                // for |x| <= 1, so negative inputs are mapped to positive ones above.
                 if (x <= 1.0M)
                 {
                     decimal basepower = 1.0M;
@@ -219,7 +227,11 @@ namespace Theta
             // throw.
             if (x != 1.0M)
             {
-                if (x == 0.0M)
+                if (x == -1.0M)
+                {
+                    res = -res;
+                }
+                else if (x == 0.0M)
                 {
                     res = 0.0M;
                 }

@@ -64,5 +64,15 @@ namespace Theta.Tests
             Assert.Equal(1u, new clsRational32(0, 0).Denominator);
             Assert.Equal("72 / 5", new clsRational32(72, 5).ToString());
         }
+
+        [Fact]
+        public void DecimalMathMatchesDoubleMath()
+        {
+            Assert.Equal(System.Math.PI / 4, (double)clsMath.Atan(1.0M), 10);
+            Assert.Equal(System.Math.Atan(-3.0), (double)clsMath.Atan(-3.0M), 10);
+            Assert.Equal(System.Math.Sqrt(10.0), (double)clsMath.Sqrt(10.0M), 10);
+            Assert.Equal(System.Math.Exp(10.0), (double)clsMath.Exp(10.0M), 2);
+            Assert.Equal(-System.Math.PI / 2, (double)clsMath.Asin(-1.0M), 10);
+        }
     }
 }
