@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Theta
 {
@@ -14,9 +15,9 @@ namespace Theta
             // malformed.
             for (int i = 0; i < data.Count; i++)
             {
-                // Numbers are formatted with the current culture, so a comma decimal separator
-                // would break the list syntax.
-                cmdStr += string.Format("{{{0}, {1}, {2}}}", data[i].X, data[i].Y, data[i].Z);
+                // Numbers are formatted with the invariant culture, so a comma decimal separator
+                // cannot break the list syntax.
+                cmdStr += string.Format(CultureInfo.InvariantCulture, "{{{0}, {1}, {2}}}", data[i].X, data[i].Y, data[i].Z);
                 if (i < data.Count - 1)
                     cmdStr += ",";
                 else
@@ -34,14 +35,14 @@ namespace Theta
             string cmdStr = "DensityHistogram[{";
             for (int i = 0; i < data.Count; i++)
             {
-                cmdStr += string.Format("{{{0}, {1}}}", data[i].X, data[i].Y);
+                cmdStr += string.Format(CultureInfo.InvariantCulture, "{{{0}, {1}}}", data[i].X, data[i].Y);
                 if (i < data.Count - 1)
                     cmdStr += ",";
                 else
                     cmdStr += "},";
             }
             //Define bins
-            cmdStr += string.Format("{{{{{0},{1},{2}}},{{{3},{4},{5}}}}}",
+            cmdStr += string.Format(CultureInfo.InvariantCulture, "{{{{{0},{1},{2}}},{{{3},{4},{5}}}}}",
                 xmin, xmax, xDel, ymin, ymax, yDel);
             cmdStr += ", ChartLegends -> Automatic";
             cmdStr += "]";
@@ -54,7 +55,7 @@ namespace Theta
             string cmdStr = "data = {";
             for (int i = 0; i < vectorLength; i++)
             {
-                cmdStr += string.Format("{{{0},{1},{2}}}", rays[i].X, rays[i].Y, rays[i].Z);
+                cmdStr += string.Format(CultureInfo.InvariantCulture, "{{{0},{1},{2}}}", rays[i].X, rays[i].Y, rays[i].Z);
                 if (i < vectorLength - 1)
                 {
                     cmdStr += ",";
