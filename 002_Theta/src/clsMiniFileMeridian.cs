@@ -118,6 +118,11 @@ namespace Theta
             else if (Math.Abs(x1 - x2) < epsilon)
             {
                 zone = new clsMiniFileZone(0, 2e10, z1, x1);
+
+                zone.Ex = x1;
+                zone.Ez = z1;
+                zone.Ex2 = x2;
+                zone.Ez2 = z2;
             }
             // case 20: MUST BE A CIRCLE
             else
