@@ -710,8 +710,8 @@ namespace Theta
         }
 
         /// <summary>
-        /// Samples the last front path in the same way as GetBackProfile, but every zone is
-        /// evaluated as a circle using its R, Cx and Cz.
+        /// Samples the last front path in the same way as GetBackProfile. A zone with R == 0 is
+        /// evaluated as a line using its M and B, and any other zone as a circle using R, Cx and Cz.
         /// </summary>
         public clsPoint2D[] GetFrontProfile(int meridian)
         {
@@ -734,7 +734,9 @@ namespace Theta
                 for (int j = 0; j < numPtsPerZone; j++)
                 {
                     double xValue_mm = frontPaths[frontPaths.Count - 1].Meridians[meridian].Zones[i - 1].Ex - j * step;
-                    if (radius > 0)
+                    if (radius == 0) //if its a line, use equation of a line
+                        zValue_mm = frontPaths[frontPaths.Count - 1].Meridians[meridian].Zones[i].M * xValue_mm + frontPaths[frontPaths.Count - 1].Meridians[meridian].Zones[i].B;
+                    else if (radius > 0)
                         zValue_mm = cz - Math.Sqrt(radius * radius - (xValue_mm - cx) * (xValue_mm - cx));
                     else
                         zValue_mm = cz + Math.Sqrt(radius * radius - (xValue_mm - cx) * (xValue_mm - cx));
