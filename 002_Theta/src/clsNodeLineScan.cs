@@ -58,10 +58,10 @@ namespace Theta
         {
             System.Collections.Generic.List<string> xml = new System.Collections.Generic.List<string>()
             {
-                string.Format("<Point0>{0},{1},{2}</Point0>",point0.X, point0.Y, point0.Z),
-                string.Format("<Point1>{0},{1},{2}</Point1>",point1.X, point1.Y, point1.Z),
+                string.Format(System.Globalization.CultureInfo.InvariantCulture, "<Point0>{0},{1},{2}</Point0>",point0.X, point0.Y, point0.Z),
+                string.Format(System.Globalization.CultureInfo.InvariantCulture, "<Point1>{0},{1},{2}</Point1>",point1.X, point1.Y, point1.Z),
                 string.Format("<Steps>{0}</Steps>",steps),
-                string.Format("<Normal>{0},{1},{2}</Normal>", normal.X, normal.Y, normal.Z)
+                string.Format(System.Globalization.CultureInfo.InvariantCulture, "<Normal>{0},{1},{2}</Normal>", normal.X, normal.Y, normal.Z)
             };
             return xml;
         }
@@ -94,18 +94,18 @@ namespace Theta
                         break;
                     case "Point0":
                         vals = System.Text.RegularExpressions.Regex.Split(node.InnerText, ",");
-                        point0 = new clsPoint3D(System.Double.Parse(vals[0]), System.Double.Parse(vals[1]),
-                                                System.Double.Parse(vals[2]));
+                        point0 = new clsPoint3D(System.Double.Parse(vals[0], System.Globalization.CultureInfo.InvariantCulture), System.Double.Parse(vals[1], System.Globalization.CultureInfo.InvariantCulture),
+                                                System.Double.Parse(vals[2], System.Globalization.CultureInfo.InvariantCulture));
                         break;
                     case "Point1":
                         vals = System.Text.RegularExpressions.Regex.Split(node.InnerText, ",");
-                        point1 = new clsPoint3D(System.Double.Parse(vals[0]), System.Double.Parse(vals[1]),
-                                                System.Double.Parse(vals[2]));
+                        point1 = new clsPoint3D(System.Double.Parse(vals[0], System.Globalization.CultureInfo.InvariantCulture), System.Double.Parse(vals[1], System.Globalization.CultureInfo.InvariantCulture),
+                                                System.Double.Parse(vals[2], System.Globalization.CultureInfo.InvariantCulture));
                         break;
                     case "Normal":
                         vals = System.Text.RegularExpressions.Regex.Split(node.InnerText, ",");
-                        normal = new clsVector3D(System.Double.Parse(vals[0]), System.Double.Parse(vals[1]),
-                                                 System.Double.Parse(vals[2]));
+                        normal = new clsVector3D(System.Double.Parse(vals[0], System.Globalization.CultureInfo.InvariantCulture), System.Double.Parse(vals[1], System.Globalization.CultureInfo.InvariantCulture),
+                                                 System.Double.Parse(vals[2], System.Globalization.CultureInfo.InvariantCulture));
                         break;
                 }
             }

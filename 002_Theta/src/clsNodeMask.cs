@@ -134,18 +134,18 @@ namespace Theta
         {
             System.Collections.Generic.List<string> xml = new System.Collections.Generic.List<string>();
             xml.Add(string.Format("<Dimensions>{0},{1}</Dimensions>", this.xDimension, this.yDimension));
-            xml.Add(string.Format("<Scale>{0},{1}</Scale>", this.xScale, this.yScale));
-            xml.Add(string.Format("<Origin>{0},{1},{2}</Origin>", this.origin.X, this.origin.Y, this.origin.Z));
-            xml.Add(string.Format("<Normal>{0},{1},{2}</Normal>",this.normal.X,this.normal.Y,this.normal.Z));
-            xml.Add(string.Format("<Up>{0},{1},{2}</Up>", this.up.X, this.up.Y, this.up.Z));
+            xml.Add(string.Format(System.Globalization.CultureInfo.InvariantCulture, "<Scale>{0},{1}</Scale>", this.xScale, this.yScale));
+            xml.Add(string.Format(System.Globalization.CultureInfo.InvariantCulture, "<Origin>{0},{1},{2}</Origin>", this.origin.X, this.origin.Y, this.origin.Z));
+            xml.Add(string.Format(System.Globalization.CultureInfo.InvariantCulture, "<Normal>{0},{1},{2}</Normal>",this.normal.X,this.normal.Y,this.normal.Z));
+            xml.Add(string.Format(System.Globalization.CultureInfo.InvariantCulture, "<Up>{0},{1},{2}</Up>", this.up.X, this.up.Y, this.up.Z));
 
             switch (this.type)
             {
                 case MaskType.Rect:
-                    xml.Add(string.Format("<Mask type=\"Rect\">{0},{1}</Mask>",this.ddata[0],this.ddata[1]));
+                    xml.Add(string.Format(System.Globalization.CultureInfo.InvariantCulture, "<Mask type=\"Rect\">{0},{1}</Mask>",this.ddata[0],this.ddata[1]));
                     break;
                 case MaskType.Cyl:
-                    xml.Add(string.Format("<Mask type=\"Cyl\">{0}</Mask>", this.ddata[0]));
+                    xml.Add(string.Format(System.Globalization.CultureInfo.InvariantCulture, "<Mask type=\"Cyl\">{0}</Mask>", this.ddata[0]));
                     break;
             }
 
@@ -185,26 +185,26 @@ namespace Theta
                     case "Scale":
                         s = node.InnerText;
                         vals = System.Text.RegularExpressions.Regex.Split(s, ",");
-                        xScale = System.Double.Parse(vals[0]);
-                        yScale = System.Double.Parse(vals[1]);
+                        xScale = System.Double.Parse(vals[0], System.Globalization.CultureInfo.InvariantCulture);
+                        yScale = System.Double.Parse(vals[1], System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "Origin":
                         s = node.InnerText;
                         vals = System.Text.RegularExpressions.Regex.Split(s, ",");
-                        origin = new clsPoint3D(System.Double.Parse(vals[0]), System.Double.Parse(vals[1]),
-                                                System.Double.Parse(vals[2]));
+                        origin = new clsPoint3D(System.Double.Parse(vals[0], System.Globalization.CultureInfo.InvariantCulture), System.Double.Parse(vals[1], System.Globalization.CultureInfo.InvariantCulture),
+                                                System.Double.Parse(vals[2], System.Globalization.CultureInfo.InvariantCulture));
                         break;
                     case "Normal":
                         s = node.InnerText;
                         vals = System.Text.RegularExpressions.Regex.Split(s, ",");
-                        normal = new clsVector3D(System.Double.Parse(vals[0]), System.Double.Parse(vals[1]),
-                                                System.Double.Parse(vals[2]));
+                        normal = new clsVector3D(System.Double.Parse(vals[0], System.Globalization.CultureInfo.InvariantCulture), System.Double.Parse(vals[1], System.Globalization.CultureInfo.InvariantCulture),
+                                                System.Double.Parse(vals[2], System.Globalization.CultureInfo.InvariantCulture));
                         break;
                     case "Up":
                         s = node.InnerText;
                         vals = System.Text.RegularExpressions.Regex.Split(s, ",");
-                        up = new clsVector3D(System.Double.Parse(vals[0]), System.Double.Parse(vals[1]),
-                                              System.Double.Parse(vals[2]));
+                        up = new clsVector3D(System.Double.Parse(vals[0], System.Globalization.CultureInfo.InvariantCulture), System.Double.Parse(vals[1], System.Globalization.CultureInfo.InvariantCulture),
+                                              System.Double.Parse(vals[2], System.Globalization.CultureInfo.InvariantCulture));
                         break;
                     case "Mask":
                         // The mask type is taken from the first attribute only, so the type
@@ -214,11 +214,11 @@ namespace Theta
                             case "Rect":
                                 s = node.InnerText;
                                 vals = System.Text.RegularExpressions.Regex.Split(s, ",");
-                                maskNode = LoadRect(ID, System.Double.Parse(vals[0]), System.Double.Parse(vals[1]));
+                                maskNode = LoadRect(ID, System.Double.Parse(vals[0], System.Globalization.CultureInfo.InvariantCulture), System.Double.Parse(vals[1], System.Globalization.CultureInfo.InvariantCulture));
                                 break;
                             case "Cyl":
                                 s = node.InnerText;
-                                maskNode = LoadCyl(ID, System.Double.Parse(s));
+                                maskNode = LoadCyl(ID, System.Double.Parse(s, System.Globalization.CultureInfo.InvariantCulture));
                                 break;
                         }
                         break;
