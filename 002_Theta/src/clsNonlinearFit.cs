@@ -402,13 +402,13 @@ namespace Theta
                             }
                         }
 
-                        // The centre guesses stored here are sample indices, not x values, so they
-                        // agree with x only when x equals the index.
+                        // The centre guesses stored here are the x values of the highest sample
+                        // on each side of the mean.
                         variables.SetElement(0, 0, yMin1);
-                        variables.SetElement(1, 0, iMin1);
-                        variables.SetElement(2, 0, 0.5 * (mean - iMin1));
+                        variables.SetElement(1, 0, x[iMin1]);
+                        variables.SetElement(2, 0, 0.5 * (mean - x[iMin1]));
                         variables.SetElement(3, 0, yMin2);
-                        variables.SetElement(4, 0, iMin2);
+                        variables.SetElement(4, 0, x[iMin2]);
                         variables.SetElement(5, 0, 0.5 * iMin1 - mean);
 
 
@@ -520,7 +520,7 @@ namespace Theta
             // ∂/∂R1 and ∂/∂R2 are written in terms of Rp and R so the square roots are not
             // computed again.
             results[1] = (1 - Rp / R);
-            results[2] = (-1 + variables[1] / Math.Sqrt(variables[1] * variables[1] - Math.Pow((r * Math.Sin(theta - variables[2])), 2))) * Rp / R;
+            results[2] = (1 - variables[1] / Math.Sqrt(variables[1] * variables[1] - Math.Pow((r * Math.Sin(theta - variables[2])), 2))) * Rp / R;
             results[3] = 0.5 * (variables[1] - variables[0]) * r * r * Math.Sin(2 * (theta - variables[2])) / (Math.Sqrt(variables[1] * variables[1] - Math.Pow((r * Math.Sin(theta - variables[2])), 2)) * R);
             results[4] = x;
             results[5] = y;
