@@ -445,7 +445,7 @@ namespace Theta {
          for (int i = 0; i < 4; i++) {
             n2 += a[i] * val / (val - a[i + 4]);
          }
-         return Math.Sqrt(1 + n2 * val);
+         return Math.Sqrt(1 + n2);
       }
       private double Sellmeier4Equation(double lambda) {
          if (lambda == 0)
@@ -465,7 +465,7 @@ namespace Theta {
          for (int i = 0; i < 5; i++) {
             n2 += a[i] * val / (val - a[i + 5]);
          }
-         return Math.Sqrt(n2 * val + 1);
+         return Math.Sqrt(n2 + 1);
       }
       private double Sellmeier6Equation(double lambda) {
          if (lambda == 0)

@@ -82,5 +82,17 @@ namespace Theta.Tests
             Assert.Equal(expected, air.RefractiveIndex(LambdaD, true), 12);
             Assert.Equal(1.0, air.RefractiveIndex(LambdaD, false));
         }
+
+        [Fact]
+        public void Sellmeier3And5_GiveTheSellmeierIndexOfNBK7()
+        {
+            // n^2 - 1 = sum K_i l^2/(l^2 - L_i); SCHOTT N-BK7 K and L (um^2) give nd = 1.51680.
+            var m = new clsOpticalMaterial { Units = "um", DispersionFormula = DispersionFormulaType.Sellmeier3,
+                A = new[] { 1.03961212, 0.231792344, 1.01046945, 0, 0.00600069867, 0.0200179144, 103.560653, 0 } };
+            Assert.Equal(1.51680, m.RefractiveIndex(LambdaD), 5);
+            m.DispersionFormula = DispersionFormulaType.Sellmeier5;
+            m.A = new[] { 1.03961212, 0.231792344, 1.01046945, 0, 0, 0.00600069867, 0.0200179144, 103.560653, 0, 0 };
+            Assert.Equal(1.51680, m.RefractiveIndex(LambdaD), 5);
+        }
     }
 }
