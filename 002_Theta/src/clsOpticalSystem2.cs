@@ -266,8 +266,8 @@ namespace Theta{
                 // The start point is backed off from the entrance pupil by at least 100, or placed
                 // 10 past the pupil if the pupil lies beyond that.
                 double zo = 100;
-                double xo = rhox * this.apertureStop.StopAperture.SemiDiameter;
-                double yo = rhoy * this.apertureStop.StopAperture.SemiDiameter;
+                double xo = rhox * this.gaussianProperties.EntrancePupil.SemiDiameter;
+                double yo = rhoy * this.gaussianProperties.EntrancePupil.SemiDiameter;
                 double exPupPosition = this.gaussianProperties.EntrancePupilPosition.Z;
                 if (exPupPosition > zo) {
                     zo = exPupPosition + 10;
