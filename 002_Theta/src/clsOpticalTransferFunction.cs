@@ -171,19 +171,19 @@ namespace Theta
                     case mtfProfileType.verticalCrossSectionMTF:
                         x = (i - N / 2) * scale;
                         if (Math.Abs(x) <= maxRadius_cycPerDeg)
-                            profile.Add(new clsPoint2D(x, mtf[N / 2, N - 1 - i]));
+                            profile.Add(new clsPoint2D(x, mtf[N / 2, (2 * (N / 2) + N - i) % N]));
                         break;
                     case mtfProfileType.horizontalRadialSectionMTF:
                         // Radial sections start at the center; once i reaches N/2 the index leaves
-                        // the grid, so maxRadius must stop them before that.
+                        // the grid, so i is kept below N/2.
                         x = i * scale;
-                        // The Abs(x) >= 0 test is always true; only the upper bound filters.
-                        if (Math.Abs(x) >= 0 && Math.Abs(x) < maxRadius_cycPerDeg)
+                        // The Abs(x) >= 0 test is always true; the upper bound and i filter.
+                        if (i < N / 2 && Math.Abs(x) >= 0 && Math.Abs(x) < maxRadius_cycPerDeg)
                             profile.Add(new clsPoint2D(x, mtf[i + N / 2, N / 2]));
                         break;
                     case mtfProfileType.verticalRadialSectionMTF:
                         x = i * scale;
-                        if (Math.Abs(x) >= 0 && Math.Abs(x) < maxRadius_cycPerDeg)
+                        if (i < N / 2 && Math.Abs(x) >= 0 && Math.Abs(x) < maxRadius_cycPerDeg)
                             profile.Add(new clsPoint2D(x, mtf[N / 2, N / 2 - i]));
                         break;
                     case mtfProfileType.horizontalCrossSectionPTF:
@@ -194,27 +194,25 @@ namespace Theta
                     case mtfProfileType.verticalCrossSectionPTF:
                         x = (i - N / 2) * scale;
                         if (Math.Abs(x) <= maxRadius_cycPerDeg)
-                            profile.Add(new clsPoint2D(x, ptf[N / 2, N - 1 - i]));
+                            profile.Add(new clsPoint2D(x, ptf[N / 2, (2 * (N / 2) + N - i) % N]));
                         break;
                     case mtfProfileType.horizontalRadialSectionPTF:
                         x = i * scale;
-                        if (Math.Abs(x) >= 0 && Math.Abs(x) < maxRadius_cycPerDeg)
+                        if (i < N / 2 && Math.Abs(x) >= 0 && Math.Abs(x) < maxRadius_cycPerDeg)
                             profile.Add(new clsPoint2D(x, ptf[i + N / 2, N / 2]));
                         break;
                     case mtfProfileType.verticalRadialSectionPTF:
                         x = i * scale;
-                        if (Math.Abs(x) >= 0 && Math.Abs(x) < maxRadius_cycPerDeg)
+                        if (i < N / 2 && Math.Abs(x) >= 0 && Math.Abs(x) < maxRadius_cycPerDeg)
                             profile.Add(new clsPoint2D(x, ptf[N / 2, N / 2 - i]));
                         break;
 
                     case mtfProfileType.horizontalRadialRealPartOTF:
                         x = i * scale;
-                        if (Math.Abs(x) >= 0 && Math.Abs(x) < maxRadius_cycPerDeg)
+                        if (i < N / 2 && Math.Abs(x) >= 0 && Math.Abs(x) < maxRadius_cycPerDeg)
                         {
-                            // Always reads the first wavelength's OTF whatever wavelength was
-                            // asked for, and takes a vertical line even though the case is named
-                            // horizontal.
-                            double y = otf[0][N / 2, N / 2 - i].RealPart;
+                            // Reads the requested wavelength's OTF along the horizontal line.
+                            double y = otf[ind][i + N / 2, N / 2].RealPart;
                             profile.Add(new clsPoint2D(x, y));
                         }
                         break;

@@ -65,6 +65,37 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void RealPartOtfProfile_ReadsTheRequestedWavelength()
+        {
+            // A clear circular pupil has a real, non-negative OTF, so at each wavelength the
+            // real-part profile equals the MTF profile; at 1100 nm the cutoff is half that at 550.
+            var otf = new clsOpticalTransferFunction(Circular(3.0, 64, 550, 1100));
+            List<clsPoint2D> mtf = otf.Profile(1100, mtfProfileType.horizontalRadialSectionMTF);
+            List<clsPoint2D> re = otf.Profile(1100, mtfProfileType.horizontalRadialRealPartOTF);
+            Assert.Equal(mtf.Count, re.Count);
+            for (int i = 0; i < mtf.Count; i++)
+                Assert.Equal(mtf[i].Y, re[i].Y, 9);
+        }
+
+        [Fact]
+        public void VerticalPsfSections_MatchTheHorizontalOnesForACircularPupil()
+        {
+            // The Airy pattern is rotationally symmetric, so vertical sections read the same
+            // values at the same radii as the horizontal ones, peak at r = 0.
+            var psf = new clsPointSpreadFunction(Circular(1.5, 64, 550));
+            var pairs = new[] {
+                new[] { psfProfileType.horizontalRadialSection_Intensity, psfProfileType.verticalRadialSection_Intensity },
+                new[] { psfProfileType.horizontalCrossSection_Amplitude, psfProfileType.verticalCrossSection_Amplitude } };
+            foreach (var pair in pairs)
+            {
+                List<clsPoint2D> h = psf.Profile(550, pair[0]), v = psf.Profile(550, pair[1]);
+                Assert.Equal(h.Count, v.Count);
+                for (int i = 0; i < h.Count; i++)
+                    Assert.Equal(h[i].Y, v[i].Y, 9);
+            }
+        }
+
+        [Fact]
         public void Defocus_LowersThePeakByTheSincSquaredStrehlRatio()
         {
             // W20 = V r^2 / 2 (um for V in D and r in mm): 0.25 D over a 3 mm pupil is 0.28125 um,
