@@ -317,6 +317,17 @@ namespace Theta {
                             sb.Append("\r\n");
                         }
                         meritValue = this.MeritFunction();
+                        if (Double.IsNaN(meritValue) || meritValue > mitemp) {
+                            for (int j = 0; j < nVars; j++) {
+                                double v = this.variables[j].GetValue(this.opticalSystem);
+                                this.variables[j].SetValue(this.opticalSystem, v + phi.GetElement(j, 0));
+                            }
+                            for (int k = 0; k < this.solves.Count; k++) {
+                                this.solves[k].UpdateSolve(this.opticalSystem);
+                            }
+                            meritValue = this.MeritFunction();
+                            iter = iterations;
+                        }
                     }
                 }
             }
