@@ -17,7 +17,7 @@ namespace Theta
     public class clsPseudoZernikeZernike
     {
         /// <summary>
-        /// This field and the fields below it are never filled from the constructor arguments.
+        /// This field and the fields below it are filled from the constructor arguments.
         /// </summary>
         List<clsPoint2D> fieldCoordinates;
         List<clsPoint2D> pupilCoordiantes;
@@ -32,20 +32,20 @@ namespace Theta
         }
 
         /// <summary>
-        /// The arguments for coordinates and z are not copied. Only order, maxh and maxr are
-        /// stored, and the lists start empty.
+        /// The arguments for coordinates and z are copied into new lists, and order, maxh and
+        /// maxr are stored.
         /// </summary>
         public clsPseudoZernikeZernike(List<clsPoint2D> realFieldCoordinates, double maxh, List<clsPoint2D> realPupilCoordinates,
             double maxr, List<double> z, int order)
         {
             this.order = order;
-            this.fieldCoordinates = new List<clsPoint2D>();
-            this.pupilCoordiantes = new List<clsPoint2D>();
-            this.z = new List<double>();
+            this.fieldCoordinates = new List<clsPoint2D>(realFieldCoordinates);
+            this.pupilCoordiantes = new List<clsPoint2D>(realPupilCoordinates);
+            this.z = new List<double>(z);
             this.maxh = maxh;
             this.maxr = maxr;
 
-            // z is empty at this point, so FitPZZ works with zero rows.
+            // FitPZZ works with one row per sample of z.
             this.FitPZZ();
         }
 
@@ -350,10 +350,10 @@ namespace Theta
                                 double thetaq = Math.Atan2(qy_Normal, qx_Normal);
                                 // Uses m for both the pupil and the field term.
                                 current[col, row] = clsPseudoZernikeZernike.PZZ(n, m, np, m, hy, qphi, qr, thetaq);
-                                // For m != 0, the (-m, -m) product is subtracted, combining the
+                                // For m != 0, the (-m, -m) product is added, combining the
                                 // cosine and sine products into one term per pixel.
                                 if (m != 0)
-                                    current[col, row] -= clsPseudoZernikeZernike.PZZ(n, -m, np, -m, hy, qphi, qr, thetaq);
+                                    current[col, row] += clsPseudoZernikeZernike.PZZ(n, -m, np, -m, hy, qphi, qr, thetaq);
 
                             }
                             else

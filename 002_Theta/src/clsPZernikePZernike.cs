@@ -222,10 +222,10 @@ namespace Theta
                             {
                                 double thetaq = Math.Atan2(qy_Normal, qx_Normal);
                                 // m is used for both terms. For m != 0, the (-m, -m) product is
-                                // subtracted below.
+                                // added below.
                                 current[col, row] = PZZ(n, m, np, m, hy, qphi, qr, thetaq);
                                 if (m != 0)
-                                    current[col, row] -= PZZ(n, -m, np, -m, hy, qphi, qr, thetaq);
+                                    current[col, row] += PZZ(n, -m, np, -m, hy, qphi, qr, thetaq);
 
                             }
                             else
