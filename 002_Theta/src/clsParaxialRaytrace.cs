@@ -198,9 +198,9 @@ namespace Theta {
                     break;
                 case FieldType.ObjectHeight:
                     if (system.HasFiniteObjectDistance) {
-                        // MaxField times pi/180; this branch reads objDist before any assignment
-                        // in this switch, so objDist is still 0 here.
-                        double nu0 = 0.017453292519943295 * system.Fields.MaxField / objDist;
+                        // Aims from object height MaxField at the entrance pupil centre, objDist away.
+                        objDist = system.GetThickness(0, 1) + enPupil;
+                        double nu0 = -system.Fields.MaxField / objDist;
 
                         weight = GetWeights(refR1, refR2, 0, system.Fields.MaxField, n[0] * nu0);
                         finiteChiefRay = Scale(weight[0], refR1, weight[1], refR2);
@@ -211,17 +211,21 @@ namespace Theta {
                     }
                     break;
                 case FieldType.ParaxialImageAngle:
-                    // A finite object leaves chiefRay as the unfilled array allocated above.
+                    // For a finite object the scaled ray also serves as the finite chief ray.
                     if (!system.HasFiniteObjectDistance) {
                         weight[0] = tanAng / altChiefRay[system.Surfaces.Count - 1].u;
                         weight[1] = 0.0;
                         chiefRay = Scale(weight[0], altChiefRay, weight[1], refR2);
+                    } else {
+                        chiefRay = Scale(tanAng / altChiefRay[system.Surfaces.Count - 1].u, altChiefRay, 0.0, refR2);
+                        finiteChiefRay = chiefRay;
                     }
                     break;
                 case FieldType.ParaxialImageHeight:
                     weight[0] = system.Fields.MaxField / altChiefRay[system.Surfaces.Count - 1].y;
                     weight[1] = 0.0;
                     chiefRay = Scale(weight[0], altChiefRay, weight[1], refR2);
+                    if (system.HasFiniteObjectDistance) finiteChiefRay = chiefRay;
                     break;
             }
 
@@ -259,7 +263,8 @@ namespace Theta {
                     semiDiam = marginalRay[1].y;
 
                     if (system.HasFiniteObjectDistance) {
-                        objNA = semiDiam / (objDist + enPupil);
+                        objDist = system.GetThickness(0, 1) + enPupil;
+                        objNA = semiDiam / objDist;
 
                         weight = GetWeights(refR1, refR2, 0, 0.0, objNA);
                         finiteMarginalRay = Scale(weight[0], refR1, weight[1], refR2);
@@ -287,7 +292,8 @@ namespace Theta {
                     marginalRay = Scale(weight[0], refR1, weight[1], refR2);
 
                     if (system.HasFiniteObjectDistance) {
-                        objNA = semiDiam / (objDist + enPupil);
+                        objDist = system.GetThickness(0, 1) + enPupil;
+                        objNA = semiDiam / objDist;
 
                         weight = GetWeights(refR1, refR2, 0, 0.0, objNA);
                         finiteMarginalRay = Scale(weight[0], refR1, weight[1], refR2);
@@ -304,6 +310,7 @@ namespace Theta {
                     weight = new double[] { k, 0.0 };
                     finiteMarginalRay = Scale(weight[0], finiteMarginalRay, weight[1], refR2);
 
+                    if (system.HasFiniteObjectDistance) objDist = system.GetThickness(0, 1) + enPupil;
                     semiDiam = finiteMarginalRay[apertureStopIndex].u * objDist;
                     weight = new double[] { semiDiam, 0.0 };
                     marginalRay = Scale(weight[0], refR1, weight[1], refR2);

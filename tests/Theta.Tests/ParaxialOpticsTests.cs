@@ -101,6 +101,27 @@ namespace Theta.Tests
             Assert.Equal(f / 16.0, sys.ApertureStop.StopAperture.SemiDiameter, 9);
         }
 
+        [Theory]
+        [InlineData(FieldType.ParaxialImageAngle)]
+        [InlineData(FieldType.ObjectHeight)]
+        public void FiniteObject_ChiefRayCrossesTheAxisAtTheStop(FieldType type)
+        {
+            // Object 195 mm before a stop of 2 mm semi-diameter, then the biconvex BK7 singlet.
+            var air = new clsOpticalMaterial(OpticalMaterialName.Air);
+            var bk7 = new clsOpticalMaterial(OpticalMaterialName.BK7);
+            var surfaces = new List<clsOpticalSurface> { Plane(-200, air), Plane(-5, air), Sphere(0, 50, air, bk7), Sphere(10, -50, bk7, air), Plane(80, air) };
+            var fields = new clsFieldGroup(type);
+            fields.Fields.Add(new clsPoint2D(0, 2));
+            fields.Weights.Add(1.0);
+            var stop = new clsApertureStop(new clsAperture(2), 1, ApertureStopType.EntrancePupil);
+            stop.TargetValue = 4;
+            var sys = new clsOpticalSystem2(surfaces, fields, new clsWavelengthGroup(standardWavelengths.nd), stop);
+            var chief = new clsParaxialRaytrace(sys).FiniteChiefRay;
+            Assert.Equal(0.0, chief[1].y, 9);
+            if (type == FieldType.ObjectHeight) Assert.Equal(2.0, chief[0].y, 9);
+            else Assert.Equal(Math.Tan(2 * Math.PI / 180), chief[4].u, 9);
+        }
+
         [Fact]
         public void ObjectHeightFieldWithTheObjectAtInfinity_IsRefused()
         {
