@@ -23,8 +23,7 @@ namespace Theta
             for (int i = 0; i < 4; i++) {
                 this.coefs[i] = coefficients[i];
             }
-            // Origin is not derived from the coefficients here, so it stays null after this
-            // constructor.
+            // Origin is derived from the coefficients as the point of the plane nearest (0,0,0).
             this.CalculateNormalandOrigin();
         }
 
@@ -85,6 +84,8 @@ namespace Theta
         private void CalculateNormalandOrigin() {
             this.unitNormal = new clsVector3D(this.coefs[0], this.coefs[1], this.coefs[2]);
             this.unitNormal = clsVector3D.UnitVector(this.unitNormal);            
+            double n2 = this.coefs[0] * this.coefs[0] + this.coefs[1] * this.coefs[1] + this.coefs[2] * this.coefs[2];
+            this.origin = new clsPoint3D(-this.coefs[3] * this.coefs[0] / n2, -this.coefs[3] * this.coefs[1] / n2, -this.coefs[3] * this.coefs[2] / n2);
         }
 
     }
