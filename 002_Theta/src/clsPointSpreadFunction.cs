@@ -464,19 +464,18 @@ namespace Theta
                         r = (-N / 2 + i) * scale;
                         if (Math.Abs(r) <= maxRadius_arcMin)
                         {
-                            // The vertical index is reversed (N - 1 - i), so rows run opposite to
-                            // the horizontal section. With r = 0 this reads row N - 1 - N/2, which
-                            // sits one pixel off the centre row when N is even.
-                            profile.Add(new clsPoint2D(r, psft[N / 2, N - 1 - i]));
+                            // The vertical index is mirrored about the centre row N/2, so rows run
+                            // opposite to the horizontal section and r = 0 reads the centre row.
+                            // For even N the far edge sample wraps to row 0.
+                            profile.Add(new clsPoint2D(r, psft[N / 2, (2 * (N / 2) + N - i) % N]));
                         }
                         break;
                     //Radial horizontal section (y=0-x plane) of the intensity of the point spread
                     case psfProfileType.horizontalRadialSection_Intensity:
-                        // Radial sections walk outward from the centre, and the strict < limit
-                        // stops i before i + N/2 reaches N, provided maxRadius is no more than
-                        // N/2·scale.
+                        // Radial sections walk outward from the centre, and i is kept below N/2
+                        // so that i + N/2 stays inside the grid.
                         r = i * scale;
-                        if (Math.Abs(r) >= 0 && Math.Abs(r) < maxRadius_arcMin)
+                        if (i < N / 2 && Math.Abs(r) >= 0 && Math.Abs(r) < maxRadius_arcMin)
                         {
                             profile.Add(new clsPoint2D(r, (double)(psft[i + N / 2, N / 2])));
                         }
@@ -484,11 +483,11 @@ namespace Theta
                     //Radial vertical section (x=0-y plane) of the intensity of the point spread
                     case psfProfileType.verticalRadialSection_Intensity:
                         r = i * scale;
-                        if (Math.Abs(r) >= 0 && Math.Abs(r) < maxRadius_arcMin)
+                        if (i < N / 2 && Math.Abs(r) >= 0 && Math.Abs(r) < maxRadius_arcMin)
                         {
-                            // Vertical radial samples step from N/2 - 1 downwards, so r = 0 reads
-                            // the row next to the centre rather than the centre itself.
-                            profile.Add(new clsPoint2D(r, psft[N / 2, N / 2 - 1 - i]));
+                            // Vertical radial samples step from N/2 downwards, so r = 0 reads
+                            // the centre row itself.
+                            profile.Add(new clsPoint2D(r, psft[N / 2, N / 2 - i]));
                         }
                         break;
 
@@ -508,13 +507,13 @@ namespace Theta
                         r = (-N / 2 + i) * scale;
                         if (Math.Abs(r) <= maxRadius_arcMin)
                         {
-                            profile.Add(new clsPoint2D(r, Math.Sqrt(psft[N / 2, N - 1 - i])));
+                            profile.Add(new clsPoint2D(r, Math.Sqrt(psft[N / 2, (2 * (N / 2) + N - i) % N])));
                         }
                         break;
                     //Radial horizontal section (y=0-x plane) of the amplitude of the point spread
                     case psfProfileType.horizontalRadialSection_Amplitude:
                         r = i * scale;
-                        if (Math.Abs(r) >= 0 && Math.Abs(r) < maxRadius_arcMin)
+                        if (i < N / 2 && Math.Abs(r) >= 0 && Math.Abs(r) < maxRadius_arcMin)
                         {
                             profile.Add(new clsPoint2D(r, Math.Sqrt(psft[i + N / 2, N / 2])));
                         }
@@ -522,9 +521,9 @@ namespace Theta
                     //Radial vertical section (x=0-y plane) of the amplitude of the point spread
                     case psfProfileType.verticalRadialSection_Amplitude:
                         r = i * scale;
-                        if (Math.Abs(r) >= 0 && Math.Abs(r) < maxRadius_arcMin)
+                        if (i < N / 2 && Math.Abs(r) >= 0 && Math.Abs(r) < maxRadius_arcMin)
                         {
-                            profile.Add(new clsPoint2D(r, Math.Sqrt(psft[N / 2, N / 2 - 1 - i])));
+                            profile.Add(new clsPoint2D(r, Math.Sqrt(psft[N / 2, N / 2 - i])));
                         }
                         break;
                 }
