@@ -40,16 +40,20 @@ namespace Theta
             ptrSize = IntPtr.Size;
 
             // Get installation locations
+            if (ptrSize == 4)
+                path = folders.ProgramFilesPath + pathSuffix;
+            if (ptrSize == 8)
+                path = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + pathSuffix;
+
             if (!allUsers) // By default, all users are equal.  This makes them as un-equal as possible
             {
-                if (ptrSize == 4)
-                    path = folders.ProgramFilesPath + pathSuffix;
-                if (ptrSize == 8)
-                    path = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + pathSuffix;
-
                 // The suffix is joined by plain concatenation, so any separators must already be
                 // part of the strings.
                 appDataPath = folders.ApplicationData + appDataPathSuffix;
+            }
+            else
+            {
+                appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + appDataPathSuffix;
             }
 
             // Abort if the specified path does not exist
