@@ -40,8 +40,8 @@ namespace Theta
         private clsPoint2D nearReferencePoint;
         private List<clsPoint3D> points;
         /// <summary>
-        /// This is the order used when a case does not set its own. Because the field is never
-        /// reset, it persists across Load calls on the same instance.
+        /// This is the order used when a case does not set its own. The catalogue Load resets it
+        /// to 12 before choosing a case; otherwise it persists across Load calls on the same instance.
         /// </summary>
         private int defaultOrder = 12;
 
@@ -228,10 +228,10 @@ namespace Theta
 		{
 			int dim = 0;
 			double[] data = null;
+			this.defaultOrder = 12;
 			// Each case sets the grid size, the sag table and the lens parameters. A case that
-			// does not assign defaultOrder keeps whatever value the field already holds. That is
-			// 12 on a new instance, or the order left behind by an earlier Load on the same
-			// instance. Fields a case does not touch carry over the same way.
+			// does not assign defaultOrder uses 12, set just above. Other fields a case does not
+			// touch carry over from an earlier Load on the same instance.
 			switch (pal)
 			{
 				case PALnumber.US04055379_26:
@@ -612,9 +612,9 @@ namespace Theta
 				case PALnumber.US07125118_9:
 					dim=15; data = new double[] {
 						-9999,	-9999,	-9999,	-9999,	-9999,	-9999,	-9999,	6.91,	-9999,	-9999,	-9999,	-9999,	-9999,	-9999,	-9999,
-						-9999,	-9999,	-9999,	-9999,	4.02,	4.07,	4.39,	4.99,	5.88,	7.07,	8.58,	0,	-9999,	-9999,	-9999,
+						-9999,	-9999,	-9999,	-9999,	4.02,	4.07,	4.39,	4.99,	5.88,	7.07,	8.58,	-9999,	-9999,	-9999,	-9999,
 						-9999,	-9999,	-9999,	3.18,	2.84,	2.77,	2.95,	3.42,	4.16,	5.19,	6.53,	8.19,	-9999,	-9999,	-9999,
-						-9999,	-9999,	3.14,	2.42,	1.96,	1.76,	1.83,	2.16,	2.77,	3.66,	4.85,	6.33,	8.14,	0,	-9999,
+						-9999,	-9999,	3.14,	2.42,	1.96,	1.76,	1.83,	2.16,	2.77,	3.66,	4.85,	6.33,	8.14,	-9999,	-9999,
 						-9999,	3.89,	2.78,	1.94,	1.37,	1.05,	0.99,	1.21,	1.69,	2.45,	3.49,	4.83,	6.47,	8.43,	-9999,
 						-9999,	3.92,	2.69,	1.74,	1.04,	0.61,	0.44,	0.53,	0.9,	1.53,	2.45,	3.64,	5.12,	6.92,	-9999,
 						-9999,	4.21,	2.85,	1.78,	0.98,	0.43,	0.15,	0.13,	0.38,	0.89,	1.68,	2.73,	4.07,	5.70,	-9999,
