@@ -333,7 +333,7 @@ namespace Theta
                 for (int n = 0; n <= order; n++) {
                     for (int m = -n; m <= n; m += 2) {
                         Pnmsum = new clsComplex();
-                        for (int i = 0; i < NradialPoints; i++) {
+                        for (int i = 0; i < NradialPoints && (symmetry != PupilSymmetry.rotational || m == 0); i++) {
                             for (int k = 0; k < NazimuthalPoints; k++) {
                                 double th = theta[i,k];  
                                 clsComplex p = localPupilValue(rho[i], th);
@@ -382,10 +382,9 @@ namespace Theta
                         int ij = 0;
                         double re = 0;
                         double im = 0;
-                        // The loop runs for n < order, so the highest order fitted by FitPupil (n
-                        // = order) is not added back, and ij follows the same (n, m) order as the
-                        // fit.
-                        for (int n = 0; n < order; n++) {
+                        // The loop runs for n <= order, covering every order fitted by FitPupil,
+                        // and ij follows the same (n, m) order as the fit.
+                        for (int n = 0; n <= order; n++) {
                             for (int m = -n; m <= n; m += 2) {
                                 double r = clsZernike.Rnm(n, m, rho);
                                 clsComplex c = clsComplex.Multiply(bnm[ij], new clsComplex(Math.Cos(m * phi), Math.Sin(m * phi)));
@@ -503,11 +502,10 @@ namespace Theta
             }
             else {
                 // The azimuth of each ring is shifted by a fraction (i-1)/(Nr-1) of a step, so
-                // rings do not line up radially. With one radial point this divides 0 by 0 and
-                // gives NaN.
+                // rings do not line up radially. With one radial point there is no shift.
                 for (int i = 1; i <= NradialPoints; i++) {
                     for (int j = 1; j <= NazimuthalPoints; j++) {
-                        theta[i - 1, j - 1] = (j - 0.5 + (i - 1.0) / (NradialPoints - 1.0)) * 2.0 *
+                        theta[i - 1, j - 1] = (j - 0.5 + (NradialPoints > 1 ? (i - 1.0) / (NradialPoints - 1.0) : 0.0)) * 2.0 *
                             Math.PI / NazimuthalPoints;
                     }
                 }
