@@ -2492,10 +2492,10 @@ namespace Theta
                // Triangle interpolation within a cell: the diagonal splits it, and t2 > t1 picks
                // which corner pair supplies the slope.
                if (t2 > t1)
-                   d += t1 * (sag[iupper, jupper] - sag[ilower, jlower]) +
-                       t2 * (sag[iupper, jlower] - sag[ilower, jlower]);
+                   d += t2 * (sag[iupper, jlower] - sag[ilower, jlower]) +
+                       t1 * (sag[iupper, jupper] - sag[iupper, jlower]);
                else
-                   d += t1 * (sag[iupper, jupper] - sag[ilower, jlower]) +
+                   d += t1 * (sag[ilower, jupper] - sag[ilower, jlower]) +
                        t2 * (sag[iupper, jupper] - sag[ilower, jupper]);
 
                 // Sag in mm is scaled by the index step of 1.4906 minus 1 to give optical path,
@@ -4201,8 +4201,8 @@ namespace Theta
                     magn = lambda[wave]*0.0005/Math.PI;
                     break;
                 case pupilPhaseUnits.mm:
-                    // This factor is 0.01 times the micron value, not 0.001.
-                    magn = 0.01*lambda[wave]*0.0005/Math.PI;
+                    // This factor is 0.001 times the micron value.
+                    magn = 0.001*lambda[wave]*0.0005/Math.PI;
                     break;
                 case pupilPhaseUnits.waves:
                     magn = (0.5)/Math.PI;
@@ -4229,16 +4229,16 @@ namespace Theta
                         output.Add(new clsPoint2D(r, magn * grad[N / 2, N-1-i]));
                         break;
                     case pupilProfileType.horizontalRadialSection:
-                        // Radial sections take i from 0 to N-1, but only r below maxRadius is
-                        // read. A maxRadius above (N/2)*scale would index past the array.
+                        // Radial sections take i from 0 to N-1, but only r below maxRadius and i
+                        // below N/2 are read.
                         r = (i) * scale[wave];
-                        if (Math.Abs(r) >= 0  && Math.Abs(r) < maxRadius_mm)
+                        if (i < N / 2 && Math.Abs(r) >= 0  && Math.Abs(r) < maxRadius_mm)
                             output.Add(new clsPoint2D(r, magn * grad[i + N / 2, N / 2]));
                         break;
                     case pupilProfileType.verticalRadialSection:
                         r = (i) * scale[wave];
-                        if (Math.Abs(r) >= 0  && Math.Abs(r) < maxRadius_mm)
-                            output.Add(new clsPoint2D(r, magn * grad[N / 2, N / 2 - 1 - i]));
+                        if (i < N / 2 && Math.Abs(r) >= 0  && Math.Abs(r) < maxRadius_mm)
+                            output.Add(new clsPoint2D(r, magn * grad[N / 2, N / 2 - i]));
                         break;
                 }
             }

@@ -187,5 +187,17 @@ namespace Theta.Tests
             double d = Math.Sqrt(Math.Pow(0.3 * Math.Cos(0.4), 2) + Math.Pow(0.3 * Math.Sin(0.4) - 0.3, 2));
             Assert.Equal(Math.Pow(clsSpecialFunctions.jn(1, 2 * Math.PI * d) / (Math.PI * d), 2), clsPSFExpansion.Reconstruct(new List<clsComplex>(tilt.Bnm), 0.3, 0.4), 5);
         }
+
+        [Fact]
+        public void PupilProfileInMillimetres_IsAThousandthOfTheMicronProfile()
+        {
+            // A phase of 2 pi rad is one wave: 0.55 um, i.e. 0.00055 mm, at 550 nm.
+            var pupil = new clsPupilFunction(new List<double> { 550 }, 550, 6, 16);
+            var phase = new double[16, 16];
+            for (int i = 0; i < 16; i++) for (int j = 0; j < 16; j++) phase[i, j] = 2 * Math.PI;
+            pupil.LoadPupil(new double[16, 16], phase);
+            Assert.Equal(0.55, pupil.Profile(550, pupilProfileType.horizontalCrossSection, pupilPhaseUnits.microns)[8].Y, 12);
+            Assert.Equal(0.00055, pupil.Profile(550, pupilProfileType.horizontalCrossSection, pupilPhaseUnits.mm)[8].Y, 12);
+        }
     }
 }
