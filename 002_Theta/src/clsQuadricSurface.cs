@@ -181,6 +181,12 @@ namespace Theta
                 {
                     //one of the two is pointing backwards. Always use the one that is in front
                     length = Math.Max(roots[0], roots[1]);
+                    if (length < 0)
+                    {
+                        //both points are behind the start of the ray
+                        length = double.PositiveInfinity;
+                        solutionExists = false;
+                    }
                 }
 
                 

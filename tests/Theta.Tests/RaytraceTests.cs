@@ -126,5 +126,14 @@ namespace Theta.Tests
             Assert.Equal(expected.Y, n.Y, 8);
             Assert.Equal(expected.Z, n.Z, 8);
         }
+
+        [Fact]
+        public void QuadricBehindTheRay_IsMissed()
+        {
+            // Sphere R = 10 through the origin; a ray starting at z = 30 going +z has both roots behind it.
+            var q = new clsQuadricSurface(new clsCoordinateSystem(), new double[] { 1, 1, 1, 0, 0, 0, 0, 0, -20, 0 });
+            var ray = q.Intersect(new clsRay(new clsVector3D(0, 0, 30), new clsVector3D(0, 0, 1)));
+            Assert.Equal(rayFailureType.MissedSurface, ray.FailureType);
+        }
     }
 }
