@@ -244,6 +244,10 @@ namespace Theta
         {
             clsRational result = null;
             BigInteger gcd = BigInteger.GreatestCommonDivisor(rational.numerator, rational.denominator);
+            if (gcd.IsZero)
+            {
+                gcd = BigInteger.One;
+            }
             BigInteger n = BigInteger.Divide(rational.numerator, gcd);
             BigInteger d = BigInteger.Divide(rational.denominator, gcd);
             int nsign = BigInteger.Compare(n, 0);
@@ -562,22 +566,22 @@ namespace Theta
             clsRational sum = new clsRational(1);
             clsRational x_power_N = clsRational.Copy(x);
             clsRational term = new clsRational(1);
-            while (term.DecimalValue  > new decimal(0.00000000000000000000000001)  && N < max_iterations)
+            while (BigInteger.Compare(BigInteger.Multiply(term.numerator, BigInteger.Pow(10, 26)), term.denominator) > 0 && N < max_iterations)
             {
                 clsRational reciprocal_factorial = new clsRational(BigInteger.One, clsRational.Factorial(N));
                 clsRational new_term = clsRational.Multiply(x_power_N, reciprocal_factorial);
                 sum = clsRational.Add(sum, new_term);
                 x_power_N = clsRational.Multiply(x_power_N, x);
                 N++;
-                // The loop test uses the magnitude of the running sum rather than the newest term,
-                // so for sums above the tolerance the loop runs until N reaches 70.
+                // The loop test uses the magnitude of the newest term; because the numerator sign
+                // is read after reduction, the denominator is positive here.
                 if (BigInteger.Compare(new_term.numerator, 0) > 0)
                 {
-                    term = clsRational.Copy(sum);
+                    term = clsRational.Copy(new_term);
                 }
                 else
                 {
-                    term = clsRational.Copy(clsRational.Negate(sum));
+                    term = clsRational.Copy(clsRational.Negate(new_term));
                 }
             } 
             return (sum);

@@ -66,6 +66,12 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void ExpOfANegativeArgument()
+        {
+            Assert.Equal(System.Math.Exp(-1), clsRational.Exp(new clsRational(-1)).DoubleValue, 13);
+        }
+
+        [Fact]
         public void DecimalMathMatchesDoubleMath()
         {
             Assert.Equal(System.Math.PI / 4, (double)clsMath.Atan(1.0M), 10);
