@@ -88,7 +88,7 @@ namespace Theta {
                             break;
                     }
 
-                    if (rays[i].FailureType != 0) {
+                    if (rays[i + 1] != null && rays[i + 1].FailureType != 0) {
                         i = opticalSurfaces.Count;
                     }
                 }
