@@ -1121,8 +1121,10 @@ namespace Theta
                         }
                     }
                     // The mean is over in-bounds disc pixels only. If a whole disc falls outside
-                    // the image, pixels is 0 and the division produces a non-number.
+                    // the image, pixels is 0 and the cone reads as 255, as in Training2.
                     double averageLuminance = total / pixels;
+                    if (pixels == 0)
+                        averageLuminance = 255;
                     X.SetElement(i, l, averageLuminance);
                 }
             }
