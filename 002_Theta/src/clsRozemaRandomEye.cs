@@ -219,6 +219,7 @@ namespace Theta
             // is a standard deviation of about 12.2 years.
             for (int i = 0; i < n; i++)
                 this.data[i] = this.mean[i] + corrVec.GetElement(i, 0);
+            this.age = this.data[0];
         }
 
         /// <summary>
