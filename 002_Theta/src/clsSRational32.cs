@@ -73,7 +73,7 @@ namespace Theta
             return (this.denominator.ToString());
         }
 
-        public string ToString()
+        public override string ToString()
         {
             string a = this.numerator.ToString();
             string b = this.denominator.ToString();
