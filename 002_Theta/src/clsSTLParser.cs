@@ -5,6 +5,7 @@ using System.Text;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Drawing;
+using System.Globalization;
 
 namespace Theta
 {
@@ -18,8 +19,8 @@ namespace Theta
 
         #region Constructors
         /// <summary>
-        /// The format is chosen from the first line alone: a file whose first line starts with
-        /// "solid" is parsed as text, anything else as binary.
+        /// A file whose first line starts with "solid" is parsed as text, unless its length
+        /// matches the binary layout for the facet count in its header; anything else is binary.
         /// </summary>
         public clsSTLParser(string filename)
         {
@@ -28,9 +29,19 @@ namespace Theta
             facets = new List<clsFacet>();
 
             FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
+            bool sizeMatchesBinary = false;
+            if (fs.Length >= 84)
+            {
+                byte[] head = new byte[84];
+                fs.Read(head, 0, 84);
+                uint count = BitConverter.ToUInt32(head, 80);
+                sizeMatchesBinary = (fs.Length == 84 + 50L * count);
+                fs.Position = 0;
+            }
             StreamReader sr = new StreamReader(fs);
-            // ReadLine returns null on an empty file, so StartsWith throws for a zero-length file.
-            if (sr.ReadLine().StartsWith("solid"))
+            // ReadLine returns null on an empty file, which is then treated as binary.
+            string firstLine = sr.ReadLine();
+            if (firstLine != null && firstLine.StartsWith("solid") && !sizeMatchesBinary)
             {
                 isAscii = true;
             }
@@ -179,9 +190,8 @@ namespace Theta
             while (!buffer.StartsWith("endsolid"))
             {
                 string[] splitLine = Regex.Split(buffer, " "); //Split according to space characters
-                // double.Parse uses the current culture, so under a culture with a comma decimal
-                // separator the dotted numbers do not parse.
-                clsVector3D normal = new clsVector3D(double.Parse(splitLine[2]), double.Parse(splitLine[3]), double.Parse(splitLine[4]));
+                // Numbers are parsed with the invariant culture, so dotted decimals parse everywhere.
+                clsVector3D normal = new clsVector3D(double.Parse(splitLine[2], CultureInfo.InvariantCulture), double.Parse(splitLine[3], CultureInfo.InvariantCulture), double.Parse(splitLine[4], CultureInfo.InvariantCulture));
                 buffer = sr.ReadLine();   //This line skips the third line in the file that indicates the outer loop is started
                 clsPoint3D[] vertices = new clsPoint3D[3];
                 for (int k = 0; k < 3; k++)
@@ -191,7 +201,7 @@ namespace Theta
                     buffer = clsStringMethods.RemoveLeadingSpaces(buffer);
                     splitLine = Regex.Split(buffer, " ");
                     // After "vertex" the three coordinates are at indexes 1 to 3.
-                    vertices[k] = new clsPoint3D(double.Parse(splitLine[1]), double.Parse(splitLine[2]), double.Parse(splitLine[3]));
+                    vertices[k] = new clsPoint3D(double.Parse(splitLine[1], CultureInfo.InvariantCulture), double.Parse(splitLine[2], CultureInfo.InvariantCulture), double.Parse(splitLine[3], CultureInfo.InvariantCulture));
                 }
                 facets.Add(new clsFacet(normal, vertices));
                 buffer = sr.ReadLine();  //This line skips the line that indicates the outer loop is ended
@@ -218,13 +228,13 @@ namespace Theta
 
                 for (int k = 0; k < nFaces; k++)
                 {
-                    // Four decimals with the current culture; the text reader parses with the same
-                    // culture, so files round-trip on one machine.
-                    sw.WriteLine(string.Format("    facet normal {0:f4} {1:f4} {2:f4}", facets[k].Normal.X, facets[k].Normal.Y, facets[k].Normal.Z));
+                    // Four decimals with the invariant culture; the text reader parses with the same
+                    // culture, so files round-trip on any machine.
+                    sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "    facet normal {0:f4} {1:f4} {2:f4}", facets[k].Normal.X, facets[k].Normal.Y, facets[k].Normal.Z));
                     sw.WriteLine("        outer loop");
                     for (int n = 0; n < 3; n++)
                     {
-                        sw.WriteLine(string.Format("            vertex {0:f4} {1:f4} {2:f4}", facets[k].Vertices[n].X, facets[k].Vertices[n].Y, facets[k].Vertices[n].Z));
+                        sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "            vertex {0:f4} {1:f4} {2:f4}", facets[k].Vertices[n].X, facets[k].Vertices[n].Y, facets[k].Vertices[n].Z));
                     }
                     sw.WriteLine("        endloop");
                     sw.WriteLine("    endfacet");

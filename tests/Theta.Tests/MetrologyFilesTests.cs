@@ -159,5 +159,17 @@ namespace Theta.Tests
             Assert.Equal(7.0, c.XDerivative[0, 1]);
             Assert.Equal(12.0, c.YDerivative[1, 1]);
         }
+
+        [Fact]
+        public void BinarySTLWhoseHeaderStartsWithSolid_IsReadAsBinary()
+        {
+            // WriteBinary puts the file name in the header, so this header starts with "solid".
+            var facets = new List<clsFacet> { new clsFacet(new clsVector3D(0, 0, 1), new[] { new clsPoint3D(0, 0, 0), new clsPoint3D(1, 0, 0), new clsPoint3D(0, 1, 0) }) };
+            string bin = Path.Combine(dir, "solidpart.stl");
+            new clsSTLParser(facets).WriteBinary(bin);
+            var back = new clsSTLParser(bin);
+            Assert.Single(back.Facets);
+            Assert.Equal(1.0, back.Facets[0].Vertices[1].X, 6);
+        }
     }
 }
