@@ -93,9 +93,13 @@ namespace Theta {
                 w220[surfaceCount - 1] += w220[s];
 
                 // Distortion divides by A, so a surface where A = 0 (the marginal ray normal to
-                // the surface) gives Infinity or NaN here.
-                w311[s] = -0.5 * ys * B*B*B * deltaV / A + 0.5 * lagrange * lagrange * B * h / (A * ns * n_);
-                w311[surfaceCount - 1] += w311[s];
+                // the surface) is set to 0 and left out of the total.
+                if (A != 0.0) {
+                    w311[s] = -0.5 * ys * B*B*B * deltaV / A + 0.5 * lagrange * lagrange * B * h / (A * ns * n_);
+                    w311[surfaceCount - 1] += w311[s];
+                } else {
+                    w311[s] = 0.0;
+                }
 
                 // Chromatic terms from the change of dn/n across the surface.
                 double deltaDn = Dispersion(opticalSystem.Surfaces[s + 1].MaterialPost) / n_ - Dispersion(opticalSystem.Surfaces[s].MaterialPost) / ns;
