@@ -512,8 +512,8 @@ namespace Theta
 
         /// <summary>
         /// Works on the raw first byte of each 24-bpp pixel from LockBits. It keeps searching until
-        /// numLenslets spots are taken, with no brightness stop, so it always returns numLenslets
-        /// points. Throws if calibrationPoints is null.
+        /// numLenslets spots are taken or no pixel scores above zero, so it can return fewer than
+        /// numLenslets points. Throws if calibrationPoints is null.
         /// </summary>
         private unsafe clsPoint2D[] FindSpots2()
         {
@@ -623,6 +623,8 @@ namespace Theta
                         }
                     }
                     tempVal[j] = freq;
+                    if (kx < 0)
+                        break;
 
                     // Get weighted average of geometric center
                     int x0 = Math.Max(0, ky - spotFilterDiameter / 2);
