@@ -101,7 +101,7 @@ namespace Theta
 
             // Places surface 4 so that its centre of curvature follows from its radius and the
             // stop position; a sign change in radius_rollAtVertex moves it to the other side.
-            zCoord += (vertexDistance_mm + centerOfRotation_mm) - radius_rollAtVertex;
+            zCoord -= radius_rollAtVertex;
             clsCoordinateSystem coordinateSystem_lensSurface4 = new clsCoordinateSystem();
             coordinateSystem_lensSurface4.Origin.Z = zCoord;
             thickness_onAxis_mm = radius_rollAtVertex;

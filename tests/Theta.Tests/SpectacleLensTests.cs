@@ -108,5 +108,13 @@ namespace Theta.Tests
             Assert.Equal(-3.75, objectSide.MeanSurfacePower[50, 50], 6);
             Assert.Equal(objectSide.NoData, objectSide.MeanSurfacePower[0, 0]);
         }
+
+        [Fact]
+        public void SpectacleLensModel_CentresTheFarPointSphereOnTheCentreOfRotation()
+        {
+            // Lens back vertex at z = 2, vertex distance 12 and centre of rotation 15: the centre is at z = 29.
+            clsOpticalSystem2 sys = clsSpectacleLensModel.GetSystem(-4.0, 12, 15);
+            Assert.Equal(29.0, sys.Surfaces[4].CoordSystem.Origin.Z + sys.Surfaces[4].GetRadius(), 9);
+        }
     }
 }
