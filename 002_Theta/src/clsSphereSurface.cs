@@ -46,6 +46,7 @@ namespace Theta
             set
             {
                 radius = value;
+                a[3] = (-2) * radius;
             }
         }
         #endregion Public Properties
@@ -62,6 +63,7 @@ namespace Theta
         public override void SetRadius(double radiusValue)
         {
             radius = radiusValue;
+            a[3] = (-2) * radius;
         }
 
         public override double GetCurvature()
@@ -116,9 +118,9 @@ namespace Theta
                 return double.NaN;
             }
 
-            // The minus branch is the cap through the vertex. For R = 10 and x = 6, this gives 10
+            // The branch toward the vertex is the cap through it. For R = 10 and x = 6, this gives 10
             // - 8 = 2.
-            return radius - Math.Sqrt(radicand);
+            return radius < 0 ? radius + Math.Sqrt(radicand) : radius - Math.Sqrt(radicand);
         }
 
         public override clsRay Intersect(clsRay inRayGlobal)
@@ -175,6 +177,12 @@ namespace Theta
                 {
                     //one of the two is pointing backwards. Always use the one that is in front
                     length = Math.Max(roots[0], roots[1]);
+                    if (length < 0)
+                    {
+                        //both points are behind the start of the ray
+                        length = double.PositiveInfinity;
+                        solutionExists = false;
+                    }
                 }
 
                 

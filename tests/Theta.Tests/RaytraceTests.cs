@@ -113,6 +113,22 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void SphereSag_OfANegativeRadius_IsOnTheCapThroughTheVertex()
+        {
+            // x^2 + y^2 + z^2 - 2Rz = 0 with R = -10: at x = 6 the cap through the vertex is at z = -2.
+            Assert.Equal(-2.0, new clsSphereSurface(new clsCoordinateSystem(), -10).Sag(new clsPoint2D(6, 0)), 12);
+        }
+
+        [Fact]
+        public void QuadricBehindTheRay_IsMissed()
+        {
+            // Sphere R = 10 through the origin; a ray starting at z = 30 going +z has both roots behind it.
+            var q = new clsQuadricSurface(new clsCoordinateSystem(), new double[] { 1, 1, 1, 0, 0, 0, 0, 0, -20, 0 });
+            var ray = q.Intersect(new clsRay(new clsVector3D(0, 0, 30), new clsVector3D(0, 0, 1)));
+            Assert.Equal(rayFailureType.MissedSurface, ray.FailureType);
+        }
+
+        [Fact]
         public void EvenAsphereNormalMatchesTheSagGradient()
         {
             // Coefficient 1 is the r^4 term of Sag, so the normal must carry 4 A r^2 (x, y).
@@ -125,15 +141,6 @@ namespace Theta.Tests
             Assert.Equal(expected.X, n.X, 8);
             Assert.Equal(expected.Y, n.Y, 8);
             Assert.Equal(expected.Z, n.Z, 8);
-        }
-
-        [Fact]
-        public void QuadricBehindTheRay_IsMissed()
-        {
-            // Sphere R = 10 through the origin; a ray starting at z = 30 going +z has both roots behind it.
-            var q = new clsQuadricSurface(new clsCoordinateSystem(), new double[] { 1, 1, 1, 0, 0, 0, 0, 0, -20, 0 });
-            var ray = q.Intersect(new clsRay(new clsVector3D(0, 0, 30), new clsVector3D(0, 0, 1)));
-            Assert.Equal(rayFailureType.MissedSurface, ray.FailureType);
         }
     }
 }
