@@ -50,17 +50,17 @@ namespace Theta
         }
 
         /// <summary>
-        /// Throws on an empty string, and also on an all-space string once it is cut down to
-        /// nothing.
+        /// Returns an empty string for an empty string, and also for an all-space string once it
+        /// is cut down to nothing.
         /// </summary>
         public static string RemoveTrailingSpaces(string s)
         {
-            string endChar = s.Substring(s.Length - 1, 1);
+            string endChar = s.Length > 0 ? s.Substring(s.Length - 1, 1) : "";
             bool removeLastChar = endChar == " " ? true : false;
             while (removeLastChar)
             {
                 s = s.Substring(0, s.Length - 1);
-                endChar = s.Substring(s.Length - 1, 1);
+                endChar = s.Length > 0 ? s.Substring(s.Length - 1, 1) : "";
                 removeLastChar = endChar == " " ? true : false;
             }
             return s;
