@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Theta
 {
     /// <summary>
@@ -301,49 +303,49 @@ namespace Theta
                 // The version 1 layout is fixed and positional: 21 anterior corneal Zernike terms,
                 // 21 posterior terms, 8 thicknesses and radii, 21 lens terms, then scalars.
                 // Reading past the end throws an index exception, and every value goes through
-                // double.Parse in the current culture.
+                // double.Parse in the invariant culture.
                 eyeRadialMeasure = 3.25; // mm - normalization radius for Zernike.
                 data1 = new double[21];
                 int counter = 0;
-                for (int i = 0; i < data1.Length; i++){ data1[i] = double.Parse(data[counter++]); }
+                for (int i = 0; i < data1.Length; i++){ data1[i] = double.Parse(data[counter++], CultureInfo.InvariantCulture); }
                 this.anteriorCorneaFit = new clsZernike(data1, eyeRadialMeasure);
 
                 data2 = new double[21];
-                for (int i = 0; i < data2.Length; i++){ data2[i] = double.Parse(data[counter++]); }
+                for (int i = 0; i < data2.Length; i++){ data2[i] = double.Parse(data[counter++], CultureInfo.InvariantCulture); }
                 this.posteriorCorneaFit = new clsZernike(data2, eyeRadialMeasure);
 
-                this.cornealThickness   = double.Parse(data[counter++]);
-                this.aqueousThickness   = double.Parse(data[counter++]);
-                this.lensThickness      = double.Parse(data[counter++]);
-                this.vitreousThickness  = double.Parse(data[counter++]);
-                this.axialLength        = double.Parse(data[counter++]);
-                this.retinalThickness   = double.Parse(data[counter++]);
-                this.anteriorLensRadii  = double.Parse(data[counter++]);
-                this.posteriorLensRadii = double.Parse(data[counter++]);
+                this.cornealThickness   = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.aqueousThickness   = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.lensThickness      = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.vitreousThickness  = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.axialLength        = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.retinalThickness   = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.anteriorLensRadii  = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.posteriorLensRadii = double.Parse(data[counter++], CultureInfo.InvariantCulture);
                 // The lens Zernike terms are normalised to a 2.75 mm radius, while the cornea
                 // terms use 3.25 mm.
                 eyeRadialMeasure = 2.75; // mm - normalization radius for Zernike.
                 data3 = new double[21];
-                for (int i = 0; i < data3.Length; i++){ data3[i] = double.Parse(data[counter++]); }
+                for (int i = 0; i < data3.Length; i++){ data3[i] = double.Parse(data[counter++], CultureInfo.InvariantCulture); }
                 this.lensAberrations   = new clsZernike(data3, eyeRadialMeasure);
-                this.cornealIndex      = double.Parse(data[counter++]);
-                this.aqueousIndex      = double.Parse(data[counter++]);
-                this.lensIndex         = double.Parse(data[counter++]);
-                this.vitreousIndex     = double.Parse(data[counter++]);
-                this.lensYTilt_deg     = double.Parse(data[counter++]);
-                this.lensXTilt_deg     = double.Parse(data[counter++]);
-                this.lensYDecenter     = double.Parse(data[counter++]);
-                this.lensXDecenter     = double.Parse(data[counter++]);
-                this.globeSemiAxisZ    = double.Parse(data[counter++]);
-                this.globeSemiAxisX    = double.Parse(data[counter++]);
-                this.globeSemiAxisY    = double.Parse(data[counter++]);
+                this.cornealIndex      = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.aqueousIndex      = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.lensIndex         = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.vitreousIndex     = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.lensYTilt_deg     = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.lensXTilt_deg     = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.lensYDecenter     = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.lensXDecenter     = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.globeSemiAxisZ    = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.globeSemiAxisX    = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.globeSemiAxisY    = double.Parse(data[counter++], CultureInfo.InvariantCulture);
                 // Measured from real eye apex to eye model apex. real minus eye should be near zero.
-                this.deltaCorneaApex2GlobeEllipse = double.Parse(data[counter++]);
+                this.deltaCorneaApex2GlobeEllipse = double.Parse(data[counter++], CultureInfo.InvariantCulture);
                 
                 // White-to-white distance for real eyes.
-                this.white2white = double.Parse(data[counter++]);
-                this.lensEquatorDiameter = double.Parse(data[counter++]);
-                this.lensEquatorPosition = double.Parse(data[counter++]);
+                this.white2white = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.lensEquatorDiameter = double.Parse(data[counter++], CultureInfo.InvariantCulture);
+                this.lensEquatorPosition = double.Parse(data[counter++], CultureInfo.InvariantCulture);
                 // IN SMALL APERTURE REGION, SPHERICAL RADIUS, RANMOS = RXY^2/4SQRT(3)AC4 (AC4 IS Z6 COEF FROM ZERNKE SVD)
                 this.anteriorCorneaMeanRadius = this.anteriorCorneaFit.MaxR *
                         this.anteriorCorneaFit.MaxR / (4.0 * System.Math.Sqrt(3.0) * anteriorCorneaFit.ACoef[4]);
