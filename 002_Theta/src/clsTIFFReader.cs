@@ -499,17 +499,17 @@ namespace Theta {
                                 fieldInformation.Add(string.Format("Model: {0}", model));
                                 break;
                             case 273:
-                                // Strip offsets are an array stored elsewhere, so FieldOffset is a
-                                // file position here, not a value. The count is checked before the
+                                // Strip offsets that fit in 4 bytes sit inline at Location + 8, a
+                                // longer array at FieldOffset. The count is checked before the
                                 // array is allocated.
                                 stripOffsets = new int[CheckedCount(br, field.FieldLength, 2)];
-                                br.BaseStream.Position = field.FieldOffset;
+                                br.BaseStream.Position = field.FieldLength * (field.FieldType == 3 ? 2 : 4) <= 4 ? field.Location + 8 : (long)field.FieldOffset;
                                 switch (field.FieldType) {
                                     case 3:
-                                        // SHORT offsets are read as signed 16-bit values and
+                                        // SHORT offsets are read as unsigned 16-bit values and
                                         // widened to int.
                                         for (int k = 0; k < stripOffsets.Length; k++)
-                                            stripOffsets[k] = br.ReadInt16();
+                                            stripOffsets[k] = br.ReadUInt16();
                                         break;
                                     case 4:
                                         for (int k = 0; k < stripOffsets.Length; k++)
@@ -518,7 +518,7 @@ namespace Theta {
                                 }
                                 fieldInformation.Add(string.Format("Strip Offsets: {0} {1} ...{2}",
                                     stripOffsets[0],
-                                    stripOffsets[1], stripOffsets[stripOffsets.Length - 1]));
+                                    stripOffsets[Math.Min(1, stripOffsets.Length - 1)], stripOffsets[stripOffsets.Length - 1]));
                                 break;
                             case 274:
                                 br.BaseStream.Position = field.Location + 8;
@@ -546,13 +546,13 @@ namespace Theta {
                                 break;
                             case 279:
                                 // Uses the same layout as strip offsets: the count is checked
-                                // first, then the array is read from FieldOffset.
+                                // first, then the array is read inline or from FieldOffset.
                                 bytesPerStrip = new int[CheckedCount(br, field.FieldLength, 2)];
-                                br.BaseStream.Position = field.FieldOffset;
+                                br.BaseStream.Position = field.FieldLength * (field.FieldType == 3 ? 2 : 4) <= 4 ? field.Location + 8 : (long)field.FieldOffset;
                                 switch (field.FieldType) {
                                     case 3:
                                         for (int k = 0; k < bytesPerStrip.Length; k++)
-                                            bytesPerStrip[k] = br.ReadInt16();
+                                            bytesPerStrip[k] = br.ReadUInt16();
                                         break;
                                     case 4:
                                         for (int k = 0; k < bytesPerStrip.Length; k++)
@@ -560,7 +560,7 @@ namespace Theta {
                                         break;
                                 }
                                 fieldInformation.Add(string.Format("Bytes/Strip: {0} {1} ...{2}",
-                                    bytesPerStrip[0], bytesPerStrip[1],
+                                    bytesPerStrip[0], bytesPerStrip[Math.Min(1, bytesPerStrip.Length - 1)],
                                     bytesPerStrip[bytesPerStrip.Length - 1]));
                                 break;
                             case 282:
@@ -610,11 +610,10 @@ namespace Theta {
                                     creationDate));
                                 break;
                             case 339:
-                                // Sample formats are read from the inline value field at Location
-                                // + 8, so only as many SHORTs as fit in 4 bytes come from the
-                                // entry itself.
+                                // Up to two SHORTs fit in the inline value field at Location + 8.
+                                // More sample formats are read from FieldOffset.
                                 sampleFormat = new TIFFSampleFormat[CheckedCount(br, field.FieldLength, 2)];
-                                br.BaseStream.Position = field.Location + 8;
+                                br.BaseStream.Position = field.FieldLength > 2 ? (long)field.FieldOffset : field.Location + 8;
                                 for (int k = 0; k < sampleFormat.Length; k++) {
                                     // The stored code is 1-based and is shifted down by one to
                                     // index the enum, as with the resolution unit.
@@ -813,7 +812,7 @@ namespace Theta {
                                     blackLevelRepeatColumns];
                                 switch (field.FieldType) {
                                     case 3:
-                                        br.BaseStream.Position = field.FieldOffset;
+                                        br.BaseStream.Position = field.FieldLength > 2 ? (long)field.FieldOffset : field.Location + 8;
                                         // The second index is the outer loop, so file values fill
                                         // the first index fastest. The display loop below walks
                                         // the same order.
@@ -822,7 +821,7 @@ namespace Theta {
                                                 blackLevel[c, r] = br.ReadUInt16();
                                         break;
                                     case 4:
-                                        br.BaseStream.Position = field.FieldOffset;
+                                        br.BaseStream.Position = field.FieldLength > 1 ? (long)field.FieldOffset : field.Location + 8;
                                         for (int r = 0; r < blackLevel.GetLength(1); r++)
                                             for (int c = 0; c < blackLevel.GetLength(0); c++)
                                                 blackLevel[c, r] = br.ReadUInt32();
@@ -866,11 +865,11 @@ namespace Theta {
                                         if (samplesPerPixel == 1) {
                                             br.BaseStream.Position = field.Location +
                                                 8;
-                                            whiteLevel[0] = br.ReadInt16();
+                                            whiteLevel[0] = br.ReadUInt16();
                                         } else {
                                             br.BaseStream.Position = field.FieldOffset;
                                             for (int k = 0; k < samplesPerPixel; k++)
-                                                whiteLevel[k] = br.ReadInt16();
+                                                whiteLevel[k] = br.ReadUInt16();
                                         }
                                         break;
                                     case 4:
@@ -1101,17 +1100,18 @@ namespace Theta {
                                 switch (field.FieldType) {
                                     case 3:
                                         short[] areaS = new short[4];
-                                        // Four values are read from FieldOffset in file order and
-                                        // passed to Rect as left, top, width and height.
+                                        // Four values are read from FieldOffset in file order as
+                                        // top, left, bottom and right, and passed to Rect as left,
+                                        // top, width and height.
                                         br.BaseStream.Position = field.FieldOffset;
                                         areaS[0] = br.ReadInt16();
                                         areaS[1] = br.ReadInt16();
                                         areaS[2] = br.ReadInt16();
                                         areaS[3] = br.ReadInt16();
                                         // Rect takes (x, y, width, height) and throws for a
-                                        // negative width or height, so the third and fourth values
-                                        // must be non-negative.
-                                        activeArea = new Rect((double)areaS[0], (double)areaS[1], (double)areaS[2], (double)areaS[3]);
+                                        // negative width or height, so bottom must not be above
+                                        // top and right must not be left of left.
+                                        activeArea = new Rect((double)areaS[1], (double)areaS[0], (double)areaS[3] - areaS[1], (double)areaS[2] - areaS[0]);
                                         fieldInformation.Add(string.Format("Active Area: {0} {1} {2} {3}", activeArea.Left, activeArea.Top, activeArea.Width, activeArea.Height));
                                         break;
                                     case 4:
@@ -1121,7 +1121,7 @@ namespace Theta {
                                         areaL[1] = br.ReadInt32();
                                         areaL[2] = br.ReadInt32();
                                         areaL[3] = br.ReadInt32();
-                                        activeArea = new Rect((double)areaL[0], (double)areaL[1], (double)areaL[2], (double)areaL[3]);
+                                        activeArea = new Rect((double)areaL[1], (double)areaL[0], (double)areaL[3] - areaL[1], (double)areaL[2] - areaL[0]);
                                         fieldInformation.Add(string.Format("Active Area: {0} {1} {2} {3}", activeArea.Left, activeArea.Top, activeArea.Width, activeArea.Height));
                                         break;
                                     default:
@@ -1210,19 +1210,23 @@ namespace Theta {
                     // is allocated. For example, 6000 x 4000 pixels needs at least 48,000,000
                     // bytes.
                     CheckedCount(br, (long)imageWidth * imageHeight, 2);
-                    // Rows are read by using the row number as a strip index, which means one
-                    // strip per row. This check keeps every row's index within the offsets array.
-                    if (stripOffsets == null || stripOffsets.Length < imageHeight)
+                    // Each strip holds rowsPerStrip rows; a missing or oversized value means the
+                    // whole image is one strip. This check keeps every strip index within the
+                    // offsets array.
+                    int rowsInStrip = (rowsPerStrip > 0 && rowsPerStrip < imageHeight) ? rowsPerStrip : Math.Max(imageHeight, 1);
+                    long stripsNeeded = ((long)imageHeight + rowsInStrip - 1) / rowsInStrip;
+                    if (stripOffsets == null || stripOffsets.Length < stripsNeeded)
                         throw new SystemException("strip offsets do not cover image height");
                     uncompressedImage = new int[imageWidth, imageHeight];
                     for (int rowN = 0; rowN < imageHeight; rowN++) {
-                        // Each row seeks to its own strip start, so any padding between strips is
-                        // skipped.
-                        br.BaseStream.Position = stripOffsets[rowN];
+                        // Each row seeks to its strip start plus its place within the strip, so
+                        // any padding between strips is skipped.
+                        br.BaseStream.Position = stripOffsets[rowN / rowsInStrip] +
+                            (long)(rowN % rowsInStrip) * imageWidth * 2;
                         for (int columnN = 0; columnN < imageWidth; columnN++) {
-                            // Each sample is read as a signed 16-bit value and stored into the int
-                            // array indexed [column, row].
-                            uncompressedImage[columnN, rowN] = br.ReadInt16();
+                            // Each sample is read as an unsigned 16-bit value and stored into the
+                            // int array indexed [column, row].
+                            uncompressedImage[columnN, rowN] = br.ReadUInt16();
                         }
                     }
                 }

@@ -65,6 +65,47 @@ namespace Theta.Tests
             finally { File.Delete(path); }
         }
 
+        // 3 x 4 image of 16-bit samples, two rows per strip; strips > 1 sit in arrays at 110/118,
+        // a single strip's offset and byte count sit inline in the entry.
+        static string WriteStrips(uint strips)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "theta-" + Guid.NewGuid().ToString("N") + ".tif");
+            using (var w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write("II".ToCharArray()); w.Write((ushort)42); w.Write(8u);
+                w.Write((ushort)8);
+                Entry(w, 256, 3, 1, 3);
+                Entry(w, 257, 3, 1, 4);
+                Entry(w, 258, 3, 1, 16);
+                Entry(w, 259, 3, 1, 1);
+                Entry(w, 262, 3, 1, 1);
+                Entry(w, 273, 4, strips, strips == 1 ? 126u : 110u);
+                Entry(w, 278, 3, 1, 4 / strips);
+                Entry(w, 279, 4, strips, strips == 1 ? 24u : 118u);
+                w.Write(0u);
+                w.Write(126u); w.Write(138u);                  // strip offsets (2 strips)
+                w.Write(12u); w.Write(12u);                    // strip byte counts
+                foreach (ushort v in new ushort[] { 1, 2, 3, 4, 5, 40000, 7, 8, 9, 10, 11, 12 }) w.Write(v);
+            }
+            return path;
+        }
+
+        [Theory]
+        [InlineData(2u)]
+        [InlineData(1u)]
+        public void MultiRowStripsAndUnsignedSamplesAreReadBack(uint strips)
+        {
+            string path = WriteStrips(strips);
+            try
+            {
+                int[,] img = new clsTIFFReader(path).RawImg16[0];
+                Assert.Equal(40000, img[2, 1]);    // [column, row], unsigned
+                Assert.Equal(7, img[0, 2]);        // first row of the second strip
+                Assert.Equal(12, img[2, 3]);
+            }
+            finally { File.Delete(path); }
+        }
+
         [Theory]
         [InlineData("MM", 1, 2u, "Motorola format not supported yet")]
         [InlineData("XX", 1, 2u, "unrecognized file format")]
