@@ -449,11 +449,9 @@ namespace Theta
         }
 
         /// <summary>
-        /// Hides Object.ToString rather than overriding it, so calls through an object reference do
-        /// not use this format. Parts print with nine decimals and the imaginary-unit symbol before
-        /// the imaginary value.
+        /// Parts print with nine decimals and the imaginary-unit symbol before the imaginary value.
         /// </summary>
-        public string ToString()
+        public override string ToString()
         {
             string text;
             // A negative imaginary part prints as a minus sign and its absolute value; negative

@@ -234,11 +234,7 @@ namespace Theta
             for (int i = 0; i < pts.Length; i++) locs.Add(pts[i]);
             return locs;
         }
-        /// <summary>
-        /// Declared without override, so this runs only through a clsPoint2D-typed reference. Calls
-        /// through object, such as string.Format("{0}", p), use object.ToString.
-        /// </summary>
-        public string ToString()
+        public override string ToString()
         {
             return string.Format("({0},{1})", x, y);
         }

@@ -62,7 +62,7 @@ namespace Theta
 
 		// data conversion & display
 
-		public string ToString()
+		public override string ToString()
 		{
 			return ($"({x}, {y}, {z})");
 		}

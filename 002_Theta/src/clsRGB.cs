@@ -608,7 +608,7 @@ namespace Theta
         /// Gets the string representation of the color.
         /// </summary>
         /// <returns>The string</returns>
-        public string ToString()
+        public override string ToString()
         {
             // The byte getters are used, so the text shows clamped 0..255 values rather than the
             // stored doubles.

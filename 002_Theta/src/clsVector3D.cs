@@ -165,7 +165,7 @@ namespace Theta
         /// <summary>
 		///	data conversion and display
 		/// </summary>
-        public string ToString()
+        public override string ToString()
         {
             return ($"({x}, {y}, {z})");
         }
