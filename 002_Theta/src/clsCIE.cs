@@ -215,8 +215,7 @@ namespace Theta
 
             clsColorVisionData cvd = new clsColorVisionData();
 
-            // Only TwoDegree loads colour matching functions. TenDegree leaves them null, and the
-            // loop below would then throw.
+            // The observer picks the CIE 1931 or CIE 1964 colour matching functions.
             switch (observer)
             {
                 case CIEStandardObserver.TwoDegree:
@@ -225,6 +224,9 @@ namespace Theta
                     cmf_z = cvd.Get(ColorVisionDataTypes.CIE_1931_z_2_degree_CMF).GetSpectralData(wavelengths);
                     break;
                 case CIEStandardObserver.TenDegree:
+                    cmf_x = cvd.Get(ColorVisionDataTypes.CIE_1964_x_10_degree_CMF).GetSpectralData(wavelengths);
+                    cmf_y = cvd.Get(ColorVisionDataTypes.CIE_1964_y_10_degree_CMF).GetSpectralData(wavelengths);
+                    cmf_z = cvd.Get(ColorVisionDataTypes.CIE_1964_z_10_degree_CMF).GetSpectralData(wavelengths);
                     break;
             }
 

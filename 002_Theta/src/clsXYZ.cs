@@ -140,8 +140,8 @@ namespace Theta
 
             clsColorVisionData ColorData = new clsColorVisionData();
 
-            // Only the two-degree data is loaded; any other observer leaves xbar null and the loop
-            // below throws.
+            // Two-degree and ten-degree data are loaded; any other observer leaves xbar null and the
+            // loop below throws.
             switch (observer)
             {
                 case CIEStandardObserver.TwoDegree:
@@ -150,6 +150,9 @@ namespace Theta
                     zbar = ColorData.Get(ColorVisionDataTypes.CIE_1931_z_2_degree_CMF).GetSpectralData(wavelengths);
                     break;
                 case CIEStandardObserver.TenDegree:
+                    xbar = ColorData.Get(ColorVisionDataTypes.CIE_1964_x_10_degree_CMF).GetSpectralData(wavelengths);
+                    ybar = ColorData.Get(ColorVisionDataTypes.CIE_1964_y_10_degree_CMF).GetSpectralData(wavelengths);
+                    zbar = ColorData.Get(ColorVisionDataTypes.CIE_1964_z_10_degree_CMF).GetSpectralData(wavelengths);
                     break;
                 default:
                     break;
@@ -250,7 +253,7 @@ namespace Theta
             Centers[10] = new clsPoint2D(0.160, 0.200);
             Centers[11] = new clsPoint2D(0.228, 0.250);
             Centers[12] = new clsPoint2D(0.305, 0.323);
-            Centers[13] = new clsPoint2D(0.385, 0.303);
+            Centers[13] = new clsPoint2D(0.385, 0.393);
             Centers[14] = new clsPoint2D(0.472, 0.399);
             Centers[15] = new clsPoint2D(0.527, 0.350);
             Centers[16] = new clsPoint2D(0.475, 0.300);
@@ -358,8 +361,8 @@ namespace Theta
 
             clsColorVisionData tempColor = new clsColorVisionData();
 
-            // Only the two-degree observer fills the colour-matching arrays; for any other
-            // observer the integration loop throws on null.
+            // The two-degree and ten-degree observers fill the colour-matching arrays; for any
+            // other observer the integration loop throws on null.
             switch (observer)
             {
                 case CIEStandardObserver.TwoDegree:
@@ -368,6 +371,9 @@ namespace Theta
                     zbar = tempColor.Get(ColorVisionDataTypes.CIE_1931_z_2_degree_CMF).GetSpectralData(spectrums[0].Wavelengths);
                     break;
                 case CIEStandardObserver.TenDegree:
+                    xbar = tempColor.Get(ColorVisionDataTypes.CIE_1964_x_10_degree_CMF).GetSpectralData(spectrums[0].Wavelengths);
+                    ybar = tempColor.Get(ColorVisionDataTypes.CIE_1964_y_10_degree_CMF).GetSpectralData(spectrums[0].Wavelengths);
+                    zbar = tempColor.Get(ColorVisionDataTypes.CIE_1964_z_10_degree_CMF).GetSpectralData(spectrums[0].Wavelengths);
                     break;
                 default:
                     break;
@@ -515,15 +521,14 @@ namespace Theta
                 case WhitePoint.E:
                     if (observer == CIEStandardObserver.TwoDegree)
                     {
-                        // E returns (0, 0), which leads to division by zero in the white-point
-                        // constructor that divides by Y.
-                        results.X = 0.0;
-                        results.Y = 0.0;
+                        // E is the equal-energy point, one third on each axis.
+                        results.X = 1.0 / 3.0;
+                        results.Y = 1.0 / 3.0;
                     }
                     else
                     {
-                        results.X = 0.0;
-                        results.Y = 0.0;
+                        results.X = 1.0 / 3.0;
+                        results.Y = 1.0 / 3.0;
                     }
                     break;
                 case WhitePoint.F1:

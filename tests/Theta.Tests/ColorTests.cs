@@ -29,6 +29,16 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void D65_ThroughThe1964Observer_HasTheTenDegreeWhitePoint()
+        {
+            clsSpectrumData d65 = new clsColorVisionData().Get(ColorVisionDataTypes.CIE_Illuminant_D65);
+            clsPoint2D xy = new clsXYZ(Grid(380, 780, 5), d65, CIEStandardObserver.TenDegree).ChromaticityCoordinates();
+            // CIE 015: D65 10 degree x = 0.31382, y = 0.33100.
+            Assert.Equal(0.3138, xy.X, 5e-4);
+            Assert.Equal(0.3310, xy.Y, 5e-4);
+        }
+
+        [Fact]
         public void DaylightFromS0S1S2_At6504K_IsD65()
         {
             var data = new clsColorVisionData();
