@@ -277,11 +277,10 @@ namespace Theta
             {
                 for (int c = 0; c < dim; c++)
                 {
-                    // dim / 2 is integer division and interval is 1/(dim-1), so x runs from -dim/2
-                    // to -dim/2+1. For dim = 5 that is -2 to -1, and most of the grid lands
-                    // outside rho <= 1.
-                    double x = -dim / 2 + c * interval;
-                    double y = dim / 2 - r * interval;
+                    // interval is 1/(dim-1), so doubling it makes x and y run from -1 to 1
+                    // across the grid, the same span Reconstruct uses.
+                    double x = -1.0 + 2.0 * c * interval;
+                    double y = 1.0 - 2.0 * r * interval;
                     double rho = Math.Sqrt(x * x + y * y);
                     double theta = Math.Atan2(y, x);
                     if (rho > 1)
