@@ -411,6 +411,7 @@ namespace ThetaWPF
 
 		private void UserControl_Loaded(object sender, RoutedEventArgs e)
 		{
+			if (originalBmp == null) return;
 			LoadBmp(originalBmp);
 			LoadTrackBmp(originalBmp);
 		}

@@ -60,7 +60,8 @@ namespace ThetaWPF
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             // originalBmp comes from the Bitmap constructor. With the parameterless constructor it
-            // stays unset when Loaded fires.
+            // stays unset when Loaded fires, and nothing is loaded.
+            if (originalBmp == null) return;
             LoadBmp(originalBmp);
             LoadTrackBmp(originalBmp);
         }
