@@ -306,6 +306,7 @@ namespace ThetaWPF
             e.Handled = true;
             // A standard wheel notch (Delta 120) adds 0.12, so one notch up from 1 gives a factor
             // of 1.12; this handler does not check Enabled.
+            if (_scaleDelta + (e.Delta / 1000.0) <= 0) return;
             _scaleDelta += (e.Delta / 1000.0);
             var q = _rotation;
             UpdateSlaves(q, _scale * _scaleDelta, _translate);
@@ -331,6 +332,8 @@ namespace ThetaWPF
             _translateDelta.Z = 0; 
             _rotationDelta = Quaternion.Identity;
             _scaleDelta = 1.0;
+            currentQuaternion = new Quaternion(_rotation.X, _rotation.Y, _rotation.Z, _rotation.W);
+            currentScale = _scale;
             UpdateSlaves(_rotation, _scale, _translate);
         }
         #endregion
