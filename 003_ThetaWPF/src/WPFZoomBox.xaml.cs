@@ -185,14 +185,18 @@ namespace ThetaWPF
 				cbi.Content = tb;
 				this.COMCombo.Items.Add(cbi);
 			}
-			COMCombo.SelectedIndex = 0;
-			// Port names are taken to start with "COM": "COM4" gives 4. With no ports present,
-			// comPorts[0] throws.
-			currentPort = Int32.Parse(comPorts[0].Substring(3));
+			if (comPorts.Length > 0)
+			{
+				COMCombo.SelectedIndex = 0;
+				// Port names are taken to start with "COM": "COM4" gives 4. With no ports present,
+				// no port is chosen.
+				currentPort = Int32.Parse(comPorts[0].Substring(3));
+			}
 			// The stage library is initialised before the first position query, which opens and
 			// closes the port itself.
 			this.Initialize();
-			this.GetCurrentPosition();
+			if (comPorts.Length > 0)
+				this.GetCurrentPosition();
 		}
 
 		[System.Runtime.InteropServices.DllImport("Zaber.dll")]
@@ -247,11 +251,10 @@ namespace ThetaWPF
 		{
 			string[] ports = System.IO.Ports.SerialPort.GetPortNames();
 
-			// This builds a second ctlZaber, whose constructor opens the selected port and queries
-			// the position, before this handler opens port 3.
-			ctlZaber zaber = new ctlZaber();
+			// This control itself is used, and the port selected in the combo is opened.
+			ctlZaber zaber = this;
 			zaber.Initialize();
-			zaber.OpenZaber(3);  // com port 3
+			zaber.OpenZaber(this.currentPort);  // selected com port
 			zaber.SendZaber(ZaberCommands.MoveAbsolute, 50000); // absolute
 
 			// Each pass asks for the position and shows it. The loop runs on the UI thread, so the
@@ -290,8 +293,8 @@ namespace ThetaWPF
 			if (valid)
 			{
 				SendZaber(ZaberCommands.MoveAbsolute, targetPosition);
-				// Wait only starts a timer and returns at once, so the close and the position read
-				// follow right away.
+				// Wait returns only after its timer ticks, so the close and the position read
+				// follow the move.
 				Wait(2.0);
 			}
 			CloseZaber();
@@ -354,21 +357,25 @@ namespace ThetaWPF
 		}
 
 		/// <summary>
-		/// Starts a one-shot DispatcherTimer that stops itself on its first tick. It does not block
-		/// the caller.
+		/// Starts a one-shot DispatcherTimer that stops itself on its first tick. It pumps messages
+		/// until then, so the caller waits.
 		/// </summary>
 		private void Wait(double seconds)
 		{
 			System.Windows.Threading.DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer();
 			timer.Interval = TimeSpan.FromSeconds(seconds);
 			timer.Tick += timer_Tick;
+			System.Windows.Threading.DispatcherFrame frame = new System.Windows.Threading.DispatcherFrame();
+			timer.Tag = frame;
 			timer.Start();
+			System.Windows.Threading.Dispatcher.PushFrame(frame);
 		}
 
 		private void timer_Tick(object sender, EventArgs e)
 		{
 			System.Windows.Threading.DispatcherTimer timer = sender as System.Windows.Threading.DispatcherTimer;
 			timer.Stop();
+			((System.Windows.Threading.DispatcherFrame)timer.Tag).Continue = false;
 		}
 	}
 
