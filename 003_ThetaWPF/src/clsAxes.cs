@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using Theta;
 
@@ -198,6 +199,7 @@ namespace ThetaWPF
                     type = DetermineAxesType();
 
                     UpdateAxes();
+                    UpdateXTicks();
                     UpdateYTicks();
                 }
             }
@@ -546,6 +548,18 @@ namespace ThetaWPF
             ymin = yextremum.Min;
             ymax = yextremum.Max;
 
+            if (ymax == ymin)
+            {
+                ymax += 1;
+                ymin -= 1;
+            }
+
+            if (xmax == xmin)
+            {
+                xmax += 1;
+                xmin -= 1;
+            }
+
             // round the range to whole tick steps
             double diff = xmax - xmin;
             // Step rounding: rough is the raw spacing for the tick count, spot scales it so
@@ -565,7 +579,7 @@ namespace ThetaWPF
             xmax = dial * Math.Ceiling(xmax / dial);
             // The decimal places of the step become the label precision, so a step of 2.25 gives
             // 2. A whole-number step has no point, so xSigFigs keeps its previous value.
-            string roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString());
+            string roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString(CultureInfo.InvariantCulture));
             int index = roundedStr.IndexOf(".");
             if (index >= 0)
                 xSigFigs = (roundedStr.Length - 1) - index;
@@ -580,7 +594,7 @@ namespace ThetaWPF
             dial = dial * Math.Pow(10, spot);
             ymin = dial * Math.Floor(ymin / dial);
             ymax = dial * Math.Ceiling(ymax / dial);
-            roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString());
+            roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString(CultureInfo.InvariantCulture));
             index = roundedStr.IndexOf(".");
             if (index >= 0)
                 ySigFigs = (roundedStr.Length - 1) - index;
@@ -670,7 +684,7 @@ namespace ThetaWPF
             dial = dial * Math.Pow(10, spot);
             xmin = dial * Math.Floor(xmin / dial);
             xmax = dial * Math.Ceiling(xmax / dial);
-            string roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString());
+            string roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString(CultureInfo.InvariantCulture));
             int index = roundedStr.IndexOf(".");
             if (index >= 0)
                 xSigFigs = (roundedStr.Length - 1) - index;
@@ -685,7 +699,7 @@ namespace ThetaWPF
             dial = dial * Math.Pow(10, spot);
             ymin = dial * Math.Floor(ymin / dial);
             ymax = dial * Math.Ceiling(ymax / dial);
-            roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString());
+            roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString(CultureInfo.InvariantCulture));
             index = roundedStr.IndexOf(".");
             if (index >= 0)
                 ySigFigs = (roundedStr.Length - 1) - index;            
@@ -717,7 +731,7 @@ namespace ThetaWPF
                             ymax = boxes[i].MaxPoints[j].Y + boxes[i].Errors[j];
                     }
 
-                    if( !boxes[i].UseErrorBars )
+                    else
                     {
                         if( boxes[i].MinPoints[j].Y < ymin )
                             ymin = boxes[i].MinPoints[j].Y;
@@ -751,7 +765,7 @@ namespace ThetaWPF
             dial = dial * Math.Pow(10, spot);
             xmin = dial * Math.Floor(xmin / dial);
             xmax = dial * Math.Ceiling(xmax / dial);
-            string roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString());
+            string roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString(CultureInfo.InvariantCulture));
             int index = roundedStr.IndexOf(".");
             if( index >= 0 )
                 xSigFigs = (roundedStr.Length - 1) - index;
@@ -766,7 +780,7 @@ namespace ThetaWPF
             dial = dial * Math.Pow(10, spot);
             ymin = dial * Math.Floor(ymin / dial);
             ymax = dial * Math.Ceiling(ymax / dial);
-            roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString());
+            roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString(CultureInfo.InvariantCulture));
             index = roundedStr.IndexOf(".");
             if( index >= 0 )
                 ySigFigs = (roundedStr.Length - 1) - index;            
@@ -1084,7 +1098,7 @@ namespace ThetaWPF
             }
 
             dial = dial * Math.Pow(10, spot);            
-            string roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString());
+            string roundedStr = clsStringMethods.RemoveTrailingZerosAndDecimal(dial.ToString(CultureInfo.InvariantCulture));
             int index = roundedStr.IndexOf(".");
             if( index >= 0 )
                 xSigFigs = (roundedStr.Length - 1) - index;
