@@ -58,6 +58,7 @@ namespace ThetaWPF
 			set
 			{
 				max = value;
+				SetMajorGridSpacing();
 			}
 		}
 		public double TickNum
@@ -93,7 +94,7 @@ namespace ThetaWPF
 			set
 			{
 				majorGridSpacing = value;
-				tickNum = (max - min) / majorGridSpacing;
+				tickNum = (max - min) / majorGridSpacing + 1;
 			}
 		}
 		public string AxisLabel
@@ -161,6 +162,7 @@ namespace ThetaWPF
 			tickScale = 1;
 			min = axisMin;
 			max = axisMax;
+			type = axistype;
 
 			axisLine.X1 = min;
 
@@ -209,7 +211,7 @@ namespace ThetaWPF
 			}
 			else
 			{
-				scale = System.Math.Floor(System.Math.Log10(globalMax));
+				scale = System.Math.Floor(System.Math.Log10(System.Math.Abs(globalMax)));
 
 				// Rounds the mantissa up to a multiple of 0.2. For a maximum of 237, scale is 2, 5
 				// * 2.37 = 11.85, ceiled to 12, divided by 5 gives 2.4, so max becomes 240.
@@ -291,7 +293,7 @@ namespace ThetaWPF
 			{
 				// The tick count is truncated to a whole number of lines.
 				ticks = new Line[(int)tickNum];
-				for (int i = 0; i < tickNum; i++)
+				for (int i = 0; i < ticks.Length; i++)
 				{
 					ticks[i] = new Line();
 					ticks[i].Stroke = axisLine.Stroke;
@@ -304,7 +306,7 @@ namespace ThetaWPF
 				System.Windows.Media.Brush tickcolor = ticks[0].Stroke;
 
 				ticks = new Line[(int)tickNum];
-				for (int i = 0; i < tickNum; i++)
+				for (int i = 0; i < ticks.Length; i++)
 				{
 					ticks[i] = new Line();
 					ticks[i].Stroke = tickcolor;
