@@ -360,10 +360,10 @@ namespace ThetaWPF {
                     translateTransform = new TranslateTransform(horizontalBufferSpace2, verticalOffset);
                     tcon.MathCanvas.RenderTransform = translateTransform;
                     mathCanvas.Children.Add(tcon.MathCanvas);
-                    // The height counts only the scaled second container. The "*" is placed at the
+                    // The height is the taller of the base and the "*". The "*" is placed at the
                     // top right of the base.
-                    height = verticalOffset + subscriptScale * containers[1].SizeD.Height;
-                    width = containers[0].SizeD.Width + Math.Max(subscriptScale * containers[1].SizeD.Width, tcon.SizeD.Width);
+                    height = Math.Max(containers[0].SizeD.Height, tcon.SizeD.Height);
+                    width = containers[0].SizeD.Width + tcon.SizeD.Width;
                     sizeD = new Size(width, height);
                     baseline = containers[0].Baseline;
                     midline = containers[0].Midline;
@@ -710,6 +710,14 @@ namespace ThetaWPF {
                                 sizeD = new Size(width, height);
                                 baseline = verticalOffset + containers[0].Baseline;
                                 midline = 0.5 * height;
+                                tX = 0;
+                                tY = symbolHeight * signSpaceOffset + 1;
+                                scaleTransform = new ScaleTransform(subscriptScale, subscriptScale);
+                                transformGroup = new TransformGroup();
+                                transformGroup.Children.Add(scaleTransform);
+                                transformGroup.Children.Add(new TranslateTransform(tX, tY));
+                                containers[1].MathCanvas.RenderTransform = transformGroup;
+                                mathCanvas.Children.Add(containers[1].MathCanvas);
                                 mathCanvas.Children.Add(path);
                             }
                             break;
@@ -1599,9 +1607,9 @@ namespace ThetaWPF {
                             // stays "2.5" rather than "2.500", and 1/3 becomes "0.333" instead of
                             // the full round-trip digits.
                             if (tS2.Length < tS.Length) tS = tS2;
-                            // Only the term at the array end gets no leading " + ". Later positive
+                            // Only the first shown term gets no leading " + ". Later positive
                             // terms carry the plus sign inside their own text.
-                            if (i == coefficient.Length - 1) {
+                            if (container == null) {
                                 mathContainers.Add(new clsMathContainer(string.Format("{0}", tS)));
                             } else {
                                 mathContainers.Add(new clsMathContainer(string.Format(" + {0}", tS)));
@@ -1655,7 +1663,7 @@ namespace ThetaWPF {
                             spec += maxSigFigs.ToString();
                             tS2 = tV.ToString(spec);
                             if (tS2.Length < tS.Length) tS = tS2;
-                            if (i == 0) {
+                            if (container == null) {
                                 mathContainers.Add(new clsMathContainer(string.Format("{0}", tS)));
                             } else {
                                 mathContainers.Add(new clsMathContainer(string.Format(" + {0}", tS)));
