@@ -451,8 +451,8 @@ namespace ThetaWPF
             if (!opticalSystem.HasFiniteObjectDistance) k = 1;
 
             // Loop through the surfaces
-            double primaryWL = 1000 * opticalSystem.Wavelengths.PrimaryWavelength_um;
-            // This is the wavelength in nm, and RefractiveIndex takes it in that unit here.
+            double primaryWL = 0.001 * opticalSystem.Wavelengths.PrimaryWavelength_um;
+            // This is the wavelength in mm, the unit RefractiveIndex takes.
             for (int i = k; i < opticalSystem.Surfaces.Count; i++)
             {
                 // True to draw this surface
