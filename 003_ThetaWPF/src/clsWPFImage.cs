@@ -59,8 +59,11 @@ namespace ThetaWPF
 				enc.Frames.Add(BitmapFrame.Create(bitmapsource));
 				enc.Save(outStream);
 				// A System.Drawing.Bitmap built from a stream expects that stream to stay open for
-				// the bitmap's lifetime, but this one is disposed when the using block ends.
-				bitmap = new System.Drawing.Bitmap(outStream);
+				// the bitmap's lifetime, so an independent copy is returned instead.
+				using (System.Drawing.Bitmap streamBitmap = new System.Drawing.Bitmap(outStream))
+				{
+					bitmap = new System.Drawing.Bitmap(streamBitmap);
+				}
 			}
 			return bitmap;
 		}
