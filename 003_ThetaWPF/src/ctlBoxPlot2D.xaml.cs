@@ -59,6 +59,8 @@ namespace ThetaWPF
 
         double minValue;
         double maxValue;
+        double colorMin;
+        double colorMax;
         clsPoint3D[,] mapData3D;
         clsPoint3D[,] originalData3D;
         string units;
@@ -177,6 +179,8 @@ namespace ThetaWPF
             clsExtremum ex = new clsExtremum(mapData, this.noData);
             minValue = ex.Min;
             maxValue = ex.Max;
+            colorMin = minValue;
+            colorMax = maxValue;
 
             colorBar = new ctlColorBar2(ColortableName, ColorBarOrientation.vertical, ColorBarLabelPosition.right, 2, units);
             colorBar.ForegroundBrush = this.foregroundBrush;
@@ -483,7 +487,7 @@ namespace ThetaWPF
 
             // The colour range is divided by zscale. MouseMoveMesh multiplies the hit Z back by
             // zscale to report data units.
-            surfaceMap = new ctlSurfaceMap(mapData3D, this.colortableName, this.noData, minValue/zscale, maxValue/zscale, false);
+            surfaceMap = new ctlSurfaceMap(mapData3D, this.colortableName, this.noData, colorMin/zscale, colorMax/zscale, false);
             surfaceMap.mouseMoveDelegate = new ctlSurfaceMap.MouseMoveDelegate(MouseMoveMesh);
 
             surfaceMap.Camera.Width = Math.Max(xMax - xMin, yMax - yMin);
@@ -932,8 +936,8 @@ namespace ThetaWPF
         public void ColorTableDoubleClick()
         {
             colortableName = colorBar.ColortableName;
-            minValue = colorBar.MinVal;
-            maxValue = colorBar.MaxVal;
+            colorMin = colorBar.MinVal;
+            colorMax = colorBar.MaxVal;
             UpdatePlot();
         }
         #endregion
