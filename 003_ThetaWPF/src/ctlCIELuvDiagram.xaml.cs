@@ -278,6 +278,8 @@ namespace ThetaWPF
             bitmapImage.EndInit();
 
             ImageBrush imagebrush = new ImageBrush(bitmapImage);
+            imagebrush.ViewportUnits = BrushMappingMode.Absolute;
+            imagebrush.Viewport = new Rect(origin.X, origin.Y - plotHeight, plotWidth, plotHeight);
             System.Windows.Shapes.Path p = clsDrawingTools.DrawPath(spectralLocus2D);
             p.Fill = imagebrush;
             canvas.Children.Add(p);
