@@ -151,9 +151,9 @@ namespace ThetaWPF
         /// <param name="addBackground">A flag, if true a color background will be displayed within the spectral locus.</param>
         private void UpdateCanvas(bool addBackground)
         {
-            // UpdateCanvas only ever adds children and never clears the canvas, so each call
-            // (observer change, database set, load) draws a new copy of everything over the old
-            // one.
+            // UpdateCanvas clears the canvas first, so each call (observer change, database set,
+            // load) replaces the previous drawing.
+            canvas.Children.Clear();
             SolidColorBrush axisBrush = Brushes.Black;
             SolidColorBrush gridBrush = Brushes.Gray;
 
@@ -559,6 +559,8 @@ namespace ThetaWPF
             BitmapImage bi = clsWPFImage.Bitmap2BitmapImage(bitmap);
             ImageBrush imageBrush = new ImageBrush(bi);
             imageBrush.Opacity = opacity;
+            imageBrush.ViewportUnits = BrushMappingMode.Absolute;
+            imageBrush.Viewport = new Rect(origin.X, origin.Y - plotHeight, plotWidth, plotHeight);
             return imageBrush;
         }
 
