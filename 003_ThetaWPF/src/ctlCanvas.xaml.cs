@@ -22,6 +22,7 @@ namespace ThetaWPF
         {
             // Every resize discards all drawn shapes, so callers must redraw the plot afterwards.
             UpdatePlot();
+            base.OnRenderSizeChanged(sizeInfo);
         }
     }
 }
