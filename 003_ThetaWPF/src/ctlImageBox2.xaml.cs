@@ -219,11 +219,6 @@ namespace ThetaWPF
             this.currentYOffset = yoffset - (scale - minScale) * cursorPosition.Y;
             SetTransforms(scale, currentXOffset, currentYOffset);
 
-            // Replaces the group set just above. The transform that is finally shown is a scale
-            // around the cursor position times minScale, with no separate translation.
-            ScaleTransform st = new ScaleTransform(scale, scale, cursorPosition.X * minScale, cursorPosition.Y * minScale);
-            Image.RenderTransform = st;
-
         }
 
         private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
