@@ -287,6 +287,7 @@ namespace ThetaWPF
                     if (testNode.ID == nodeID)
                     {
                         canvas.Children.RemoveAt(iCh);
+                        nodeCtls.Remove(testNode);
 
                         //was this a connected node?  Delete it too, if so!
                         for (int jConnection = 0; jConnection < connections.Count; jConnection++)
