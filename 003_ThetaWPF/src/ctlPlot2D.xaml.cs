@@ -77,6 +77,7 @@ namespace ThetaWPF
 		private int nSpokes = 12;
 		private XYPlotType xyPlotType = XYPlotType.Linear;
 		private List<int[]> markerList = new List<int[]>();
+		private int markerCurveCount;
 		private Canvas plotCanvas = new Canvas();
 
 		private clsPolynomialFit[] polynomialFits;
@@ -578,8 +579,8 @@ namespace ThetaWPF
 		}
 
 		/// <summary>
-		/// Appends to curves. curves[i] refers to the newly added curve only when the list was
-		/// empty beforehand. The fit arrays are replaced to match the count of this call.
+		/// Appends to curves. Each new curve is set up at its own position in the list. The fit
+		/// arrays are replaced to match the count of this call.
 		/// </summary>
 		public void LoadData(List<clsCurve> curveData)
 		{
@@ -589,11 +590,12 @@ namespace ThetaWPF
 			for (int i = 0; i < curveData.Count; i++)
 			{
 				curves.Add(new clsCurveWPF(curveData[i].Points, i));
-				curves[i].Name = string.Format("Curve {0}", i + 1);
-				curves[i].UseMarkers = curveData[i].UseSymbol;
-				curves[i].UseLines = curveData[i].UseLine;
-				curves[i].CurveColor = SetCurveColor(defaultPalette, i);
-				curves[i].Marker.MarkerFill = SetCurveColor(defaultPalette, i);
+				int k = curves.Count - 1;
+				curves[k].Name = string.Format("Curve {0}", k + 1);
+				curves[k].UseMarkers = curveData[i].UseSymbol;
+				curves[k].UseLines = curveData[i].UseLine;
+				curves[k].CurveColor = SetCurveColor(defaultPalette, k);
+				curves[k].Marker.MarkerFill = SetCurveColor(defaultPalette, k);
 			}
 
 			axes = new clsAxes(curves);
@@ -1373,6 +1375,7 @@ namespace ThetaWPF
 			// The plot canvas is kept between redraws so that markers, which are costly to build,
 			// can be reused. On the first pass it is empty and only needs its one-time settings.
 			// Later passes keep the markers and rebuild everything else.
+			if (plotCanvas.Children.Count != 0 && markerCurveCount != curves.Count) plotCanvas.Children.Clear();
 			bool reDrawMarkers = false;
 			if (plotCanvas.Children.Count == 0)
 			{
@@ -1704,7 +1707,7 @@ namespace ThetaWPF
 				}
 
 				// The caps extend errorBarLength pixels either side of the point's x.
-				if (Curves[ic].UseErrorBars && yErrorStart != null)
+				if (Curves[ic].UseErrorBars && yErrorStart != null && xyPlotType == XYPlotType.Linear)
 				{
 					//create the Y-error bars
 					Line yVertical = null;
@@ -1929,8 +1932,10 @@ namespace ThetaWPF
 				}
 			}
 
+			if (!reDrawMarkers) markerCurveCount = curves.Count;
+
 			//draw the fit curves
-			for (int ic = 0; ic < fitCurves.Length; ic++)
+			for (int ic = 0; fitCurves != null && ic < fitCurves.Length; ic++)
 			{
 				//only show the fit for linear graphs, at least for the present
 				if (fitCurves[ic] != null && xyPlotType == XYPlotType.Linear)
@@ -2608,8 +2613,10 @@ namespace ThetaWPF
 		/// </summary>
 		protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
 		{
+			width = sizeInfo.NewSize.Width;
+			height = sizeInfo.NewSize.Height;
 			if (IsLoaded) UpdatePlot();
-
+			base.OnRenderSizeChanged(sizeInfo);
 		}
 
 		private List<Shape> GetArrowList(clsArrow2D arrow)
