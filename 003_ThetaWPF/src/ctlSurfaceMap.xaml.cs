@@ -54,7 +54,7 @@ namespace ThetaWPF
         public ctlSurfaceMap(clsPoint3D[,] points, ColorTableNamesWPF colorTablename) : this()
         {
             mesh = clsMeshPrimitives.CreateMeshFromGrid(points);
-            colorTable = clsColorTables.GetColorTable(ColorTableNamesWPF.Spectrum);
+            colorTable = clsColorTables.GetColorTable(colorTablename);
             range = new clsExtremum3D(points);
             HandleConstruction();
         }
@@ -687,13 +687,13 @@ namespace ThetaWPF
                     if (discriminant >= 0)
                     {
                         // At K = -1 the general formula divides by zero, so the paraboloid limit
-                        // r² / 2R is used instead. For R = 8 and r = 2 that gives zo + 0.25.
+                        // -r² / 2R is used instead. For R = 8 and r = 2 that gives zo - 0.25.
                         if (K != -1)
                         {
                             sag = zo + (-R + System.Math.Sqrt(discriminant)) / (K + 1);
                         }
                         else
-                            sag = zo + 0.5 * r * r / R;
+                            sag = zo - 0.5 * r * r / R;
                     }
                     else
                         sag = double.PositiveInfinity;
