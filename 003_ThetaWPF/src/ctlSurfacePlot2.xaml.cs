@@ -34,6 +34,7 @@ namespace ThetaWPF
         string xAxisLabel = "X-Axis", yAxisLabel= "Y-Axis", zAxisLabel = "Z-Axis";
         int xTickNum = 5, yTickNum = 5, zTickNum = 5;
         double xMin, xMax, yMin, yMax, zMin, zMax;
+        int baseModelCount = -1, baseVisualCount = -1;
 
 
         public ctlSurfacePlot2()
@@ -52,14 +53,14 @@ namespace ThetaWPF
             // Each point is mapped into a unit box centred on the origin: X and Y run from -0.5 to
             // 0.5 and Z from 0 to zAxisRelativeSize. For example, X values spanning 10 to 30 give
             // (20 - 10) / 20 - 0.5 = 0 for X = 20. A zero XRange, YRange or ZRange (all values
-            // equal on that axis) divides by zero and yields NaN or infinity coordinates.
+            // equal on that axis) is replaced by 1, placing those values at the low end of the axis.
             scaledPoints = new Theta.clsPoint3D[m, n];
             for (int j = 0; j < n; j++)
                 for (int i = 0; i < m; i++)
                     scaledPoints[i, j] =
-                        new Theta.clsPoint3D((points[i, j].X - range.Xmin) / range.XRange - 0.5,
-                        (points[i, j].Y - range.Ymin) / range.YRange - 0.5, zAxisRelativeSize *
-                        (points[i, j].Z - range.Zmin) / range.ZRange);
+                        new Theta.clsPoint3D((points[i, j].X - range.Xmin) / (range.XRange != 0 ? range.XRange : 1) - 0.5,
+                        (points[i, j].Y - range.Ymin) / (range.YRange != 0 ? range.YRange : 1) - 0.5, zAxisRelativeSize *
+                        (points[i, j].Z - range.Zmin) / (range.ZRange != 0 ? range.ZRange : 1));
             axesType = SurfacePlotAxesType.FullBox;
             mesh = clsMeshPrimitives.CreateMeshFromGridReversed(scaledPoints);
             colorTable = clsColorTables.GetColorTable(ColorTableNamesWPF.Spectrum);
@@ -69,13 +70,13 @@ namespace ThetaWPF
             // The camera view must be set after range has been rebuilt from scaledPoints, because
             // SetCameraView reads range to place the camera and size the field of view.
             SetCameraView(SurfacePlotViews.perspective1);
+            // These flags are assigned before the first UpdatePlot runs, so that build draws
+            // the tick marks and labels.
+            useAxisLabels = true;           //Only used in data plotting.
+            useTickMarks = true;            //;Obviously only used in data plotting
             // SetColorScheme ends by calling UpdatePlot, so this call also builds the scene for
             // the first time. The mesh, colour table and range must all be set before it.
             SetColorScheme(SurfacePlotColorSchemes.BlackBackgroundWhiteAxesWhiteLabels);
-            // These flags are assigned after the first UpdatePlot has already run. That build
-            // therefore sees their default false values and draws no tick marks or labels.
-            useAxisLabels = true;           //Only used in data plotting.
-            useTickMarks = true;            //;Obviously only used in data plotting
             // The trackball listens for mouse input on the transparent canvas that lies over the
             // viewport, and drives the camera through its shared transform. Rotation therefore
             // moves the camera, not the model.
@@ -150,6 +151,12 @@ namespace ThetaWPF
         //**********************************************************************************
         private void UpdatePlot()
             {
+            if (baseModelCount < 0) baseModelCount = model3DGroup.Children.Count;
+            while (model3DGroup.Children.Count > baseModelCount)
+                model3DGroup.Children.RemoveAt(model3DGroup.Children.Count - 1);
+            if (baseVisualCount < 0) baseVisualCount = mainViewPort.Children.Count;
+            while (mainViewPort.Children.Count > baseVisualCount)
+                mainViewPort.Children.RemoveAt(mainViewPort.Children.Count - 1);
             ModelVisual3D myModelVisual3DAxesAndLabels = new ModelVisual3D();
             Model3DGroup myModel3DGroupAxesAndLabels = new Model3DGroup();
             Material material, axisMaterial;
