@@ -529,7 +529,8 @@ namespace ThetaWPF
                 CreateLabels();
 
                 // color bar
-                this.colorBar.ForegroundBrush = foregroundBrush;
+                if (this.colorBar != null)
+                    this.colorBar.ForegroundBrush = foregroundBrush;
             }
         }
 
@@ -741,6 +742,7 @@ namespace ThetaWPF
                     }
                     if (this.isPlotInitialized)
                     {
+                        ClearModelGroups();
                         UpdatePlot();
                         colorBar.SetRange(this.zMin, this.zMax);
                     }
@@ -781,6 +783,7 @@ namespace ThetaWPF
 
                     if (this.isPlotInitialized)
                     {
+                        ClearModelGroups();
                         UpdatePlot();
                         colorBar.SetRange(this.zMin, this.zMax);
                     }
@@ -1403,11 +1406,11 @@ namespace ThetaWPF
                 {
                     if (this.mapData3D[x, y].Z == this.noData)
                         continue;
-                    if (this.mapData3D[x, y + 1].Z == this.noData)
+                    if (this.mapData3D[x + 1, y + 1].Z == this.noData)
                         continue;
 
                     // The third pass adds the diagonal from (x,y) to (x+1,y+1), which splits each
-                    // grid cell into two triangles. The check covers (x,y) and (x,y+1).
+                    // grid cell into two triangles. The check covers (x,y) and (x+1,y+1).
                     mesh = clsMeshPrimitives.CreateWireFrame(this.mapData3D[x, y], this.mapData3D[x + 1, y + 1], diameter);
                     clsMeshPrimitives.SetMeshTextureCoordinates(ref mesh, zMin * zscale, zMax * zscale);
                     if (!this.useColorGridLines)
@@ -1558,6 +1561,9 @@ namespace ThetaWPF
             {
                 for (int x = 0; x < xlim; x++)
                 {
+                    this.mapData3D[x, y].X = this.originalData3D[x, y].X;
+                    this.mapData3D[x, y].Y = this.originalData3D[x, y].Y;
+
                     if ((this.originalData3D[x, y].Z < this.zMin) || (this.originalData3D[x, y].Z > this.zMax))
                     {
                         this.mapData3D[x, y].Z = noData;
@@ -1567,7 +1573,10 @@ namespace ThetaWPF
                 }
             }
             if (this.isPlotInitialized)
+            {
+                ClearModelGroups();
                 UpdatePlot();
+            }
         }
 
         public void SetLookDirection(_3DLookDirection direction)
@@ -1691,6 +1700,14 @@ namespace ThetaWPF
             }
         }
 
+        private void ClearModelGroups()
+        {
+            this.surfaceModel3DGroup.Children.Clear();
+            this.spheresModel3DGroup.Children.Clear();
+            this.gridModel3DGroup.Children.Clear();
+            this.trianglesModel3DGroup.Children.Clear();
+        }
+
         private void NormalizeData()
         {
             // Normalize the mapData onto a sensible scale
@@ -1701,11 +1718,11 @@ namespace ThetaWPF
             if (this.mapData3D != null)
             {
                 clsExtremum3D extremum = new clsExtremum3D(this.mapData3D);
-                // The center is taken from the current contents of mapData3D. Cells already
-                // replaced by noData take part in these extrema.
-                double xcenter = 0.5 * (extremum.Xmax + extremum.Xmin);
-                double ycenter = 0.5 * (extremum.Ymax + extremum.Ymin);
-                double zcenter = 0.5 * (extremum.Zmax + extremum.Zmin);
+                // The center is the middle of the axis ranges, so cells replaced by noData do
+                // not move it.
+                double xcenter = 0.5 * (xMax + xMin);
+                double ycenter = 0.5 * (yMax + yMin);
+                double zcenter = 0.5 * (zMax + zMin);
 
                 // Each axis range is mapped onto a width of 2 around the data center, so the plot
                 // spans about -1..1. For example, xMin 0 and xMax 10 give xscale 0.2. For z with
@@ -1731,6 +1748,12 @@ namespace ThetaWPF
                     this.zscale = this.xscale;
                 }
 
+                // Axes and labels are built at scale times the data limits, so they are moved by
+                // the same center as the points.
+                Transform3D centerShift = new TranslateTransform3D(-this.xscale * xcenter, -this.yscale * ycenter, -this.zscale * zcenter);
+                this.axesModel3DGroup.Transform = centerShift;
+                this.labelsModel3DGroup.Transform = centerShift;
+
                 // The coordinates are scaled in place, so this expects mapData3D to hold data-unit
                 // values. Every caller first refills mapData3D from originalData3D
                 // (RestoreOriginalData or the ZMin/ZMax loops); otherwise the scaling would
@@ -1741,7 +1764,8 @@ namespace ThetaWPF
                     {
                         this.mapData3D[icol, irow].X = this.xscale * (this.mapData3D[icol, irow].X - xcenter);
                         this.mapData3D[icol, irow].Y = this.yscale * (this.mapData3D[icol, irow].Y - ycenter);
-                        this.mapData3D[icol, irow].Z = this.zscale * (this.mapData3D[icol, irow].Z - zcenter);
+                        if (this.mapData3D[icol, irow].Z != this.noData)
+                            this.mapData3D[icol, irow].Z = this.zscale * (this.mapData3D[icol, irow].Z - zcenter);
                     }
                 }
 
@@ -1780,6 +1804,7 @@ namespace ThetaWPF
                 }
                 if (this.isPlotInitialized)
                 {
+                    ClearModelGroups();
                     UpdatePlot();
                     colorBar.SetRange(this.zMin, this.zMax);
                 }
@@ -1833,7 +1858,8 @@ namespace ThetaWPF
         {
             // This simulates a double-click on the color bar, which opens its table and range
             // editing. The result comes back through ColorTableDoubleClick.
-            colorBar.UserControl_MouseDoubleClick(null, null);
+            if (colorBar != null)
+                colorBar.UserControl_MouseDoubleClick(null, null);
         }
 
         // renders the visible control portion to a bitmap
