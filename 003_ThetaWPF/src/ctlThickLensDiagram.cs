@@ -280,9 +280,9 @@ namespace ThetaWPF
             this.totalLength = Math.Max(this.totalLength, tempZ);
 
             // If either conjugate distance is infinite, the maximum above would be infinite and
-            // the whole scale would collapse. The focal length sets the scale instead.
+            // the whole scale would collapse. The larger focal distance sets the scale instead.
             if (double.IsInfinity(this.z) || double.IsInfinity(this.zp))
-                this.totalLength = Math.Abs(this.f);
+                this.totalLength = tempZ;
 
             // After this, the largest distance spans 1/2.4 of totalLength. Because the scale maps
             // totalLength/2 onto one half of the drawable width, that distance reaches about 83%
@@ -619,7 +619,7 @@ namespace ThetaWPF
                     else
                     {
                         DrawArrow(0.5 * this.width + prinicipalPlaneSeparation, pObject.Y - dyP, this.width - this.padding, 
-                            pObject.Y - deltaXArrow*ySlope, this.ray1Brush, this.arrowLength, this.arrowAngle);
+                            pObject.Y - dyP + deltaXArrow*ySlope, this.ray1Brush, this.arrowLength, this.arrowAngle);
                     }
 
                     
@@ -695,7 +695,7 @@ namespace ThetaWPF
                             // edge of screen stop
                             else
                             {
-                                DrawArrow(0.5 * this.width + prinicipalPlaneSeparation, pObject.Y - dyP, this.width - this.padding, pObject.Y - deltaXArrow * ySlope, this.ray1Brush, this.arrowLength, this.arrowAngle);
+                                DrawArrow(0.5 * this.width + prinicipalPlaneSeparation, pObject.Y - dyP, this.width - this.padding, pObject.Y - dyP + deltaXArrow * ySlope, this.ray1Brush, this.arrowLength, this.arrowAngle);
                             }
                         }
 
@@ -776,14 +776,14 @@ namespace ThetaWPF
                             ySlope = ySlope * beta;
 
                             double deltaXArrow = (0.5 * this.width - this.padding) / deltaX;
-                            // The lens-edge distance in this branch is measured from the axis Y
-                            // plus half the lens height.
-                            double deltaYArrow = (pObject.Y + 0.5 * this.lensHeight) / ySlope;
+                            // The lens-edge distance in this branch is measured from the ray's
+                            // start height plus half the lens height.
+                            double deltaYArrow = (dyP + 0.5 * this.lensHeight) / ySlope;
 
                             // lens stop
                             if (deltaYArrow < deltaXArrow)
                             {
-                                DrawArrow(0.5 * this.width + prinicipalPlaneSeparation, pObject.Y - dyP, 0.5 * this.width - this.padding + deltaYArrow * deltaX, pObject.Y - dyP + deltaYArrow * ySlope, this.ray1Brush, this.arrowLength, this.arrowAngle);
+                                DrawArrow(0.5 * this.width + prinicipalPlaneSeparation, pObject.Y - dyP, 0.5 * this.width + prinicipalPlaneSeparation + deltaYArrow * deltaX, pObject.Y - dyP + deltaYArrow * ySlope, this.ray1Brush, this.arrowLength, this.arrowAngle);
                             }
 
                             // edge of screen stop
