@@ -64,14 +64,15 @@ namespace ThetaWPF
             InitializeComponent();
             this.topo = topo;
             this.zfit = new clsZernike(topo.AnteriorCornea, 0);
+            this.useTerm = new bool[zfit.ACoef.Length];
             // show the topomap
             topomap = new ctlTopoMap(topo, topoMapType, R, xo, yo, zo);
 
             // put default values in all the textboxes
             SphereBox.Text = String.Format("{0:f3}", R);
-            SphereXoBox.Text = "0.0";
-            SphereYoBox.Text = "0.0";
-            SphereZoBox.Text = "0.0";
+            SphereXoBox.Text = String.Format("{0:f3}", xo);
+            SphereYoBox.Text = String.Format("{0:f3}", yo);
+            SphereZoBox.Text = String.Format("{0:f3}", zo);
 
             // The conoid is fitted out to zfit.MaxR, passing the exam's NoData value.
             clsBestFitConoid conoid = new clsBestFitConoid(topo.AnteriorCornea,
@@ -104,6 +105,7 @@ namespace ThetaWPF
             this.zfit = new clsZernike(topo.AnteriorCornea, 0);
             // show the topomap
             topomap = new ctlTopoMap(topo, topoMapType, R, K, xo, yo, zo);
+            this.useTerm = new bool[zfit.ACoef.Length];
 
             // put the given conoid and the exam's best-fit sphere in the textboxes
             ConoidRBox.Text = String.Format("{0:f3}", R);
