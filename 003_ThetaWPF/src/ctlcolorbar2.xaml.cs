@@ -29,7 +29,7 @@ namespace ThetaWPF
         bool useDefaultLabels;
         double cellAspect;
         int sigFigs;
-        int labelFrequency;
+        int labelFrequency = 1;
         bool reverseOrder;
         /// <summary>
         /// This is the number of cells and labels used to show a 256-entry colour table.
@@ -201,6 +201,12 @@ namespace ThetaWPF
                 {
                     case ColorBarOrientation.horizontal:
 
+                        // A 256-entry table is drawn as nStepsFor256 cells, matching its label
+                        // arrays, as in the vertical branch.
+                        if (num == 256)
+                        {
+                            num = nStepsFor256;
+                        }
                         // Set cell size and whether labels are on top/bottom or left/right
                         // Units labels will be under (left unused) at current font size
                         rwidth = twidth / num;
@@ -322,8 +328,9 @@ namespace ThetaWPF
                             rect.Stroke = Brushes.Black;
                             rect.Width = rwidth;
                             rect.Height = rheight;
-                            rect.Fill = new SolidColorBrush(Color.FromArgb(255, ct.Colors[i].Red,
-                                ct.Colors[i].Green, ct.Colors[i].Blue));
+                            int coloridx = (num < ct.Colors.Length) ? Math.Min(i * 16, 255) : i;
+                            rect.Fill = new SolidColorBrush(Color.FromArgb(255, ct.Colors[coloridx].Red,
+                                ct.Colors[coloridx].Green, ct.Colors[coloridx].Blue));
 
                             Grid.SetRow(rect, colorRow);
 
