@@ -180,6 +180,16 @@ namespace ThetaWPF
             // Out rows are added before in rows, so outputs appear above inputs.
             AddOutNodes(this.outNodes);
             AddInNodes(this.inNodes);
+
+            // Later rows can widen the control and move the right-aligned out dots, so their
+            // spots are read again once every row is in place.
+            this.UpdateLayout();
+            int firstOutRow = this.stackPanel.Children.Count - 1 - this.inNodes.Count - this.outNodes.Count;
+            for (int i = 0; i < this.outNodes.Count; i++)
+            {
+                DockPanel row = (DockPanel)this.stackPanel.Children[firstOutRow + i];
+                this.outNodes[i].NodeSpot = row.Children[1].TransformToAncestor(this).Transform(new Point(0, 0));
+            }
         }
 
         /// <summary>
