@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -20,6 +21,7 @@ namespace ThetaWPF
         private LinearGradientBrush colorTable;
         private Brush backgroundBrush;
         private Color lineColors;
+        private List<Visual3D> plotVisuals = new List<Visual3D>();
 
         public ctlSurfacePlot()
         {
@@ -116,11 +118,14 @@ namespace ThetaWPF
         }
 
         /// <summary>
-        /// Each call adds new box lines and labels to the viewport without removing earlier ones,
-        /// so repeated calls stack duplicates.
+        /// Each call removes the box lines and labels added by the previous call before adding
+        /// new ones.
         /// </summary>
         public void UpdatePlot()
         {
+            foreach (Visual3D v in plotVisuals)
+                mainViewPort.Children.Remove(v);
+            plotVisuals.Clear();
             ModelVisual3D newVisual = new ModelVisual3D(); //The visual object that will contain the plot geometry
             Model3DGroup plotGroup = new Model3DGroup(); //The group of model elements that make up the visual
             Material material;
@@ -198,7 +203,7 @@ namespace ThetaWPF
             translation.OffsetX = -0.5 * bounds.SizeX;
             translation.OffsetY = range.Ymin - 5*bounds.SizeY;
             labelVisual.Transform = translation;
-            mainViewPort.Children.Add(labelVisual);           
+            AddPlotVisual(labelVisual);
 
             label = "Y-Axis";
             labelVisual = clsDrawingTools.CreateTextLabel3D(label, new SolidColorBrush(lineColors), false, textSize, new Point3D(0, 0, 0),
@@ -209,7 +214,7 @@ namespace ThetaWPF
             translation.OffsetX = range.Xmin - 5 * bounds.SizeX;
             translation.OffsetY = -0.5 * bounds.SizeY;
             labelVisual.Transform = translation;
-            mainViewPort.Children.Add(labelVisual);
+            AddPlotVisual(labelVisual);
 
             label = "Z-Axis";
             labelVisual = clsDrawingTools.CreateTextLabel3D(label, new SolidColorBrush(lineColors), false, textSize, new Point3D(0, 0, 0),
@@ -222,7 +227,7 @@ namespace ThetaWPF
             // Centred vertically: with Zmin 0 and range 10 the label middle sits at z = 5.
             translation.OffsetZ = range.Zmin + 0.5*range.ZRange- 0.5 * bounds.SizeZ;
             labelVisual.Transform = translation;
-            mainViewPort.Children.Add(labelVisual); 
+            AddPlotVisual(labelVisual);
         }
 
         /// <summary>
@@ -254,7 +259,7 @@ namespace ThetaWPF
                 line.Points.Add(boxP[p]);
                 // The modulo wraps corner 3 back to corner 0 to close the face.
                 line.Points.Add(boxP[(p + 1) % 4]);
-                mainViewPort.Children.Add(line);
+                AddPlotVisual(line);
             }
             for (int p = 0; p < 4; p++)
             {
@@ -263,7 +268,7 @@ namespace ThetaWPF
                 line.Color = this.lineColors;
                 line.Points.Add(boxP[p + 4]);
                 line.Points.Add(boxP[((p + 1) % 4) + 4]);
-                mainViewPort.Children.Add(line);
+                AddPlotVisual(line);
             }
             for (int p = 0; p < 4; p++)
             {
@@ -273,8 +278,14 @@ namespace ThetaWPF
                 line.Points.Add(boxP[p]);
                 // Vertical edges join each bottom corner to the corner 4 above it.
                 line.Points.Add(boxP[p + 4]);
-                mainViewPort.Children.Add(line);
+                AddPlotVisual(line);
             }
+        }
+
+        private void AddPlotVisual(Visual3D v)
+        {
+            mainViewPort.Children.Add(v);
+            plotVisuals.Add(v);
         }
     }
 }
