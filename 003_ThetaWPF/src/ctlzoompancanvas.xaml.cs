@@ -28,6 +28,7 @@ namespace ThetaWPF
         private List<clsDrawingElement> drawElements;
         private List<clsDrawingElement> origDrawElements;
         private Point[] boundingBox;
+        private Point[] origBoundingBox;
 
         TranslateTransform trans;
         ScaleTransform scales;
@@ -74,6 +75,7 @@ namespace ThetaWPF
 
             this.boundingBox[0].Y *= -1;
             this.boundingBox[1].Y *= -1;
+            origBoundingBox = (Point[])this.boundingBox.Clone();
         }
 
         /// <summary>
@@ -148,6 +150,8 @@ namespace ThetaWPF
 
             if (drawElements!=null)
             {
+                boundingBox[0] = origBoundingBox[0];
+                boundingBox[1] = origBoundingBox[1];
                 double data_ar = (boundingBox[1].Y - boundingBox[0].Y) / (boundingBox[1].X - boundingBox[0].X);
                 double ar_ratio = ar / data_ar;
 
@@ -157,8 +161,8 @@ namespace ThetaWPF
                 if (ar_ratio>1)
                 {
                     double c = 0.5 * (boundingBox[1].Y + boundingBox[0].Y);
-                    // The bounding box is changed in place, so it is re-fitted from its last
-                    // fitted size, not from the original.
+                    // The bounding box is changed in place, after being restored to its
+                    // original size, so each fit starts from the original.
                     double d = ar * (boundingBox[1].X - boundingBox[0].X);
                     boundingBox[0].Y = c - .5 * d;
                     boundingBox[1].Y = c + .5 * d;
@@ -383,7 +387,7 @@ namespace ThetaWPF
         private void TargetCanvas_MouseMove(object sender, MouseEventArgs e)
         {
             Point p = e.GetPosition(TargetBorder);
-            Point pr = Screen2Real(p);
+            Point pr = boundingBox != null ? Screen2Real(p) : p;
 
             XMousePosition.Text = string.Format("{0}: {1:f6}", xLabel, pr.X);
             YMousePosition.Text = string.Format("{0}: {1:f6}", yLabel,  pr.Y);
