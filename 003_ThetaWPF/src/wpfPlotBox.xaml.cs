@@ -391,6 +391,8 @@ namespace ThetaWPF
             get { return plot.XYplotType; }
             set
             {
+                UseXLogScaleCheckBox.IsChecked = value == XYPlotType.LogLinear || value == XYPlotType.LogLog;
+                UseYLogScaleCheckBox.IsChecked = value == XYPlotType.LinearLog || value == XYPlotType.LogLog;
                 plot.XYplotType = value;
                 
                 // The switch reads back plot.XYplotType rather than value; each handler also sets
@@ -1634,7 +1636,7 @@ namespace ThetaWPF
                     dialog.DefaultExt = "txt";
                     dialog.Filter = "Text File (*.txt)|*.txt";
                     dialog.FileName = "*.txt";
-                    if (dialog.ShowDialog() == true)
+                    if (plot.Curves.Count > 0 && dialog.ShowDialog() == true)
                     {
                         // The text table has two rows per curve, X then Y, and one column per
                         // point plus a leading label column; for example curves with 3 and 5
@@ -2567,13 +2569,14 @@ namespace ThetaWPF
                       }
                       dataTable.Columns.Add(str, typeof(double));
                   }
-                  // Rows run to the longest curve, but this polar branch indexes every curve at
-                  // every row, so all curves need the same number of points.
+                  // Rows run to the longest curve; shorter curves leave their cells empty past
+                  // their last point.
                   for(int i=0;i<ncol;i++){
                       DataRow row = dataTable.NewRow();
                       for(int j=0;j<nrow;j++){
                           int curveNum = j / 5;
                           int colType = j % 5;
+                          if (i >= plot.Curves[curveNum].Points.Length) continue;
                           string str = "";
                           double a = 0;
                           switch(colType){
