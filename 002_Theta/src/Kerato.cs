@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 namespace Theta
 {
@@ -286,9 +287,9 @@ namespace Theta
 				// Lines without exactly three comma-separated fields are skipped silently.
 				if (words.Length == 3)   // make sure the line contains three items
 				{
-					xPts.Add(double.Parse(words[0]));
-					yPts.Add(double.Parse(words[1]));
-					zPts.Add(double.Parse(words[2]));
+					xPts.Add(double.Parse(words[0], CultureInfo.InvariantCulture));
+					yPts.Add(double.Parse(words[1], CultureInfo.InvariantCulture));
+					zPts.Add(double.Parse(words[2], CultureInfo.InvariantCulture));
 				}
 			}
 

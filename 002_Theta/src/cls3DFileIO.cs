@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.IO;
 using System.Xml;
+using System.Globalization;
 
 namespace Theta
 {
@@ -98,7 +99,7 @@ namespace Theta
             // write out vertices
 
             for (int i = 0; i < objects[objectNum].Vertices.Count; ++i)
-                fout.WriteLine(string.Format("v {0:f3} {1:f3} {2:f3}",
+                fout.WriteLine(string.Format(CultureInfo.InvariantCulture, "v {0:f3} {1:f3} {2:f3}",
                                     objects[objectNum].Vertices[i].X,
                                     objects[objectNum].Vertices[i].Y,
                                     objects[objectNum].Vertices[i].Z));
@@ -107,7 +108,7 @@ namespace Theta
             //// write out normals
 
             for (int i = 0; i < objects[objectNum].Normals.Count; ++i)
-                fout.WriteLine(string.Format("vn {0:f3} {1:f3} {2:f3}",
+                fout.WriteLine(string.Format(CultureInfo.InvariantCulture, "vn {0:f3} {1:f3} {2:f3}",
                                     objects[objectNum].Normals[i].X,
                                     objects[objectNum].Normals[i].Y,
                                     objects[objectNum].Normals[i].Z));
@@ -116,7 +117,7 @@ namespace Theta
             //// write out textures
 
             for (int i = 0; i < objects[objectNum].Textures.Count; ++i)
-                fout.WriteLine(string.Format("vt {0:f3} {1:f3}",
+                fout.WriteLine(string.Format(CultureInfo.InvariantCulture, "vt {0:f3} {1:f3}",
                                     objects[objectNum].Textures[i].X,
                                     objects[objectNum].Textures[i].Y));
             fout.WriteLine();
@@ -153,7 +154,7 @@ namespace Theta
         }
 
         /// <summary>
-        /// Reads only v, vn, vt and f lines. Numbers are parsed with the current culture's decimal
+        /// Reads only v, vn, vt and f lines. Numbers are parsed with the invariant culture's decimal
         /// separator, and a malformed number throws.
         /// </summary>
         private void ImportOBJ(string filename, int objectNum)
@@ -180,9 +181,9 @@ namespace Theta
                     // A missing w is stored as 1.0, matching the OBJ default for homogeneous
                     // vertices.
                     if (words.Length == 4)
-                        objects[objectNum].Vertices.Add(new clsVector4D(double.Parse(words[1]), double.Parse(words[2]), double.Parse(words[3]), 1.0));
+                        objects[objectNum].Vertices.Add(new clsVector4D(double.Parse(words[1], CultureInfo.InvariantCulture), double.Parse(words[2], CultureInfo.InvariantCulture), double.Parse(words[3], CultureInfo.InvariantCulture), 1.0));
                     if (words.Length == 5)
-                        objects[objectNum].Vertices.Add(new clsVector4D(double.Parse(words[1]), double.Parse(words[2]), double.Parse(words[3]), double.Parse(words[4])));
+                        objects[objectNum].Vertices.Add(new clsVector4D(double.Parse(words[1], CultureInfo.InvariantCulture), double.Parse(words[2], CultureInfo.InvariantCulture), double.Parse(words[3], CultureInfo.InvariantCulture), double.Parse(words[4], CultureInfo.InvariantCulture)));
                 }
 
                 // import a normal
@@ -192,7 +193,7 @@ namespace Theta
                     text = clsStringMethods.RemoveExtraSpaces(text);
                     string[] words = Regex.Split(text, " ");
                     if (words.Length == 4)
-                        objects[objectNum].Normals.Add(new clsVector3D(double.Parse(words[1]), double.Parse(words[2]), double.Parse(words[3])));
+                        objects[objectNum].Normals.Add(new clsVector3D(double.Parse(words[1], CultureInfo.InvariantCulture), double.Parse(words[2], CultureInfo.InvariantCulture), double.Parse(words[3], CultureInfo.InvariantCulture)));
                 }
 
                 // import a texture
@@ -203,11 +204,11 @@ namespace Theta
                     string[] words = Regex.Split(text, " ");
                     // Texture coordinates are padded to three components with zeros.
                     if (words.Length == 2)
-                        objects[objectNum].Textures.Add(new clsVector3D(double.Parse(words[1]), 0.0, 0.0));
+                        objects[objectNum].Textures.Add(new clsVector3D(double.Parse(words[1], CultureInfo.InvariantCulture), 0.0, 0.0));
                     if (words.Length == 3)
-                        objects[objectNum].Textures.Add(new clsVector3D(double.Parse(words[1]), double.Parse(words[2]), 0.0));
+                        objects[objectNum].Textures.Add(new clsVector3D(double.Parse(words[1], CultureInfo.InvariantCulture), double.Parse(words[2], CultureInfo.InvariantCulture), 0.0));
                     if (words.Length == 4)
-                        objects[objectNum].Textures.Add(new clsVector3D(double.Parse(words[1]), double.Parse(words[2]), double.Parse(words[3])));
+                        objects[objectNum].Textures.Add(new clsVector3D(double.Parse(words[1], CultureInfo.InvariantCulture), double.Parse(words[2], CultureInfo.InvariantCulture), double.Parse(words[3], CultureInfo.InvariantCulture)));
                 }
 
                 // import a facet
@@ -317,9 +318,9 @@ namespace Theta
                 {
                     // Expects "facet normal nx ny nz", so the components are words 2 to 4.
                     string[] words = Regex.Split(text, " ");
-                    double x = double.Parse(words[2]);
-                    double y = double.Parse(words[3]);
-                    double z = double.Parse(words[4]);
+                    double x = double.Parse(words[2], CultureInfo.InvariantCulture);
+                    double y = double.Parse(words[3], CultureInfo.InvariantCulture);
+                    double z = double.Parse(words[4], CultureInfo.InvariantCulture);
                     objects[objectNum].Normals.Add(new clsVector3D(x, y, z));
                 }
 
@@ -337,9 +338,9 @@ namespace Theta
                         text = clsStringMethods.RemoveExtraSpaces(text);
 
                         string[] words = Regex.Split(text, " ");
-                        double x = double.Parse(words[1]);
-                        double y = double.Parse(words[2]);
-                        double z = double.Parse(words[3]);
+                        double x = double.Parse(words[1], CultureInfo.InvariantCulture);
+                        double y = double.Parse(words[2], CultureInfo.InvariantCulture);
+                        double z = double.Parse(words[3], CultureInfo.InvariantCulture);
                         objects[objectNum].Vertices.Add(new clsVector4D(x, y, z, 1.0));
                     }
 
@@ -571,9 +572,9 @@ namespace Theta
                             string[] items = Regex.Split(words[k], " ");
                             if (items.Length >= 3)
                             {
-                                double x = double.Parse(items[0]);
-                                double y = double.Parse(items[1]);
-                                double z = double.Parse(items[2]);
+                                double x = double.Parse(items[0], CultureInfo.InvariantCulture);
+                                double y = double.Parse(items[1], CultureInfo.InvariantCulture);
+                                double z = double.Parse(items[2], CultureInfo.InvariantCulture);
                                 points.Add(new clsPoint3D(x, y, z));
                             }
                         }

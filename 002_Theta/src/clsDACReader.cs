@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
@@ -171,16 +172,16 @@ namespace Theta
             nSurfs = int.Parse(stack[n]);
 
             n = SkipComments(n + 1);
-            horizontalOpticZoneRadius = double.Parse(stack[n]);
+            horizontalOpticZoneRadius = double.Parse(stack[n], CultureInfo.InvariantCulture);
 
             n = SkipComments(n + 1);
-            verticalOpticZoneRadius = double.Parse(stack[n]);
+            verticalOpticZoneRadius = double.Parse(stack[n], CultureInfo.InvariantCulture);
 
             n = SkipComments(n + 1);
-            opticZoneDiameter = double.Parse(stack[n]);
+            opticZoneDiameter = double.Parse(stack[n], CultureInfo.InvariantCulture);
 
             n = SkipComments(n + 1);
-            overallDiameter = double.Parse(stack[n]);
+            overallDiameter = double.Parse(stack[n], CultureInfo.InvariantCulture);
 
             n = SkipComments(n + 1);
             partsToCut = int.Parse(stack[n]);
@@ -188,7 +189,7 @@ namespace Theta
             if (surfaceType == DACFileSurface.front)
             {
                 n = SkipComments(n + 1);
-                centerThickness = double.Parse(stack[n]);
+                centerThickness = double.Parse(stack[n], CultureInfo.InvariantCulture);
 
                 n = SkipComments(n + 1);
                 nDiagnosticMarks = int.Parse(stack[n]);
@@ -197,10 +198,10 @@ namespace Theta
             if (surfaceType == DACFileSurface.back)
             {
                 n = SkipComments(n + 1);
-                edgeRadius = double.Parse(stack[n]);
+                edgeRadius = double.Parse(stack[n], CultureInfo.InvariantCulture);
 
                 n = SkipComments(n + 1);
-                sagWithoutEdgeRadius = double.Parse(stack[n]);
+                sagWithoutEdgeRadius = double.Parse(stack[n], CultureInfo.InvariantCulture);
             }
 
             // The bevel block is read only for a back surface whose header has V and whose edge
@@ -208,9 +209,9 @@ namespace Theta
             if (surfaceType == DACFileSurface.back && (temp.Contains("V")) && edgeRadius != 0) 
             {
                 n = SkipComments(n + 1);
-                frontBevelRadius = double.Parse(stack[n]);
+                frontBevelRadius = double.Parse(stack[n], CultureInfo.InvariantCulture);
                 n = SkipComments(n + 1);
-                frontBevelWidth = double.Parse(stack[n]);
+                frontBevelWidth = double.Parse(stack[n], CultureInfo.InvariantCulture);
                 n = SkipComments(n + 1);
                 frontBevelDiagMarks = int.Parse(stack[n]);
                 if (frontBevelDiagMarks != 0) throw new SystemException();
@@ -225,9 +226,9 @@ namespace Theta
                 for (int i = 0; i < nEdgeCurves; i++)
                 {
                     n = SkipComments(n + 1);
-                    double zEdgeCurve = double.Parse(stack[n]);
+                    double zEdgeCurve = double.Parse(stack[n], CultureInfo.InvariantCulture);
                     n = SkipComments(n + 1);
-                    double rCurve = double.Parse(stack[n]);
+                    double rCurve = double.Parse(stack[n], CultureInfo.InvariantCulture);
                 }
             }
 
@@ -262,9 +263,9 @@ namespace Theta
                 }
 
                 n = SkipComments(n + 1);
-                double xStart = double.Parse(stack[n]);
+                double xStart = double.Parse(stack[n], CultureInfo.InvariantCulture);
                 n = SkipComments(n + 1);
-                double xEnd = double.Parse(stack[n]);
+                double xEnd = double.Parse(stack[n], CultureInfo.InvariantCulture);
                 n = SkipComments(n + 1);
                 bool directionFlag = true;
                 // The first surface has no direction token; for later ones a "1" clears the
@@ -274,7 +275,7 @@ namespace Theta
                     if (stack[n] == "1") directionFlag = false;
                     n = SkipComments(n + 1);
                 }
-                double blendRadius = double.Parse(stack[n]);
+                double blendRadius = double.Parse(stack[n], CultureInfo.InvariantCulture);
                 n = SkipComments(n + 1);
                 int nRings = int.Parse(stack[n]);
                
@@ -286,18 +287,18 @@ namespace Theta
                     {
                         n = SkipComments(n + 1);
                         if (hasTags) n = SkipComments(n + 1);
-                        double xj = double.Parse(stack[n]);
+                        double xj = double.Parse(stack[n], CultureInfo.InvariantCulture);
                         n = SkipComments(n + 1);
-                        double zj = double.Parse(stack[n]);
+                        double zj = double.Parse(stack[n], CultureInfo.InvariantCulture);
                         rings[j] = new clsDACRing(xj, zj);
                     }
                     else
                     {
                         n = SkipComments(n + 1);
                         if (hasTags) n = SkipComments(n + 1);
-                        double xj = double.Parse(stack[n]);
+                        double xj = double.Parse(stack[n], CultureInfo.InvariantCulture);
                         n = SkipComments(n + 1);
-                        double zj = double.Parse(stack[n]);
+                        double zj = double.Parse(stack[n], CultureInfo.InvariantCulture);
                         n = SkipComments(n + 1);
                         int nAngles = int.Parse(stack[n]);
                         n = SkipComments(n + 1);
@@ -306,7 +307,7 @@ namespace Theta
                         double rotationAngle = 0;
                         if (nAngles != 0)
                         {
-                            rotationAngle = double.Parse(stack[n]);
+                            rotationAngle = double.Parse(stack[n], CultureInfo.InvariantCulture);
                             n = SkipComments(n + 1);
                         }
                         if (hasTags) n = SkipComments(n + 1);
@@ -318,7 +319,7 @@ namespace Theta
                             zOffsets = new double[nAngles];
                             for (int k = 0; k < nAngles; k++)
                             {
-                                zOffsets[k] = double.Parse(stack[n]);
+                                zOffsets[k] = double.Parse(stack[n], CultureInfo.InvariantCulture);
                                 n = SkipComments(n + 1);
                             }
                         }
@@ -429,19 +430,19 @@ namespace Theta
 
                     line = sr.ReadLine();
                     sub = System.Text.RegularExpressions.Regex.Split(line, " ");
-                    horizontalOpticZoneRadius = double.Parse(sub[0]);
+                    horizontalOpticZoneRadius = double.Parse(sub[0], CultureInfo.InvariantCulture);
 
                     line = sr.ReadLine();
                     sub = System.Text.RegularExpressions.Regex.Split(line, " ");
-                    verticalOpticZoneRadius = double.Parse(sub[0]);
+                    verticalOpticZoneRadius = double.Parse(sub[0], CultureInfo.InvariantCulture);
 
                     line = sr.ReadLine();
                     sub = System.Text.RegularExpressions.Regex.Split(line, " ");
-                    opticZoneDiameter = double.Parse(sub[0]);
+                    opticZoneDiameter = double.Parse(sub[0], CultureInfo.InvariantCulture);
 
                     line = sr.ReadLine();
                     sub = System.Text.RegularExpressions.Regex.Split(line, " ");
-                    overallDiameter = double.Parse(sub[0]);
+                    overallDiameter = double.Parse(sub[0], CultureInfo.InvariantCulture);
 
                     line = sr.ReadLine();
                     sub = System.Text.RegularExpressions.Regex.Split(line, " ");
@@ -453,7 +454,7 @@ namespace Theta
                             {
                                 line = sr.ReadLine();
                                 sub = System.Text.RegularExpressions.Regex.Split(line, " ");
-                                centerThickness = double.Parse(sub[0]);
+                                centerThickness = double.Parse(sub[0], CultureInfo.InvariantCulture);
 
                                 line = sr.ReadLine();
                                 sub = System.Text.RegularExpressions.Regex.Split(line, " ");
@@ -465,11 +466,11 @@ namespace Theta
                             {
                                 line = sr.ReadLine();
                                 sub = System.Text.RegularExpressions.Regex.Split(line, " ");
-                                edgeRadius = double.Parse(sub[0]);
+                                edgeRadius = double.Parse(sub[0], CultureInfo.InvariantCulture);
 
                                 line = sr.ReadLine();
                                 sub = System.Text.RegularExpressions.Regex.Split(line, " ");
-                                sagWithoutEdgeRadius = double.Parse(sub[0]);
+                                sagWithoutEdgeRadius = double.Parse(sub[0], CultureInfo.InvariantCulture);
                                 break;
                             }
                     }
@@ -525,11 +526,11 @@ namespace Theta
 
             line = fp.ReadLine();
             sub = System.Text.RegularExpressions.Regex.Split(line, " ");
-            double xStart = double.Parse(sub[0]);
+            double xStart = double.Parse(sub[0], CultureInfo.InvariantCulture);
 
             line = fp.ReadLine();
             sub = System.Text.RegularExpressions.Regex.Split(line, " ");
-            double xEnd = double.Parse(sub[0]);
+            double xEnd = double.Parse(sub[0], CultureInfo.InvariantCulture);
 
             int directionFlag = 0;
             // Only surfaces after the first carry a direction line; a value of 0 sets the
@@ -546,7 +547,7 @@ namespace Theta
 
             line = fp.ReadLine();
             sub = System.Text.RegularExpressions.Regex.Split(line, " ");
-            double blendRadius = double.Parse(sub[0]);
+            double blendRadius = double.Parse(sub[0], CultureInfo.InvariantCulture);
 
             line = fp.ReadLine();
             sub = System.Text.RegularExpressions.Regex.Split(line, " ");
@@ -590,21 +591,21 @@ namespace Theta
             {
                 line = fp.ReadLine();
                 string[] sub = System.Text.RegularExpressions.Regex.Split(line, ";");
-                x = double.Parse(sub[0]);
-                z = double.Parse(sub[1]);
-                if (sub.Length > 2) { double direction = double.Parse(sub[2]); }
+                x = double.Parse(sub[0], CultureInfo.InvariantCulture);
+                z = double.Parse(sub[1], CultureInfo.InvariantCulture);
+                if (sub.Length > 2) { double direction = double.Parse(sub[2], CultureInfo.InvariantCulture); }
                 ring = new clsDACRing(x, z);
             }
             else
             {
                 line = fp.ReadLine();
                 string[] sub = System.Text.RegularExpressions.Regex.Split(line, ";");
-                x = double.Parse(sub[0]);
-                z = double.Parse(sub[1]);
+                x = double.Parse(sub[0], CultureInfo.InvariantCulture);
+                z = double.Parse(sub[1], CultureInfo.InvariantCulture);
                 int indx = 2;
                 if (hasDirAngles)
                 {
-                    double dirAngle = double.Parse(sub[indx]);
+                    double dirAngle = double.Parse(sub[indx], CultureInfo.InvariantCulture);
                     indx++;
                 }
                 nOffsets = int.Parse(sub[indx]);
@@ -615,7 +616,7 @@ namespace Theta
                 // "3333" block is read.
                 if (nOffsets != 0)
                 {
-                    rotationalAngle = double.Parse(sub[indx]);
+                    rotationalAngle = double.Parse(sub[indx], CultureInfo.InvariantCulture);
                     zOffsets = ReadZOffsets(fp, nOffsets);
                 }
                 ring = new clsDACRing(x, z, rotationalAngle, zOffsets);
@@ -647,7 +648,7 @@ namespace Theta
             {
                 line = fp.ReadLine();
                 string[] sub = System.Text.RegularExpressions.Regex.Split(line, " ");
-                zOffsets[j] = double.Parse(sub[0]);
+                zOffsets[j] = double.Parse(sub[0], CultureInfo.InvariantCulture);
             }
             return zOffsets;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 
@@ -43,8 +44,8 @@ namespace Theta
                 // not end the read.
                 try
                 {
-                    x = Double.Parse(firstHalf[1]);
-                    y = Double.Parse(split[2]);
+                    x = Double.Parse(firstHalf[1], CultureInfo.InvariantCulture);
+                    y = Double.Parse(split[2], CultureInfo.InvariantCulture);
                 }
                 catch
                 { valid = false; }

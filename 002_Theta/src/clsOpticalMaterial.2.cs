@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 namespace Theta {
@@ -374,9 +375,9 @@ namespace Theta {
          // keep their previous values.
          try {
             value = xmlFile.GetSubsection(searchterm, "StartLambda");
-            this.wavelengthRange_um[0] = double.Parse(value);
+            this.wavelengthRange_um[0] = double.Parse(value, CultureInfo.InvariantCulture);
             value = xmlFile.GetSubsection(searchterm, "EndLambda");
-            this.wavelengthRange_um[1] = double.Parse(value);
+            this.wavelengthRange_um[1] = double.Parse(value, CultureInfo.InvariantCulture);
          } catch { }
          value = xmlFile.GetSubsection(searchterm, "Formula");
          switch (value.ToLower()) {
@@ -400,12 +401,12 @@ namespace Theta {
          }
          this.name = xmlFile.GetSubsection(searchterm, "Name");
          value = xmlFile.GetSubsection(searchterm, "Data");
-         // Coefficients are comma separated and parsed with the current culture. An empty or
+         // Coefficients are comma separated and parsed with the invariant culture. An empty or
          // malformed entry throws.
          valueString = System.Text.RegularExpressions.Regex.Split(value, ",");
          this.a = new double[valueString.Length];
          for (int i = 0; i < valueString.Length; i++)
-            this.a[i] = double.Parse(valueString[i]);
+            this.a[i] = double.Parse(valueString[i], CultureInfo.InvariantCulture);
       }
 
       #endregion
@@ -698,7 +699,7 @@ namespace Theta {
                            double val = 0;
                            bool conversionOK = true;
                            try {
-                              val = double.Parse(textValue);
+                              val = double.Parse(textValue, CultureInfo.InvariantCulture);
                            } catch {
                               conversionOK = false;
                            }
@@ -711,7 +712,7 @@ namespace Theta {
                            val = 0;
                            conversionOK = true;
                            try {
-                              val = double.Parse(textValue);
+                              val = double.Parse(textValue, CultureInfo.InvariantCulture);
                            } catch {
                               conversionOK = false;
                            }
@@ -737,7 +738,7 @@ namespace Theta {
                            string[] valueString = System.Text.RegularExpressions.Regex.Split(textValue, ",");
                            material[materialCount].a = new double[valueString.Length];
                            for (int i = 0; i < valueString.Length; i++)
-                              material[materialCount].a[i] = Double.Parse(valueString[i]);
+                              material[materialCount].a[i] = Double.Parse(valueString[i], CultureInfo.InvariantCulture);
                            break;
                      }
                   }
@@ -778,11 +779,11 @@ namespace Theta {
 
       public string GetDataString() {
          string dataString;
-         // Requires at least one coefficient. Numbers are written in the current culture, matching
-         // the culture-dependent parse used on load.
-         dataString = string.Format("{0}", a[0]);
+         // Requires at least one coefficient. Numbers are written in the invariant culture, matching
+         // the parse used on load.
+         dataString = string.Format(CultureInfo.InvariantCulture, "{0}", a[0]);
          for (int i = 1; i < a.Length; i++)
-            dataString += string.Format(",{0}", a[i]);
+            dataString += string.Format(CultureInfo.InvariantCulture, ",{0}", a[i]);
          return dataString;
       }
 

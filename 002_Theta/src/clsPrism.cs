@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 using System.IO;
 
@@ -889,7 +890,7 @@ namespace Theta
 			{
 				// Coordinates are written with three decimals, so values closer than 0.0005 come
 				// out equal.
-				sw.WriteLine(string.Format("v {0:f3} {1:f3} {2:f3}",
+				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "v {0:f3} {1:f3} {2:f3}",
 					vertices[i].X, vertices[i].Y, vertices[i].Z));
 			}
 			sw.WriteLine();
@@ -898,7 +899,7 @@ namespace Theta
 
 			for (int i = 0; i < normals.Count; i++)
 			{
-				sw.WriteLine(string.Format("vn {0:f3} {1:f3} {2:f3}",
+				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "vn {0:f3} {1:f3} {2:f3}",
 					normals[i].X, normals[i].Y, normals[i].Z));
 			}
 			sw.WriteLine();

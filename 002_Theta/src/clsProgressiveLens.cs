@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -872,9 +873,8 @@ namespace Theta
                 }
                 for (int j=0;j<dim;j++)
                 {
-                    // double.Parse uses the current culture, so a file written with '.' decimals
-                    // can fail to parse under a culture that uses ','.
-                    double val = double.Parse(line[j+nCol]);
+                    // Numbers are parsed with the invariant culture, so dotted decimals parse everywhere.
+                    double val = double.Parse(line[j+nCol], CultureInfo.InvariantCulture);
                     // Only a zero on or outside the inscribed circle is turned into noData. Zeros
                     // inside the circle are kept, and so are non-zero values outside it. The
                     // arithmetic is integer, so for dim = 15 the centre is 7 and the radius is 7.

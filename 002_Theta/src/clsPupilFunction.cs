@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.IO;
 using System.Windows;
 using System.Numerics;
+using System.Globalization;
 
 namespace Theta
 {
@@ -236,15 +237,15 @@ namespace Theta
                         // 1. Each file line fills one radial column p.
                         for (int i = 0; i < values.Length - 1; i++)
                         {
-                            sags[i, p] = double.Parse(values[i + 1]); //metric units
+                            sags[i, p] = double.Parse(values[i + 1], CultureInfo.InvariantCulture); //metric units
                         }
                         if (p == 0)
-                            pupilDiamR = double.Parse(values[0]); //mm
+                            pupilDiamR = double.Parse(values[0], CultureInfo.InvariantCulture); //mm
                         // The radial step is the difference between the first two radii. A file
                         // with a single data row leaves incrRad at 0, and the later divide by dr
                         // fails.
                         if (p == 1)
-                            incrRad = double.Parse(values[0]) - pupilDiamR;
+                            incrRad = double.Parse(values[0], CultureInfo.InvariantCulture) - pupilDiamR;
                         p++;
                     }
                     sr.Close();
@@ -324,7 +325,7 @@ namespace Theta
                         {
                             if (values[i] == "@")
                             {
-                                r0 = double.Parse(values[i + 1]);
+                                r0 = double.Parse(values[i + 1], CultureInfo.InvariantCulture);
                                 // Setting i past the end stops the scan at the first "@".
                                 i = values.Length;
                             }
@@ -340,7 +341,7 @@ namespace Theta
                             values = Regex.Split(str, "\t");
                             // The coefficient is the second tab-separated field. A blank line at
                             // the end throws here.
-                            zVals.Add(double.Parse(values[1]));
+                            zVals.Add(double.Parse(values[1], CultureInfo.InvariantCulture));
                         }
 
                         //because it's the pupil function not the wavefront that is coming in.
@@ -415,7 +416,7 @@ namespace Theta
                     // "];" yields an empty string.
                     for (int i = 0; i < (values.Length - 1); i++)
                     {
-                        xVals.Add(double.Parse(values[i]));  //microns
+                        xVals.Add(double.Parse(values[i], CultureInfo.InvariantCulture));  //microns
                     }
 
                     str = sr.ReadLine();
@@ -426,7 +427,7 @@ namespace Theta
                     List<double> yVals = new List<double>();
                     for (int i = 0; i < (values.Length - 1); i++)
                     {
-                        yVals.Add(double.Parse(values[i]));  //microns
+                        yVals.Add(double.Parse(values[i], CultureInfo.InvariantCulture));  //microns
                     }
 
                     // The loop tests str as already read, so it begins on the y line. If no line
@@ -455,7 +456,7 @@ namespace Theta
                             if (values[i] == "0")
                                 waveFront[i, j] = noData;
                             else
-                                waveFront[i, j] = -1000 * double.Parse(values[i]); //microns so that is has same units as the xy values
+                                waveFront[i, j] = -1000 * double.Parse(values[i], CultureInfo.InvariantCulture); //microns so that is has same units as the xy values
                         }
                         str = sr.ReadLine();
                     }
@@ -615,7 +616,7 @@ namespace Theta
                 List<double> xVals = new List<double>();
                 for (int i = 0; i < (values.Length - 1); i++)
                 {
-                    xVals.Add(double.Parse(values[i]));  //microns
+                    xVals.Add(double.Parse(values[i], CultureInfo.InvariantCulture));  //microns
                 }
 
                 str = sr.ReadLine();
@@ -626,7 +627,7 @@ namespace Theta
                 List<double> yVals = new List<double>();
                 for (int i = 0; i < (values.Length - 1); i++)
                 {
-                    yVals.Add(double.Parse(values[i]));  //microns
+                    yVals.Add(double.Parse(values[i], CultureInfo.InvariantCulture));  //microns
                 }
 
                 while (!str.StartsWith("phase"))
@@ -647,7 +648,7 @@ namespace Theta
                         if (values[i] == "0")
                             waveFront[i, j] = 0;
                         else
-                            waveFront[i, j] = -1000 * double.Parse(values[i]); //microns so that is has same units as the xy values
+                            waveFront[i, j] = -1000 * double.Parse(values[i], CultureInfo.InvariantCulture); //microns so that is has same units as the xy values
                     }
                     str = sr.ReadLine();
                 }
@@ -771,8 +772,8 @@ namespace Theta
                     // The first three characters of every line are skipped before splitting the
                     // radius and the power.
                     string[] values = Regex.Split(clsStringMethods.RemoveExtraSpaces(sr.ReadLine().Substring(3)), " ");
-                    xVals.Add(double.Parse(values[0]));
-                    yVals.Add(double.Parse(values[1]));
+                    xVals.Add(double.Parse(values[0], CultureInfo.InvariantCulture));
+                    yVals.Add(double.Parse(values[1], CultureInfo.InvariantCulture));
                 }
                 clsPoint2D[] array = new clsPoint2D[xVals.Count];
                 for (int i = 0; i < array.Length; i++)

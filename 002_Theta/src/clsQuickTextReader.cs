@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.IO;
 
@@ -59,11 +60,11 @@ namespace Theta
 
                 for (int i = 0; i < rows; i++)
                 {
-                    // Every cell must parse as a double under the current culture, or double.Parse
+                    // Every cell must parse as a double under the invariant culture, or double.Parse
                     // throws.
                     for (int j = 0; j < columns; j++)
                     {
-                        numbers[i, j] = double.Parse(data[i, j]);
+                        numbers[i, j] = double.Parse(data[i, j], CultureInfo.InvariantCulture);
                     }
                 }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.IO;
 
@@ -43,11 +44,10 @@ namespace Theta
                 // If there are three words on this line
                 if (whole_line.Length == 3)
                 {
-                    // The numbers are parsed with the current culture, so the decimal separator
-                    // must match it.
-                    double rawX = double.Parse(whole_line[0]);
-                    double rawY = double.Parse(whole_line[1]);
-                    double z = double.Parse(whole_line[2]);
+                    // Numbers are parsed with the invariant culture, so dotted decimals parse everywhere.
+                    double rawX = double.Parse(whole_line[0], CultureInfo.InvariantCulture);
+                    double rawY = double.Parse(whole_line[1], CultureInfo.InvariantCulture);
+                    double z = double.Parse(whole_line[2], CultureInfo.InvariantCulture);
 
                     points.Add(new clsPoint3D(rawX, rawY, z));
                 }

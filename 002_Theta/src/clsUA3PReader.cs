@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -40,12 +41,11 @@ namespace Theta
                     s = s.Replace("(", "");
                     s = s.Replace(")", "");
                     strings = Regex.Split(s, ",");
-                    // double.Parse uses the current culture, so a comma decimal separator would
-                    // break both the split and the parse.
-                    pts.Add(new clsPoint3D(double.Parse(strings[0]), double.Parse(strings[1]), double.Parse(strings[2])));
+                    // Numbers are parsed with the invariant culture, so dotted decimals parse everywhere.
+                    pts.Add(new clsPoint3D(double.Parse(strings[0], CultureInfo.InvariantCulture), double.Parse(strings[1], CultureInfo.InvariantCulture), double.Parse(strings[2], CultureInfo.InvariantCulture)));
 
                     //We'll use this to calc extremum:
-                    zvalues.Add(double.Parse(strings[2]));
+                    zvalues.Add(double.Parse(strings[2], CultureInfo.InvariantCulture));
 
                 }
 
@@ -110,9 +110,9 @@ namespace Theta
             sw.Write("{");
             for (int i = 0; i < pts.Count; i++)
             {
-                // Writes nested braces, e.g. {{1, 2, 0.5},{...}}; numbers use the current
+                // Writes nested braces, e.g. {{1, 2, 0.5},{...}}; numbers use the invariant
                 // culture's format.
-                string s = string.Format("{{{0}, {1}, {2}}}", pts[i].X, pts[i].Y, pts[i].Z);
+                string s = string.Format(CultureInfo.InvariantCulture, "{{{0}, {1}, {2}}}", pts[i].X, pts[i].Y, pts[i].Z);
                 sw.Write(s);
                 if (i != pts.Count - 1)
                 {

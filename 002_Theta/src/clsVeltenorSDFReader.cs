@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.IO;
 
@@ -29,7 +30,7 @@ namespace Theta
                 sub[0] = sub[0].Replace("ZZ=", "");
                 for (int j = 0; j < ncols; j++)
                 {
-                    data[j, i] = Double.Parse(sub[j]);
+                    data[j, i] = Double.Parse(sub[j], CultureInfo.InvariantCulture);
                 }
             }
             sr.Close();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.IO;
 
@@ -38,7 +39,7 @@ namespace Theta
                     sub = System.Text.RegularExpressions.Regex.Split(line, " ");
                     for (int j = 0; j < sub.Length; j++)
                     {
-                        data[j, i] = Double.Parse(sub[j]);
+                        data[j, i] = Double.Parse(sub[j], CultureInfo.InvariantCulture);
                     }
                 }
             }
