@@ -630,13 +630,13 @@ namespace CallaNia
             for (int n = 0; n < BCListBox.Items.Count; n++)
             {
                 TextBlock tb = (TextBlock)(((ListBoxItem)BCListBox.Items[n]).Content);
-                Brush foreg = Brushes.Transparent;
+                Brush backColor = Brushes.Transparent;
                 // Colours: the selected row has a highlight background, the original design's row
                 // has orange-red text, and the original row shown as selected keeps its orange-red
                 // text.
                 if (n == BCListBox.SelectedIndex)
                 {
-                    foreg = SystemColors.HighlightBrush;
+                    backColor = SystemColors.HighlightBrush;
                     if (n == originalIndex)
                         tb.Foreground = Brushes.OrangeRed;
                     else
@@ -650,7 +650,7 @@ namespace CallaNia
                 {
                     tb.Foreground = Brushes.Black;
                 }
-                tb.Background = foreg;
+                tb.Background = backColor;
             }
             int pixelResolution;
             pixelResolution = (int)Math.Round(contact.FluoresceinImage.Width);
@@ -675,10 +675,10 @@ namespace CallaNia
             for (int n = 0; n < listBox.Items.Count; n++)
             {
                 TextBlock tb = (TextBlock)(((ListBoxItem)listBox.Items[n]).Content);
-                Brush foreg = Brushes.Transparent;
+                Brush backColor = Brushes.Transparent;
                 if (n == listBox.SelectedIndex)
                 {
-                    foreg = SystemColors.HighlightBrush;
+                    backColor = SystemColors.HighlightBrush;
                     if (n == originalIndex)
                         tb.Foreground = Brushes.OrangeRed;
                     else
@@ -692,7 +692,7 @@ namespace CallaNia
                 {
                     tb.Foreground = Brushes.Black;
                 }
-                tb.Background = foreg;
+                tb.Background = backColor;
             }
             int pixelResolution;
             pixelResolution = (int)Math.Round(contact.FluoresceinImage.Width);
@@ -716,10 +716,10 @@ namespace CallaNia
             for (int n = 0; n < listBox.Items.Count; n++)
             {
                 TextBlock tb = (TextBlock)(((ListBoxItem)listBox.Items[n]).Content);
-                Brush foreg = Brushes.Transparent;
+                Brush backColor = Brushes.Transparent;
                 if (n == listBox.SelectedIndex)
                 {
-                    foreg = SystemColors.HighlightBrush;
+                    backColor = SystemColors.HighlightBrush;
                     if (n == originalIndex)
                         tb.Foreground = Brushes.OrangeRed;
                     else
@@ -733,7 +733,7 @@ namespace CallaNia
                 {
                     tb.Foreground = Brushes.Black;
                 }
-                tb.Background = foreg;
+                tb.Background = backColor;
             }
             int pixelResolution;
             pixelResolution = (int)Math.Round(contact.FluoresceinImage.Width);
@@ -753,10 +753,10 @@ namespace CallaNia
             for (int n = 0; n < RotationListBox.Items.Count; n++)
             {
                 TextBlock tb = (TextBlock)(((ListBoxItem)RotationListBox.Items[n]).Content);
-                Brush foreg = Brushes.Transparent;
+                Brush backColor = Brushes.Transparent;
                 if (n == RotationListBox.SelectedIndex)
                 {
-                    foreg = SystemColors.HighlightBrush;
+                    backColor = SystemColors.HighlightBrush;
                     if (n == originalIndex)
                         tb.Foreground = Brushes.OrangeRed;
                     else
@@ -770,7 +770,7 @@ namespace CallaNia
                 {
                     tb.Foreground = Brushes.Black;
                 }
-                tb.Background = foreg;
+                tb.Background = backColor;
             }
             int pixelResolution;
             pixelResolution = (int)Math.Round(contact.FluoresceinImage.Width);

@@ -75,8 +75,8 @@ namespace Theta
         public static clsComplexRational Add(clsComplexRational z1, clsComplexRational z2)
         {
             clsRational rpart = clsRational.Add(z1.RealPart, z2.RealPart);
-            clsRational ivart = clsRational.Add(z1.ImagPart, z2.ImagPart);
-            return new clsComplexRational(rpart, ivart);
+            clsRational ipart = clsRational.Add(z1.ImagPart, z2.ImagPart);
+            return new clsComplexRational(rpart, ipart);
         }
         /// <summary>
         /// Multiply two complex rationals.

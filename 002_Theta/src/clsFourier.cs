@@ -310,25 +310,25 @@ namespace Theta
 
             // FFTW expects complex values as interleaved pairs: the real part at 2i and the
             // imaginary part at 2i+1. That is why the buffer holds twice the point count.
-            double[] magic = new double[npts * 2];
+            double[] interleaved = new double[npts * 2];
 
             //create an array to convert to FFTW's specific sequential format of complex numbers (separate from clsComplex)
             for (int i = 0; i < npts; i++)
             {
                 // Real parts go at even offsets and imaginary parts at the following odd offset.
                 // The copy-back below relies on this order.
-                magic[2 * i] = data[i].RealPart;
-                magic[2 * i + 1] = data[i].ImagPart;
+                interleaved[2 * i] = data[i].RealPart;
+                interleaved[2 * i + 1] = data[i].ImagPart;
             }
 
             //reset npts to the number of doubles in the interleaved array
-            npts = magic.Length;
+            npts = interleaved.Length;
 
             //Pull the FFT448 out and run our FT.
             IntPtr dataPtr = FFTWSharp.fftw.malloc(npts * 8);//fftw_complex is 16 bytes in memory.
             // From here on npts counts doubles, not complex points. Every size below is expressed
             // in that unit: bytes = npts*8 and complex points = npts/2.
-            System.Runtime.InteropServices.Marshal.Copy(magic, 0, dataPtr, npts);
+            System.Runtime.InteropServices.Marshal.Copy(interleaved, 0, dataPtr, npts);
 
             // The plan is in place (the same pointer is used for input and output). The Estimate
             // flag is used because FFTW planning in that mode does not overwrite the array, and
@@ -440,7 +440,7 @@ namespace Theta
             int cols = data.GetLength(1);
 
             //create an array to convert to fftw_complex (separate from clsComplex)
-            double[] magic = new double[2 * rows * cols];
+            double[] interleaved = new double[2 * rows * cols];
             // k advances two doubles per element: one for the real part and one for the imaginary
             // part.
             int k = 0;
@@ -448,17 +448,17 @@ namespace Theta
             {
                 for (int j = 0; j < cols; j++)
                 {
-                    magic[k] = data[i, j].RealPart;
-                    magic[k + 1] = data[i, j].ImagPart;
+                    interleaved[k] = data[i, j].RealPart;
+                    interleaved[k + 1] = data[i, j].ImagPart;
                     k = k + 2;
                 }
             }
 
             //Pull the FFT448 out and run our FT.
-            int npts = magic.Length;
+            int npts = interleaved.Length;
             // The allocation is 8 bytes per double, which is 16 bytes per complex element.
             IntPtr dataPtr = FFTWSharp.fftw.malloc(npts * 8);
-            System.Runtime.InteropServices.Marshal.Copy(magic, 0, dataPtr, npts);
+            System.Runtime.InteropServices.Marshal.Copy(interleaved, 0, dataPtr, npts);
 
             // This is an in-place plan with the Estimate flag, so planning leaves the copied data
             // intact.

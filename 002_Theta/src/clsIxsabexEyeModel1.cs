@@ -519,14 +519,14 @@ namespace Theta
 			clsIOLPower pow = new clsIOLPower();
 			//  Holladay I IOL refractive power calculation
 			pow.CalculateHolladayI_IOLPower(s, AL, SF, xc);
-			double ioprifspow = pow.IOLPower;
+			double iolPower = pow.IOLPower;
 			// fitted temporary polynomial for radii calculation
-			double ir1 = -0.006 * ioprifspow * ioprifspow + 0.3168 * ioprifspow - 4.694;
-			double ir2 = 0.1544 * ioprifspow * ioprifspow - 8.0845 * ioprifspow +
+			double ir1 = -0.006 * iolPower * iolPower + 0.3168 * iolPower - 4.694;
+			double ir2 = 0.1544 * iolPower * iolPower - 8.0845 * iolPower +
 				119.12;
 			double r2 = ir2 / ir1;
 			// fitted polynomial for phake IOL center thickness
-			double ct = 2.0E-2 * ioprifspow + 2.5E-1;
+			double ct = 2.0E-2 * iolPower + 2.5E-1;
 			// and the surface normal vector pointing toward the scene in 3D space
 			clsVector3D surfaceNormal = new clsVector3D(0, 0, 1);
 			// now create optical surfaces
