@@ -374,7 +374,7 @@ namespace CallaNia
          double offset = dz0 + 0.001 * RZD;
 
          //LZA slope
-         double lzaSlope = (double)Math.Tan(LZA * Math.PI / 180);
+         double lzaSlope = Math.Tan(LZA * Math.PI / 180);
 
 
 
@@ -431,7 +431,7 @@ namespace CallaNia
             // Depth at the end of the landing zone. The edge segment starts here and runs linearly
             // towards erraw, a target built from the same LZA slope over the edge return width.
             double deltaOffset = offset + lzaSlope * (0.5 * lzaDiameter - 0.5 * rzdDiameter);
-            double bevel = (double)Math.Tan(LZA * Math.PI / 180);
+            double bevel = Math.Tan(LZA * Math.PI / 180);
 
             double erraw = offset + .5 * bevel * (edgeReturnDiameter - rzdDiameter);
 

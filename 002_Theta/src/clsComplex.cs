@@ -360,7 +360,7 @@ namespace Theta
         public static clsComplex operator /(clsComplex z1, double x2)
         {
             // Multiplies by the inverse of the scalar; dividing by 0 gives infinite or NaN parts.
-            return Multiply((double)(1.0 / x2), z1);
+            return Multiply(1.0 / x2, z1);
         }
 
         public static clsComplex operator *(clsComplex z1, clsComplex z2)

@@ -432,7 +432,7 @@ namespace Theta
                     double dlm2x5 = clsSpecialFunctions.Pochhammer(0.5, k);
                     double dlm1 = (4.0 / Math.PI) * dlm1x3 * dlm1x4 * dlm1x5 / (dlm2x3 * dlm2x4 * dlm2x5);
 
-                    double dlm2x1 = clsSpecialFunctions.gamma((double)(2.0 * k) - 1.0);
+                    double dlm2x1 = clsSpecialFunctions.gamma(2.0 * k - 1.0);
                     double dlm2x2 = clsSpecialFunctions.gamma(k);
                     dlm1 -= 2.0 * (lp + lpp) * dlm2x1 / (Math.PI * Math.Pow(4, k - 1) * dlm2x2 * dlm2x2 * ((2.0 * k) - 1.0));
 
@@ -1077,9 +1077,9 @@ namespace Theta
         #region Functions for even case.
         private static double f0even(int k1, int l1, int m1, int n1)
         {
-            return (clsSpecialFunctions.gamma((double)0.5 * n1 - 0.5) * clsSpecialFunctions.Pochhammer(0.5 + (0.5 * (double)l1) + (0.5 * (double)m1), k1)
+            return (clsSpecialFunctions.gamma(0.5 * n1 - 0.5) * clsSpecialFunctions.Pochhammer(0.5 + (0.5 * (double)l1) + (0.5 * (double)m1), k1)
                 * clsSpecialFunctions.Pochhammer(0.5 - (0.5 * (double)l1) - (0.5 * (double)m1), k1) * clsSpecialFunctions.Pochhammer(0.5
-                       + (0.5 * (double)Math.Abs(l1 - m1)), k1) * clsSpecialFunctions.Pochhammer((double)0.5 - (0.5 * (double)Math.Abs(l1 - m1)), k1)) / (clsSpecialFunctions.gamma((0.5 * (double)n1) + 1.5)
+                       + (0.5 * (double)Math.Abs(l1 - m1)), k1) * clsSpecialFunctions.Pochhammer(0.5 - (0.5 * (double)Math.Abs(l1 - m1)), k1)) / (clsSpecialFunctions.gamma((0.5 * (double)n1) + 1.5)
                        * clsSpecialFunctions.gamma((0.5 - (0.5 * (double)Math.Abs(l1 - m1)))) * clsSpecialFunctions.gamma(0.5
                        + (0.5 * (double)Math.Abs(l1 - m1))) * clsSpecialFunctions.Pochhammer(1.5 + (0.5 * (double)n1), k1)
                        * clsSpecialFunctions.Pochhammer(1.5 - (0.5 * (double)n1), k1) * clsSpecialFunctions.Pochhammer(0.5, k1)
@@ -1088,7 +1088,7 @@ namespace Theta
 
         private static double g0even(int k1, int l1, int m1, int n1)
         {
-            return (Math.Pow(-1, k1 - 1) * clsSpecialFunctions.gamma((double)k1 + (0.5 * (double)l1) + (0.5 * (double)m1)) * clsSpecialFunctions.gamma((double)0.5
+            return (Math.Pow(-1, k1 - 1) * clsSpecialFunctions.gamma((double)k1 + (0.5 * (double)l1) + (0.5 * (double)m1)) * clsSpecialFunctions.gamma(0.5
                        - k1) * clsSpecialFunctions.Pochhammer(1.0 - (0.5 * (double)Math.Abs(l1 - m1)) - k1, (int)((n1 / 2) + (Math.Abs(l1 - m1) / 2) - 1))) / (Math.Sqrt(Math.PI) * clsSpecialFunctions.gamma(k1
                        + (0.5 * (double)n1) + 1.0) * clsSpecialFunctions.gamma(1.0 + (0.5 * (double)l1) + (0.5 * (double)m1) - k1) * clsSpecialFunctions.gamma(1 + (0.5 * (double)Math.Abs(l1 - m1)) - k1) * clsSpecialFunctions.gamma(k1));
         }

@@ -278,7 +278,7 @@ namespace Theta
             }
             // Only the larger root is used, which is the crossing backward along the ray toward
             // the exit pupil.
-            length2 = (double)0.5 * (-B + Math.Sqrt(B * B - 4 * A * C));
+            length2 = 0.5 * (-B + Math.Sqrt(B * B - 4 * A * C));
             // The chief ray's path to the sphere is its image path less R. The current ray's path
             // is its image path plus length2 backed out. The difference between them is the OPD.
             return chiefPathLength - R - currentPathLength + length2;

@@ -136,7 +136,7 @@ namespace Theta
                             double qx_Normal = (double)(col - dim / 2) / (double)(dim / 2);
                             // Normalised x and y values between -1 and 1. Coordinate system is with
                             // respect to the top left corner of the matrix
-                            double qr = (double)Math.Sqrt((qx_Normal * qx_Normal + qy_Normal * qy_Normal));
+                            double qr = Math.Sqrt((qx_Normal * qx_Normal + qy_Normal * qy_Normal));
                             // Radius, as x^2 + y^2 = rho^2
                             if (qr <= 1) // equivalent to rho <= 1
                             {
@@ -216,7 +216,7 @@ namespace Theta
                             double qx_Normal = (double)(col - dim / 2) / (double)(dim / 2);
                             // Normalised x and y values between -1 and 1. Coordinate system is with
                             // respect to the top left corner of the matrix
-                            double qr = (double)Math.Sqrt((qx_Normal * qx_Normal + qy_Normal * qy_Normal));
+                            double qr = Math.Sqrt((qx_Normal * qx_Normal + qy_Normal * qy_Normal));
                             // Radius, as x^2 + y^2 = rho^2
                             if (qr <= 1) // equivalent to rho <= 1
                             {

@@ -37,7 +37,7 @@ namespace Theta
                 this.plusSphere = sph - 0.5 * this.plusCylinder;
                 // The negated atan2 gives an axis in (-180, 180], and the next step shifts it into
                 // (0, 180].
-                this.plusAxis = -Math.Atan2(0.5 * this.plusCylinder + j0, j45) * 180.0 / (double)Math.PI;
+                this.plusAxis = -Math.Atan2(0.5 * this.plusCylinder + j0, j45) * 180.0 / Math.PI;
                 if (this.plusAxis <= 0)
                 {
                     this.plusAxis = this.plusAxis + 180;
@@ -77,7 +77,7 @@ namespace Theta
             double cyl = 2.0*Math.Sqrt(J0 * J0 + J45 * J45);
             double sph = M - 0.5 * cyl;
             // The axis may come out at zero or below; HandleConstruction wraps it into (0, 180].
-            double axis = -Math.Atan2(0.5*cyl + J0, J45) * 180.0 / (double)Math.PI;
+            double axis = -Math.Atan2(0.5*cyl + J0, J45) * 180.0 / Math.PI;
 
             HandleConstruction(sph, cyl, axis, 0.0); 
         }
@@ -279,7 +279,7 @@ namespace Theta
         {
             double cyl = 2.0 * Math.Sqrt(J0 * J0 + J45 * J45);
             double sph = SEP - 0.5 * cyl;
-            double axis = -Math.Atan2(0.5 * cyl + J0, J45) * 180.0 / (double)Math.PI;
+            double axis = -Math.Atan2(0.5 * cyl + J0, J45) * 180.0 / Math.PI;
 
             return new clsPrescription(sph, cyl, axis);
         }
@@ -291,8 +291,8 @@ namespace Theta
         private void UpdateFourier()
         {
             sep = plusSphere + 0.5 * plusCylinder;
-            j0 = -0.5 * plusCylinder * System.Math.Cos(2.0 * plusAxis * (double)Math.PI / 180.0);
-            j45 = -0.5 * plusCylinder * System.Math.Sin(2.0 * plusAxis * (double)Math.PI / 180.0);
+            j0 = -0.5 * plusCylinder * System.Math.Cos(2.0 * plusAxis * Math.PI / 180.0);
+            j45 = -0.5 * plusCylinder * System.Math.Sin(2.0 * plusAxis * Math.PI / 180.0);
         }
         /// <summary>
         /// Only the over-180 wrap runs here, so a plus axis of zero or below gives a minus axis at

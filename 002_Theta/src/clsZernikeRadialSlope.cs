@@ -456,11 +456,11 @@ namespace Theta
                 // The 1-based index from j_Given_nm is used directly on this array, which also
                 // starts at index 1.
                 jIndexForY10 = j_Given_nm(n, m);
-                Pv += (double)Math.Pow(-1, ((n + 1.0) / 2.0)) * recurrenceThingy * a[jIndexForY10];
+                Pv += Math.Pow(-1, ((n + 1.0) / 2.0)) * recurrenceThingy * a[jIndexForY10];
 
                 m = 1;
                 jIndexForY11 = j_Given_nm(n, m);
-                Ph += (double)Math.Pow(-1, ((n + 1.0) / 2.0)) * recurrenceThingy * a[jIndexForY11];
+                Ph += Math.Pow(-1, ((n + 1.0) / 2.0)) * recurrenceThingy * a[jIndexForY11];
             }
             aTilt[1] = Pv / Math.Sqrt(2);
             aTilt[2] = Ph / Math.Sqrt(2);
