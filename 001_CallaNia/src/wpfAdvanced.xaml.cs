@@ -86,54 +86,54 @@ namespace CallaNia
             UpdateLog(string.Format("Window_Loaded: Visual factor {0}", ratioM11));
 
             UpdateLog("Window_Loaded: Add Image");
-                if (cornea.ExamInfo.Images != null && cornea.ExamInfo.Images.Count > 0 && cornea.ExamInfo.ExamCenterPix != null)
-                {
-                    System.Drawing.Image image = cornea.ExamInfo.Images[0];
-                    System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
-                    bitmapImage.BeginInit();
-                    MemoryStream memoryStream = new MemoryStream();
-                    image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
-                    memoryStream.Seek(0, SeekOrigin.Begin);
-                    bitmapImage.StreamSource = memoryStream;
-                    bitmapImage.EndInit();
-                    Image fluorImage = new Image();
-                    fluorImage.Source = bitmapImage;
-                    double canvasSize = pictureSize.Width;
-                    double zoom = Math.Min(canvasSize / image.Width, canvasSize / image.Height); // fit image in canvas
-                    pictureSize.Height = zoom * image.Height;
-                    // scale converts millimetres to canvas units: the image's pixels per mm times
-                    // the fit zoom. For a 940-pixel-wide image at 20 pixels/mm, zoom is 0.5 and
-                    // scale is 10 units per mm.
-                    scale = zoom * cornea.ExamInfo.PixPermm;
-                    fluorImage.RenderTransform = new System.Windows.Media.ScaleTransform(zoom, zoom, 0.5, 0.5);
-                    // Index 0 of the canvas is the background picture, so the lens circle inserted
-                    // at index 1 and the profile paths inserted after the profile rectangles draw
-                    // on top of it.
-                    FluorMapCanvas.Children.Insert(0, fluorImage);
-                    //Update circleOffset - center of circle is offset by transformed ExamCenterPixpoint +/- half diameter
-                    circleOffset.X = zoom * cornea.ExamInfo.ExamCenterPix.X;
-                    // The lens circle's transform places its top-left corner, so half of a 10 mm
-                    // diameter (5 mm) is subtracted to centre the circle on the exam centre. This
-                    // offset assumes a 10 mm lens, whatever the current diameter.
-                    circleOffset.X -= 5.0 * scale;
-                    // The Y coordinate is flipped because the exam centre's Y grows upward, while
-                    // canvas Y grows downward.
-                    circleOffset.Y = zoom * (cornea.ExamInfo.Images[0].Height - cornea.ExamInfo.ExamCenterPix.Y);
-                    circleOffset.Y -= 5.0 * scale;
-                }
-                else
-                {
-                    // With no usable picture, the 470-unit square is taken to span 14 mm, which
-                    // gives a scale of about 33.6 units per mm.
-                    scale = pictureSize.Width / 14.0; // 14mm is default fit using 10.5mm lens assuming zoom =1;
-                    circleOffset.X = 0.5 * pictureSize.Width;
-                    circleOffset.X -= 5.0 * scale;
-                    circleOffset.Y = 0.5 * pictureSize.Height;
-                    circleOffset.Y -= 5.0 * scale;
-                    // This sets the field directly, so useSquareGrid is left as it was, and both
-                    // grids can be drawn if it was already set.
-                    usePolarGrid = true;
-                }
+            if (cornea.ExamInfo.Images != null && cornea.ExamInfo.Images.Count > 0 && cornea.ExamInfo.ExamCenterPix != null)
+            {
+                System.Drawing.Image image = cornea.ExamInfo.Images[0];
+                System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
+                bitmapImage.BeginInit();
+                MemoryStream memoryStream = new MemoryStream();
+                image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
+                memoryStream.Seek(0, SeekOrigin.Begin);
+                bitmapImage.StreamSource = memoryStream;
+                bitmapImage.EndInit();
+                Image fluorImage = new Image();
+                fluorImage.Source = bitmapImage;
+                double canvasSize = pictureSize.Width;
+                double zoom = Math.Min(canvasSize / image.Width, canvasSize / image.Height); // fit image in canvas
+                pictureSize.Height = zoom * image.Height;
+                // scale converts millimetres to canvas units: the image's pixels per mm times
+                // the fit zoom. For a 940-pixel-wide image at 20 pixels/mm, zoom is 0.5 and
+                // scale is 10 units per mm.
+                scale = zoom * cornea.ExamInfo.PixPermm;
+                fluorImage.RenderTransform = new System.Windows.Media.ScaleTransform(zoom, zoom, 0.5, 0.5);
+                // Index 0 of the canvas is the background picture, so the lens circle inserted
+                // at index 1 and the profile paths inserted after the profile rectangles draw
+                // on top of it.
+                FluorMapCanvas.Children.Insert(0, fluorImage);
+                //Update circleOffset - center of circle is offset by transformed ExamCenterPixpoint +/- half diameter
+                circleOffset.X = zoom * cornea.ExamInfo.ExamCenterPix.X;
+                // The lens circle's transform places its top-left corner, so half of a 10 mm
+                // diameter (5 mm) is subtracted to centre the circle on the exam centre. This
+                // offset assumes a 10 mm lens, whatever the current diameter.
+                circleOffset.X -= 5.0 * scale;
+                // The Y coordinate is flipped because the exam centre's Y grows upward, while
+                // canvas Y grows downward.
+                circleOffset.Y = zoom * (cornea.ExamInfo.Images[0].Height - cornea.ExamInfo.ExamCenterPix.Y);
+                circleOffset.Y -= 5.0 * scale;
+            }
+            else
+            {
+                // With no usable picture, the 470-unit square is taken to span 14 mm, which
+                // gives a scale of about 33.6 units per mm.
+                scale = pictureSize.Width / 14.0; // 14mm is default fit using 10.5mm lens assuming zoom =1;
+                circleOffset.X = 0.5 * pictureSize.Width;
+                circleOffset.X -= 5.0 * scale;
+                circleOffset.Y = 0.5 * pictureSize.Height;
+                circleOffset.Y -= 5.0 * scale;
+                // This sets the field directly, so useSquareGrid is left as it was, and both
+                // grids can be drawn if it was already set.
+                usePolarGrid = true;
+            }
 
             UpdateLog("Window_Loaded: Profile Fills");
             VerticalProfile = new Rectangle();

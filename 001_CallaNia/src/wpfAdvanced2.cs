@@ -128,48 +128,48 @@ namespace CallaNia
         {
             //display the corneal image if it exists
             this.UpdateLog("Window_Loaded: Add Image");
-                if (this.cornea.ExamInfo.Images != null && this.cornea.ExamInfo.Images.Count > 0 && this.cornea.ExamInfo.ExamCenterPix != null)
-                    {
+            if (this.cornea.ExamInfo.Images != null && this.cornea.ExamInfo.Images.Count > 0 && this.cornea.ExamInfo.ExamCenterPix != null)
+                {
 
-                        System.Drawing.Image image = this.cornea.ExamInfo.Images[0];
-                        System.Windows.Media.Imaging.BitmapImage bitmap = new System.Windows.Media.Imaging.BitmapImage();
-                        bitmap.BeginInit();
-                        MemoryStream memoryStream = new MemoryStream();
-                        image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
-                        memoryStream.Seek(0, System.IO.SeekOrigin.Begin);
-                        bitmap.StreamSource = memoryStream;
-                        bitmap.EndInit();
-                        Image img = new System.Windows.Controls.Image();
-                        img.Source = bitmap;
-                        double width = pictureSize.Width;
-                        // Fits the larger image side into the 470 pixel picture. scale then turns
-                        // mm into canvas pixels through the exam's pixels per mm.
-                        double zoom = System.Math.Min(width / (double)image.Width, width / (double)image.Height);
-                        this.pictureSize.Height = zoom * ((double)image.Height);
-                        this.scale = zoom * this.cornea.ExamInfo.PixPermm;
-                        // The image scale is doubled and centred at the image middle, while lens
-                        // sizes use zoom once through scale.
-                        img.RenderTransform = new ScaleTransform(2 * zoom, 2 * zoom, 0.50, 0.50);
-                        this.FluorMapCanvas.Children.Insert(0, img);
-                        this.circleOffset.X = zoom * cornea.ExamInfo.ExamCenterPix.X;
-                        // circleOffset is the top left of the lens circle. Taking off 5 mm places
-                        // a 10 mm lens centred on the exam centre.
-                        this.circleOffset.X-=5*this.scale;
-                        // Image rows count down from the top, so the exam centre's Y is flipped
-                        // against the image height.
-                        this.circleOffset.Y = zoom * (cornea.ExamInfo.Images[0].Height - cornea.ExamInfo.ExamCenterPix.Y);
-                        this.circleOffset.Y-=5*this.scale;
-                    } else
-                    {
-                        // With no image, 14 mm spans the picture, giving about 33.6 pixels per mm,
-                        // and the lens is centred. The polar grid is then forced on.
-                        this.scale = this.pictureSize.Width / 14d;
-                        this.circleOffset.X = 0.5*this.pictureSize.Width;
-                        this.circleOffset.X-=5*this.scale;
-                        this.circleOffset.Y = 0.5*this.pictureSize.Height;
-                        this.circleOffset.Y-=5*this.scale;
-                        this.usePolarGrid = true;
-                    }
+                    System.Drawing.Image image = this.cornea.ExamInfo.Images[0];
+                    System.Windows.Media.Imaging.BitmapImage bitmap = new System.Windows.Media.Imaging.BitmapImage();
+                    bitmap.BeginInit();
+                    MemoryStream memoryStream = new MemoryStream();
+                    image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
+                    memoryStream.Seek(0, System.IO.SeekOrigin.Begin);
+                    bitmap.StreamSource = memoryStream;
+                    bitmap.EndInit();
+                    Image img = new System.Windows.Controls.Image();
+                    img.Source = bitmap;
+                    double width = pictureSize.Width;
+                    // Fits the larger image side into the 470 pixel picture. scale then turns
+                    // mm into canvas pixels through the exam's pixels per mm.
+                    double zoom = System.Math.Min(width / (double)image.Width, width / (double)image.Height);
+                    this.pictureSize.Height = zoom * ((double)image.Height);
+                    this.scale = zoom * this.cornea.ExamInfo.PixPermm;
+                    // The image scale is doubled and centred at the image middle, while lens
+                    // sizes use zoom once through scale.
+                    img.RenderTransform = new ScaleTransform(2 * zoom, 2 * zoom, 0.50, 0.50);
+                    this.FluorMapCanvas.Children.Insert(0, img);
+                    this.circleOffset.X = zoom * cornea.ExamInfo.ExamCenterPix.X;
+                    // circleOffset is the top left of the lens circle. Taking off 5 mm places
+                    // a 10 mm lens centred on the exam centre.
+                    this.circleOffset.X-=5*this.scale;
+                    // Image rows count down from the top, so the exam centre's Y is flipped
+                    // against the image height.
+                    this.circleOffset.Y = zoom * (cornea.ExamInfo.Images[0].Height - cornea.ExamInfo.ExamCenterPix.Y);
+                    this.circleOffset.Y-=5*this.scale;
+                } else
+                {
+                    // With no image, 14 mm spans the picture, giving about 33.6 pixels per mm,
+                    // and the lens is centred. The polar grid is then forced on.
+                    this.scale = this.pictureSize.Width / 14d;
+                    this.circleOffset.X = 0.5*this.pictureSize.Width;
+                    this.circleOffset.X-=5*this.scale;
+                    this.circleOffset.Y = 0.5*this.pictureSize.Height;
+                    this.circleOffset.Y-=5*this.scale;
+                    this.usePolarGrid = true;
+                }
             //create border profiles
             this.UpdateLog("Window_Loaded: Profile Fills");
             this.VerticalProfile = new Rectangle();

@@ -117,49 +117,36 @@ namespace CallaNia
             UpdateLog(String.Format("Window_Loaded: Visual factor {0}", visualFactor));
             UpdateLog("Window_Loaded: Add Image");
             //Load background
-            if (cornea.ExamInfo.Images != null)
+            if (cornea.ExamInfo.Images != null && cornea.ExamInfo.Images.Count > 0 && cornea.ExamInfo.ExamCenterPix != null)
             {
-                if (cornea.ExamInfo.Images.Count > 0 && cornea.ExamInfo.ExamCenterPix != null)
-                {
-                    System.Drawing.Image bitmap = cornea.ExamInfo.Images[0];
-                    //Adding a bitmap to a canvas seems to be difficult and requires integrating xaml into c#
-                    BitmapImage bmp = new BitmapImage();
-                    bmp.BeginInit();
-                    MemoryStream ms = new MemoryStream();
-                    bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
-                    ms.Seek(0, System.IO.SeekOrigin.Begin);
-                    bmp.StreamSource = ms;
-                    bmp.EndInit();
-                    System.Windows.Controls.Image img = new System.Windows.Controls.Image();
-                    img.Source = bmp;
-                    // Fits the topography image into a 470 px square while keeping its aspect
-                    // ratio. scale becomes screen pixels per millimetre, the image's pixels per mm
-                    // times the fit factor.
-                    double length = pictureSize.Width;
-                    double fact = Math.Min(length / bitmap.Width, length / bitmap.Height);
-                    pictureSize.Height = fact * bitmap.Height;
-                    scale = fact * cornea.ExamInfo.PixPermm;
-                    img.RenderTransform = new ScaleTransform(visualFactor * fact, visualFactor * fact, 0.5, 0.5);
-                    // Inserted at child 0 so the lens circle (child 1) and centre dot (child 2)
-                    // are drawn above it.
-                    FluorMapCanvas.Children.Insert(0, img);
-                    circleOffset.X = fact * cornea.ExamInfo.ExamCenterPix.X;
-                    circleOffset.X -= 5 * scale; /*Our exam will be ten millimeter in diameter initially*/
-                    // The vertical position comes from the image height minus the centre pixel's
-                    // Y, not from Y itself.
-                    circleOffset.Y = fact * (cornea.ExamInfo.Images[0].Height - cornea.ExamInfo.ExamCenterPix.Y);
-                    circleOffset.Y -= 5 * scale;
-                }
-                else
-                {
-                    // Without an image, the 470 px square stands for 14 mm, and a 10 mm circle is
-                    // placed in its middle.
-                    scale = pictureSize.Width / 14;
-                    circleOffset.X = 0.5 * pictureSize.Width;
-                    circleOffset.X -= 5 * scale;
-                    circleOffset.Y = 0.5 * pictureSize.Height;
-                    circleOffset.Y -= 5 * scale;
-                }
+                System.Drawing.Image bitmap = cornea.ExamInfo.Images[0];
+                //Adding a bitmap to a canvas seems to be difficult and requires integrating xaml into c#
+                BitmapImage bmp = new BitmapImage();
+                bmp.BeginInit();
+                MemoryStream ms = new MemoryStream();
+                bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+                ms.Seek(0, System.IO.SeekOrigin.Begin);
+                bmp.StreamSource = ms;
+                bmp.EndInit();
+                System.Windows.Controls.Image img = new System.Windows.Controls.Image();
+                img.Source = bmp;
+                // Fits the topography image into a 470 px square while keeping its aspect
+                // ratio. scale becomes screen pixels per millimetre, the image's pixels per mm
+                // times the fit factor.
+                double length = pictureSize.Width;
+                double fact = Math.Min(length / bitmap.Width, length / bitmap.Height);
+                pictureSize.Height = fact * bitmap.Height;
+                scale = fact * cornea.ExamInfo.PixPermm;
+                img.RenderTransform = new ScaleTransform(visualFactor * fact, visualFactor * fact, 0.5, 0.5);
+                // Inserted at child 0 so the lens circle (child 1) and centre dot (child 2)
+                // are drawn above it.
+                FluorMapCanvas.Children.Insert(0, img);
+                circleOffset.X = fact * cornea.ExamInfo.ExamCenterPix.X;
+                circleOffset.X -= 5 * scale; /*Our exam will be ten millimeter in diameter initially*/
+                // The vertical position comes from the image height minus the centre pixel's
+                // Y, not from Y itself.
+                circleOffset.Y = fact * (cornea.ExamInfo.Images[0].Height - cornea.ExamInfo.ExamCenterPix.Y);
+                circleOffset.Y -= 5 * scale;
             }
             else
             {
