@@ -756,16 +756,15 @@ namespace ThetaWPF
 
 				case ReferenceSurfaceType.conoid:
 					// Conic sag is (-R + sqrt(R² - (K+1)r²)) / (K+1) added to zo. K = -1 would
-					// divide by zero, so the parabola r²/(2R) is used instead; that is the limit
-					// of the general form, taken with the sign flipped, so that branch has the
-					// opposite sign to the K ≠ -1 case.
+					// divide by zero, so the parabola -r²/(2R), the limit of the general form, is
+					// used instead.
 					radSquared = R * R - (K + 1) * fromCenter * fromCenter;
 					if (radSquared >= 0)
 					{
 						if (K != -1)
 							refval = (zo + (-R + Math.Sqrt(radSquared)) / (K + 1));
 						else
-							refval = (zo + 0.5 * fromCenter * fromCenter / R);
+							refval = (zo - 0.5 * fromCenter * fromCenter / R);
 					}
 					else refval = double.PositiveInfinity;
 					break;
