@@ -1250,9 +1250,10 @@ namespace ThetaWPF
 
             // create surface
             this.mesh = clsMeshPrimitives.CreateMeshFromGrid(this.mapData3D, this.noData);
-            // Texture coordinates are taken from each vertex's scaled height between zMin*zscale
-            // and zMax*zscale. This is how the color table brush colors the mesh by height.
-            clsMeshPrimitives.SetMeshTextureCoordinates(ref this.mesh, zMin * zscale, zMax * zscale);
+            // Texture coordinates are taken from each vertex's scaled height, centred as in
+            // NormalizeData, between the scaled zMin and zMax. This is how the color table brush
+            // colors the mesh by height.
+            clsMeshPrimitives.SetMeshTextureCoordinates(ref this.mesh, -0.5 * zscale * (zMax - zMin), 0.5 * zscale * (zMax - zMin));
             model = new GeometryModel3D(mesh, ctMaterial);
             model.BackMaterial = backMaterial;
             this.surfaceModel3DGroup.Children.Add(model);
@@ -1278,7 +1279,7 @@ namespace ThetaWPF
                     MeshGeometry3D spheremesh = clsMeshPrimitives.Sphere(sphere, stepsize, stepsize);
                     // Each sphere gets its own texture coordinates, so the whole sphere takes the
                     // color of its height.
-                    clsMeshPrimitives.SetMeshTextureCoordinates(ref spheremesh, zMin * zscale, zMax * zscale);
+                    clsMeshPrimitives.SetMeshTextureCoordinates(ref spheremesh, -0.5 * zscale * (zMax - zMin), 0.5 * zscale * (zMax - zMin));
                     model = new GeometryModel3D(spheremesh, ctMaterial);
                     this.spheresModel3DGroup.Children.Add(model);
                 }
@@ -1306,7 +1307,7 @@ namespace ThetaWPF
                     if (this.mapData3D[x + 1, y].Z == this.noData) continue;
 
                     mesh = clsMeshPrimitives.CreateWireFrame(this.mapData3D[x, y], this.mapData3D[x + 1, y], diameter);
-                    clsMeshPrimitives.SetMeshTextureCoordinates(ref mesh, zMin * zscale, zMax * zscale);
+                    clsMeshPrimitives.SetMeshTextureCoordinates(ref mesh, -0.5 * zscale * (zMax - zMin), 0.5 * zscale * (zMax - zMin));
                     if (!this.useColorGridLines)
                     {
                         model = new GeometryModel3D(mesh, foregroundMaterial);
@@ -1328,7 +1329,7 @@ namespace ThetaWPF
                         continue;
 
                     mesh = clsMeshPrimitives.CreateWireFrame(this.mapData3D[x, y], this.mapData3D[x, y + 1], diameter);
-                    clsMeshPrimitives.SetMeshTextureCoordinates(ref mesh, zMin * zscale, zMax * zscale);
+                    clsMeshPrimitives.SetMeshTextureCoordinates(ref mesh, -0.5 * zscale * (zMax - zMin), 0.5 * zscale * (zMax - zMin));
                     if (!this.useColorGridLines)
                     {
                         model = new GeometryModel3D(mesh, foregroundMaterial);
@@ -1363,7 +1364,7 @@ namespace ThetaWPF
                         continue;
 
                     mesh = clsMeshPrimitives.CreateWireFrame(this.mapData3D[x, y], this.mapData3D[x + 1, y], diameter);
-                    clsMeshPrimitives.SetMeshTextureCoordinates(ref mesh, zMin * zscale, zMax * zscale);
+                    clsMeshPrimitives.SetMeshTextureCoordinates(ref mesh, -0.5 * zscale * (zMax - zMin), 0.5 * zscale * (zMax - zMin));
                     if (!this.useColorTriangles)
                     {
                         model = new GeometryModel3D(mesh, foregroundMaterial);
@@ -1385,7 +1386,7 @@ namespace ThetaWPF
                         continue;
 
                     mesh = clsMeshPrimitives.CreateWireFrame(this.mapData3D[x, y], this.mapData3D[x, y + 1], diameter);
-                    clsMeshPrimitives.SetMeshTextureCoordinates(ref mesh, zMin * zscale, zMax * zscale);
+                    clsMeshPrimitives.SetMeshTextureCoordinates(ref mesh, -0.5 * zscale * (zMax - zMin), 0.5 * zscale * (zMax - zMin));
                     // These two passes pick the material from useColorGridLines. ShowTriangles
                     // later replaces every material according to useColorTriangles.
                     if (!this.useColorGridLines)
@@ -1412,7 +1413,7 @@ namespace ThetaWPF
                     // The third pass adds the diagonal from (x,y) to (x+1,y+1), which splits each
                     // grid cell into two triangles. The check covers (x,y) and (x+1,y+1).
                     mesh = clsMeshPrimitives.CreateWireFrame(this.mapData3D[x, y], this.mapData3D[x + 1, y + 1], diameter);
-                    clsMeshPrimitives.SetMeshTextureCoordinates(ref mesh, zMin * zscale, zMax * zscale);
+                    clsMeshPrimitives.SetMeshTextureCoordinates(ref mesh, -0.5 * zscale * (zMax - zMin), 0.5 * zscale * (zMax - zMin));
                     if (!this.useColorGridLines)
                     {
                         model = new GeometryModel3D(mesh, foregroundMaterial);
