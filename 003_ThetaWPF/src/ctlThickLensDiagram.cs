@@ -939,7 +939,7 @@ namespace ThetaWPF
 
                             else
                             {
-                                this.DrawArrow(padding, pObject.Y - deltaXArrow * ySlope, 0.5 * this.width - prinicipalPlaneSeparation, pObject.Y - dyPprime, this.ray2Brush, this.arrowLength, this.arrowAngle);
+                                this.DrawArrow(padding, pObject.Y - dyPprime + deltaXArrow * ySlope, 0.5 * this.width - prinicipalPlaneSeparation, pObject.Y - dyPprime, this.ray2Brush, this.arrowLength, this.arrowAngle);
                             }                            
                         }
                     }
