@@ -589,7 +589,7 @@ namespace ThetaWPF
 
 			for (int i = 0; i < curveData.Count; i++)
 			{
-				curves.Add(new clsCurveWPF(curveData[i].Points, i));
+				curves.Add(new clsCurveWPF(curveData[i].Points, curves.Count));
 				int k = curves.Count - 1;
 				curves[k].Name = string.Format("Curve {0}", k + 1);
 				curves[k].UseMarkers = curveData[i].UseSymbol;
