@@ -93,7 +93,8 @@ namespace Theta
 
             // The count is trusted as read; a count larger than the data makes ReadSingle throw at
             // end of stream.
-            uint nFaces = br.ReadUInt32();
+            // An empty file has no count and no facets.
+            uint nFaces = fs.Length < 84 ? 0 : br.ReadUInt32();
             for (int k = 0; k < nFaces; k++)
             {
                 clsVector3D normal = new clsVector3D(br.ReadSingle(), br.ReadSingle(), br.ReadSingle());

@@ -171,5 +171,14 @@ namespace Theta.Tests
             Assert.Single(back.Facets);
             Assert.Equal(1.0, back.Facets[0].Vertices[1].X, 6);
         }
+
+        [Fact]
+        public void EmptySTLFile_HoldsNoFacets()
+        {
+            string empty = Path.Combine(dir, "empty-export.stl");
+            File.WriteAllBytes(empty, new byte[0]);
+            Assert.Empty(new clsSTLParser(empty).Facets);
+            File.Delete(empty);   // the parser has let go of the file
+        }
     }
 }
