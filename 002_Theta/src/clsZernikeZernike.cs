@@ -230,7 +230,7 @@ namespace Theta
         /// Computes the bull's eye 2D matrix for view mapping resulting from the
         /// product of two superimposed normalized Zernike polynomials of index
         /// (n,m) for the 2D pupil and (np,m) for the 2D field. For m other than zero
-        /// the product with indices (-m,-m) is subtracted.
+        /// the product with indices (-m,-m) is added.
         /// 
         /// Each ring and spoke position (h, phi) gets a dim x dim pupil map that is
         /// placed at its polar position. A border of nodata pixels surrounds the map.
@@ -272,8 +272,8 @@ namespace Theta
                                 if (m != 0)
                                 {
                                     // For m other than zero, the value with both azimuthal indices
-                                    // negated is subtracted from each pupil sample.
-                                    map2D[df_j, df_i] -= ZZ(n, -m, np, -m, h, phi, rho, theta);
+                                    // negated is added to each pupil sample, giving cos(m(phi - theta)).
+                                    map2D[df_j, df_i] += ZZ(n, -m, np, -m, h, phi, rho, theta);
                                 }
                             }
                             else
