@@ -58,8 +58,8 @@ namespace Theta
                 }
                 if (!isPlaced)
                 {
-                    // Second pass: the top row, closed on both edges in x and y, includes the
-                    // corner cell.
+                    // Second pass: the top row, closed at its upper y edge. In x only the last cell
+                    // is closed at its upper edge, so it includes the corner.
                     int j = ybinNum - 1;
                     for (int i = 0; i < xbinNum; i++)
                     {

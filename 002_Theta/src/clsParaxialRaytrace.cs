@@ -176,7 +176,7 @@ namespace Theta {
             //	Now normalize chief rays based on max field angle or record height.
             double tanAng = System.Math.Tan(system.Fields.MaxField * System.Math.PI / 180.0);
 
-            // Stays 0 unless set below, and later aperture cases divide by objDist + enPupil.
+            // Set below, where a finite object needs it, to the object-to-entrance-pupil distance.
             double objDist = 0.0;
 
             switch (system.Fields.Type) {
