@@ -269,7 +269,7 @@ namespace Theta
             int j = 1;
             for (int i = 0; i < profile.Count - 1; i++)
             {
-                if ((j < rjList.Count) && (rjList[j] >= profile[i].X) && (rjList[j] < profile[i + 1].X))
+                if ((j < rjList.Count - 1) && (rjList[j] >= profile[i].X) && (rjList[j] < profile[i + 1].X))
                 {
                     profile.Insert(i + 1, new clsPoint2D(rjList[j], alphaj[j - 1] + betaj[j - 1]));
                     profile.Insert(i + 2, new clsPoint2D(rjList[j], betaj[j]));
