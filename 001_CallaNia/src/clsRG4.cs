@@ -126,7 +126,7 @@ namespace CallaNia
             double[] array = new double[12];
             for (int n = 0; n < array.Length; n++)
             {
-               array[n] = (double)reader.ReadDouble();
+               array[n] = reader.ReadDouble();
             }
             data.Add(array);
          }
@@ -175,7 +175,7 @@ namespace CallaNia
             int n = (int)Math.Round(5 * (12.4 - overallDiameter) * 333 + 4 * (49 - meanK) * 9 + 2 * (5 - desiredCorrection));
 
 
-            double[] a = data[(int)n];
+            double[] a = data[n];
 
             zones = new clsLensZone[4];
             zones[0] = new clsLensZone(a[0], 0.0, a[1]);

@@ -388,7 +388,7 @@ namespace CallaNia
             UpdateLog("Window_Loaded: Fluorescein Color Table");
             for (int i = 0; i < 11; i++)
             {
-                double G = (double)(255); // max G
+                double G = 255; // max G
                 Rectangle rect = new Rectangle();
                 rect.MinHeight = 40.0;
                 rect.Stroke = Brushes.Black;

@@ -476,7 +476,7 @@ namespace CallaNia
             RadioButton rb = sender as RadioButton;
             int pixelResolution;
             pixelResolution = (int)Math.Round(contact.FluoresceinImage.Width);
-            contact.OverallDiameter = (double)((double)rb.Tag);
+            contact.OverallDiameter = (double)rb.Tag;
             // The corneal fit is worked out again over the new lens radius before the image is
             // rebuilt, because the fluorescein simulation uses it.
             contact.CornealFit = new clsZernike(cornea.AnteriorCornea, 0.5 * contact.OverallDiameter); /*Important!! zernike needs to be updated*/
@@ -497,7 +497,7 @@ namespace CallaNia
             RadioButton rb = sender as RadioButton;
             int pixelResolution;
             pixelResolution = (int)Math.Round(contact.FluoresceinImage.Width);
-            ((clsCRT)(contact)).BaseCurveDiameter = (double)((double)rb.Tag);
+            ((clsCRT)(contact)).BaseCurveDiameter = (double)rb.Tag;
             if (!initialDisplay)
             {
                 contact.UpdateFluoresceinImage((int)visualFactor * pixelResolution, appDataPath);

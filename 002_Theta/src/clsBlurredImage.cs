@@ -365,7 +365,7 @@ namespace Theta
             if (scaleFactor != 1.0)
             {
                 // Rescale the each image chanel for the visual acuity of the eye.
-                b = clsImage.Resample(b, (int)Math.Round((double)scaleFactor * (double)imageWidth), (int)Math.Round((double)scaleFactor * (double)imageHeight), ResamplingType.CubicBSpline);
+                b = clsImage.Resample(b, (int)Math.Round(scaleFactor * (double)imageWidth), (int)Math.Round(scaleFactor * (double)imageHeight), ResamplingType.CubicBSpline);
 
                 if (scaleFactor > 1.0)
                 {

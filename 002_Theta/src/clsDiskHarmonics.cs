@@ -192,7 +192,7 @@ namespace Theta {
 
             // Splits j into a radial index n >= 1 and an m in -order..order. For example, with
             // order 1, j = 1..3 give (1,-1), (1,0) and (1,1).
-            res[0] = (int)Math.Ceiling((double)(j - 0.1) / (double)(2 * order + 1));
+            res[0] = (int)Math.Ceiling((j - 0.1) / (double)(2 * order + 1));
             res[1] = order + j - res[0] * (2 * order + 1);
             return res;
         }

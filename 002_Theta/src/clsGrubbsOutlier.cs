@@ -41,7 +41,7 @@ namespace Theta
             double[] dV = new double[data.Count];
             for (int i = 0; i < data.Count; i++)
             {
-                dV[i]  = (double)data[i];
+                dV[i]  = data[i];
             }
             HandleGrubbsOutlierCalculation(dV,0.05);
         }
@@ -56,7 +56,7 @@ namespace Theta
             double[] dV = new double[data.Count];
             for (int i = 0; i < data.Count; i++)
             {
-                dV[i] = (double)data[i];
+                dV[i] = data[i];
             }
             HandleGrubbsOutlierCalculation(dV, pValue);
         }
@@ -71,7 +71,7 @@ namespace Theta
             // n = 10 and p = 0.05, the t quantile is taken at 1 - 0.005.
             double pValueAdjustedForN = pValue / n;
             double tValue = clsStudentT.InverseTwoTailed(1.0 - pValueAdjustedForN, 
-                (double)n - 2.0);
+                n - 2.0);
             grubbsCriticalValue = ((n - 1.0) / Math.Sqrt(n)) * Math.Sqrt(tValue * tValue /
                 (n - 2.0 + tValue * tValue));
             z = new double[(int)n];

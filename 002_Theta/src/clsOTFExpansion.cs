@@ -526,7 +526,7 @@ namespace Theta
                             for (int u = 1; u <= jmaxn; u++)
                                 ddlm1 *= ((double)k1 - (double)u - (double)jmaxn - 2);
                             double ddlm2 = clsSpecialFunctions.gamma((double)k1 - (double)jmaxn - 1.5);
-                            double ddlm3 = clsSpecialFunctions.gamma(((double)lmp + (double)lm) / 2.0 - (double)k1 + (double)jmaxn + 2.0);
+                            double ddlm3 = clsSpecialFunctions.gamma((lmp + lm) / 2.0 - (double)k1 + (double)jmaxn + 2.0);
                             double ddlm4 = 1;
                             for (int u = 1; u <= jmaxn + 1; u++)
                             {
@@ -535,7 +535,7 @@ namespace Theta
                                 if (k1 != u)
                                     ddlm4 *= ((double)k1 - (double)u);
                             }
-                            double ddlm5 = clsSpecialFunctions.gamma((double)k1 - (double)jmaxn - 1.0 + ((double)lm + (double)lmp) / 2.0);
+                            double ddlm5 = clsSpecialFunctions.gamma((double)k1 - (double)jmaxn - 1.0 + (lm + lmp) / 2.0);
                             double ddlm6 = clsSpecialFunctions.gamma((double)jmaxn - (double)k1 + 3.0);
 
                             double dckx = (ddlm1 * ddlm2 * ddlm3) / (ddlm4 * ddlm5 * ddlm6);

@@ -266,7 +266,7 @@ namespace Theta
             // With a unit direction A is 1. B and C give the distance along the reversed
             // image-space ray from the image-surface hit to the reference sphere of radius R
             // centred on the chief ray's image point.
-            B = (double) 2*(x2*(x1 - x) + y2*(y1 - y) + z2*(z1 - z));
+            B = 2*(x2*(x1 - x) + y2*(y1 - y) + z2*(z1 - z));
             C = (x1 - x)*(x1 - x) + (y1 - y)*(y1 - y) + (z1 - z)*(z1 - z) - R*R;
             Double sqrtArg = B * B - 4 * A * C;
             clsMath.QuadraticRoots(A, B, C);

@@ -319,7 +319,7 @@ namespace Theta
                 case ZernikeLaTexOptions.Rnm:
                     // This is the number of terms minus one, as in Rnm. If |m| > n, s is negative
                     // and the array allocation throws.
-                    int s = n - (int)Math.Abs(m);
+                    int s = n - Math.Abs(m);
                     int[] C = new int[s + 1];
                     int[] polypowers = new int[s + 1];
                     for (int k = s; k >= 0; k--)

@@ -477,7 +477,7 @@ namespace Theta
                         r = i * scale;
                         if (i < N / 2 && Math.Abs(r) >= 0 && Math.Abs(r) < maxRadius_arcMin)
                         {
-                            profile.Add(new clsPoint2D(r, (double)(psft[i + N / 2, N / 2])));
+                            profile.Add(new clsPoint2D(r, psft[i + N / 2, N / 2]));
                         }
                         break;
                     //Radial vertical section (x=0-y plane) of the intensity of the point spread

@@ -176,7 +176,7 @@ namespace Theta
         /// </summary>
         public static int[] nm_given_j(int j, int order)
         {
-            return (new int[] { (int) (j / (order + 1)), (int) (j % (order + 1)) });
+            return (new int[] { j / (order + 1), j % (order + 1) });
         }
 
         public static int j_given_nm(int n, int m, int order)

@@ -1230,14 +1230,14 @@ namespace Theta
 
             for (int i = 0; i < lc; i++)
             {
-                double tx = (double)(linkedCalPoints[i].X - pupil.Center.X) / (shInfo.XAfocalMag * shInfo.Camera.Xpixpermm);
-                double ty = (double)(pupil.Center.Y - linkedCalPoints[i].Y) / (shInfo.YAfocalMag * shInfo.Camera.Ypixpermm);
+                double tx = (linkedCalPoints[i].X - pupil.Center.X) / (shInfo.XAfocalMag * shInfo.Camera.Xpixpermm);
+                double ty = (pupil.Center.Y - linkedCalPoints[i].Y) / (shInfo.YAfocalMag * shInfo.Camera.Ypixpermm);
 
 
                 coord.Add(new clsPoint2D(tx, ty));
 
-                double xx = (double)(linkedCalPoints[i].X - linkedImagePoints[i].X) / shInfo.Camera.Xpixpermm;
-                double yy = (double)(linkedImagePoints[i].Y - linkedCalPoints[i].Y) / shInfo.Camera.Ypixpermm;
+                double xx = (linkedCalPoints[i].X - linkedImagePoints[i].X) / shInfo.Camera.Xpixpermm;
+                double yy = (linkedImagePoints[i].Y - linkedCalPoints[i].Y) / shInfo.Camera.Ypixpermm;
 
 
                 double sx = shInfo.XAfocalMag * xx / shInfo.Lenslet.LensletF;
@@ -1464,7 +1464,7 @@ namespace Theta
             // flat arcs both get pixels without gaps.
             for (int j = 0; j < tempImg.Width; j++)
             {
-                double sqrtarg = (double)(pr * pr - Math.Pow(j - pupil.Center.X, 2));
+                double sqrtarg = pr * pr - Math.Pow(j - pupil.Center.X, 2);
                 if (sqrtarg >= 0)
                 {
                     int row1 = (int)Math.Round(pupil.Center.Y - Math.Sqrt(sqrtarg));
@@ -1477,7 +1477,7 @@ namespace Theta
             }
             for (int j = 0; j < tempImg.Height; j++)
             {
-                double sqrtarg = (double)(pr * pr - Math.Pow(j - pupil.Center.Y, 2));
+                double sqrtarg = pr * pr - Math.Pow(j - pupil.Center.Y, 2);
                 if (sqrtarg >= 0)
                 {
                     int col1 = (int)Math.Round(pupil.Center.X - Math.Sqrt(sqrtarg));

@@ -126,7 +126,7 @@ namespace Theta
             extr = new clsExtremum(clsPoint2D.GetYValues(this.peaks));
             // The fundamental is the padded FFT length divided by the bin of the strongest peak,
             // which gives a period in samples. A peak centred at bin 0 would divide by zero.
-            this.fundamentalFrequency = (double)this.spectrum.Length / (double)this.peaks[extr.iMax[0]].X;
+            this.fundamentalFrequency = (double)this.spectrum.Length / this.peaks[extr.iMax[0]].X;
         }
 
 

@@ -131,9 +131,9 @@ namespace Theta
                     // marker.
                     map2D[x, y] = nodata;
 
-                    double rhox = -1 + (double)(dx * x);
+                    double rhox = -1 + dx * x;
                     // y runs downward, so row 0 is the top edge (rhoy = 1).
-                    double rhoy = 1 - (double)(dx * y);
+                    double rhoy = 1 - dx * y;
 
                     if (useCircularAperture)
                     {
@@ -173,7 +173,7 @@ namespace Theta
 		{
 			// Equals (order+1)(order+2)/2. Order 2 gives 3 + 2 + 1 = 6 terms: 1, x, y, x^2, xy,
 			// y^2.
-			return (int)(order * (order + 1) / 2) + order + 1;
+			return order * (order + 1) / 2 + order + 1;
 		}
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace Theta
 
 			// Terms of one order are stored with m rising from 0. Example: j = 4 gives order 2, m
 			// = 4 - 3 = 1, n = 1, which is the xy term.
-			nm[1] = j - (int)(order * (order + 1) / 2);
+			nm[1] = j - order * (order + 1) / 2;
 			nm[0] = order - nm[1];
 			return nm;
 		}
@@ -200,7 +200,7 @@ namespace Theta
 			int nm = n + m;
 			// Inverse of nm_Given_j: the offset of the block for order n+m plus m. Example: n = 1,
 			// m = 1 gives 1 + 3 = 4.
-			return (int)m + (int)(nm * (nm + 1) / 2);
+			return m + nm * (nm + 1) / 2;
 		}
     }
 }

@@ -2194,20 +2194,20 @@ namespace ThetaWPF
 							double xt = rad2 * Math.Cos(angle) - xp * Math.Sin(angle);
 							double yt = rad2 * Math.Sin(angle) + xp * Math.Cos(angle);
 
-							rad2 = xt + (double)vField.BasePoints[i].X;
-							xp = yt + (double)vField.BasePoints[i].Y;
+							rad2 = xt + vField.BasePoints[i].X;
+							xp = yt + vField.BasePoints[i].Y;
 
 							xt = yp * Math.Cos(angle) - xp2 * Math.Sin(angle);
 							yt = yp * Math.Sin(angle) + xp2 * Math.Cos(angle);
 
-							yp = xt + (double)vField.BasePoints[i].X;
-							xp2 = yt + (double)vField.BasePoints[i].Y;
+							yp = xt + vField.BasePoints[i].X;
+							xp2 = yt + vField.BasePoints[i].Y;
 
 							xt = yp2 * Math.Cos(angle) - xp3 * Math.Sin(angle);
 							yt = yp2 * Math.Sin(angle) + xp3 * Math.Cos(angle);
 
-							yp2 = xt + (double)vField.BasePoints[i].X;
-							xp3 = yt + (double)vField.BasePoints[i].Y;
+							yp2 = xt + vField.BasePoints[i].X;
+							xp3 = yt + vField.BasePoints[i].Y;
 
 
 							

@@ -1207,7 +1207,7 @@ namespace ThetaWPF
             textBlock.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
 
             // We want the labels to 'look' the same size no matter how big the 3d viewport.
-            double labelWidth = (double)(textBlock.DesiredSize.Width * labelHeight / textBlock.DesiredSize.Height);
+            double labelWidth = textBlock.DesiredSize.Width * labelHeight / textBlock.DesiredSize.Height;
 
             // create a GemetryModel3D consisting of a plane with the label
             GeometryModel3D gm = new GeometryModel3D();

@@ -821,8 +821,8 @@ namespace ThetaWPF
 					// Integer division puts the origin on the middle sample: with width 5 and dx
 					// 0.1, columns run from x = -0.2 to 0.2. Row 0 is the top, so y decreases as i
 					// grows.
-					double x = dx * (j - (int)(width / 2));
-					double y = dy * ((int)(height / 2) - i);
+					double x = dx * (j - width / 2);
+					double y = dy * (height / 2 - i);
 					double z = mapData[j, i];
 					// Flagged cells keep the raw noData value unscaled, so the surface map can
 					// recognize them by exact equality.
