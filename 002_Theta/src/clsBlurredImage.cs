@@ -311,8 +311,7 @@ namespace Theta
                                     clsPoint2D[] points = new clsPoint2D[nL];
                                     for (int k = 0; k < nL; k++)
                                     {
-                                        double[,] xxx = image[k];
-                                        points[k] = new clsPoint2D(otf.Lambda[k], xxx[i, j]);
+                                        points[k] = new clsPoint2D(otf.Lambda[k], image[k][i, j]);
                                     }
                                     S.Add(new clsSpectrumData(points));
                                 }

@@ -57,8 +57,7 @@ namespace Theta
         public static clsComplex Cos(clsComplex z1)
         {
             // Uses cos z = (e^{iz} + e^{-iz}) / 2.
-            clsComplex i = I;
-            clsComplex x = Multiply(i, z1);
+            clsComplex x = Multiply(I, z1);
             clsComplex z2 = Multiply(-1.0, x);
             clsComplex z3 = Exp(x);
             clsComplex z4 = Exp(z2);

@@ -168,9 +168,7 @@ namespace ThetaWPF
 			XmlDocument mathDoc = new XmlDocument();
 			mathDoc.XmlResolver = null;
 			mathDoc.LoadXml(str);
-			var myNodes = mathDoc.ChildNodes;
-			var mathNode = myNodes[0];
-			return mathNode;
+			return mathDoc.ChildNodes[0];
 		}
 
 		private string CheckForSpecialChars(string innerText)

@@ -308,8 +308,7 @@ namespace ThetaWPF
             // of 1.12; this handler does not check Enabled.
             if (_scaleDelta + (e.Delta / 1000.0) <= 0) return;
             _scaleDelta += (e.Delta / 1000.0);
-            var q = _rotation;
-            UpdateSlaves(q, _scale * _scaleDelta, _translate);
+            UpdateSlaves(_rotation, _scale * _scaleDelta, _translate);
             currentScale = _scale * _scaleDelta;
         }
 

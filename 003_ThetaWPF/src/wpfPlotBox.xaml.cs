@@ -1577,8 +1577,7 @@ namespace ThetaWPF
         private void VFieldThickUpDown_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             DoubleUpDown cp = sender as DoubleUpDown;
-            double d = (double)cp.Value;
-            plot.VFieldThickness =(double) d;
+            plot.VFieldThickness = (double)cp.Value;
             if (isRibbonInitialized)
                 plot.UpdatePlot();
         }
