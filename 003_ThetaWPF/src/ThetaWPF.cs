@@ -647,13 +647,13 @@ namespace ThetaWPF
 				}
 				if (dialog.FileName.EndsWith("jpg"))
 				{
-					System.Drawing.Imaging.ImageCodecInfo jgpEncoder = GetEncoder(ImageFormat.Jpeg);
+					System.Drawing.Imaging.ImageCodecInfo jpgEncoder = GetEncoder(ImageFormat.Jpeg);
 					System.Drawing.Imaging.Encoder myEncoder = System.Drawing.Imaging.Encoder.Quality;
 					EncoderParameters myEncoderParameters = new EncoderParameters(1);
 					// Quality 100 is the maximum for the GDI+ JPEG encoder.
 					EncoderParameter myEncoderParameter = new EncoderParameter(myEncoder, 100L);
 					myEncoderParameters.Param[0] = myEncoderParameter;
-					originalBmp.Save(dialog.FileName, jgpEncoder, myEncoderParameters);
+					originalBmp.Save(dialog.FileName, jpgEncoder, myEncoderParameters);
 				}
 			}
 		}
