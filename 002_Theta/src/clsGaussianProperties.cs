@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Theta
 {
     /// <summary>
-    /// Describes a group of first-order properites for an <c>clsOpticalSystem2</c> object.
+    /// Describes a group of first-order properites for a <c>clsOpticalSystem</c> or <c>clsOpticalSystem2</c> object.
     /// </summary>
     public class clsGaussianProperties
     {
@@ -57,11 +57,11 @@ namespace Theta
         #endregion
         #region Constructors
         /// <summary>
-        /// Initialized a new <c>clsGaussianProperites</c> object with <c>clsOpticalSystem2</c> and the associated <c>clsParaxialRaytrace</c> object.
+        /// Initialized a new <c>clsGaussianProperites</c> object with a <c>clsOpticalSystem</c> or <c>clsOpticalSystem2</c> and the associated <c>clsParaxialRaytrace</c> object.
         /// </summary>
-        /// <param name="opticalSystem"><c>clsOpticalSystem2</c> object with which the <c>clsGaussianProperites</c> object is associated.</param>
+        /// <param name="opticalSystem"><c>clsOpticalSystem</c> or <c>clsOpticalSystem2</c> object with which the <c>clsGaussianProperites</c> object is associated.</param>
         /// <param name="raytrace"><c>clsParaxialRaytrace</c> object containing the paraxial raytrace that defines the first-order parameters of the optical system.</param>
-        public clsGaussianProperties(clsOpticalSystem2 opticalSystem, clsParaxialRaytrace raytrace)
+        public clsGaussianProperties(IOpticalSystem opticalSystem, clsParaxialRaytrace raytrace)
         {
             // Expects surface 0 to be the object, surface 1 the first real surface, the
             // second-last the last real surface and the last the image. Ray arrays share that

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace Theta
 {
-    public class clsOpticalSystem
+    public class clsOpticalSystem : IOpticalSystem
     {
         #region Private data members
         private List<clsOpticalSurface> surfaces;
@@ -124,9 +124,10 @@ namespace Theta
         /// </summary>
         public void UpdateOpticalSystem()
         {
-            // This rebuilds the paraxial trace from the current surfaces, so call it again after
-            // editing Surfaces, Fields or ApertureStop.
+            // This rebuilds the paraxial trace and the Gaussian properties from the current
+            // surfaces, so call it again after editing Surfaces, Fields or ApertureStop.
             paraxialRaytrace = new clsParaxialRaytrace(this);
+            gaussianProperties = new clsGaussianProperties(this, paraxialRaytrace);
         }
 
         /// <summary>
@@ -162,7 +163,7 @@ namespace Theta
 
                 // The direction runs from the object point to the requested point at the entrance
                 // pupil's z and is normalized before use. Both the GetRay branches read
-                // gaussianProperties, and nothing in this class assigns it.
+                // gaussianProperties, which UpdateOpticalSystem sets.
                 clsVector3D r = new clsVector3D((x_ApertureStop - x), (y_ApertureStop - y),(z_ApertureStop - z_firstSurface));
                 r = clsVector3D.UnitVector(r);
 

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using System.Numerics;
 
 namespace Theta{
-    public partial class clsOpticalSystem2{
+    public partial class clsOpticalSystem2 : IOpticalSystem{
 
         private List<clsOpticalSurface> surfaces;
         private List<clsElementGroup> elementGroups;

@@ -91,6 +91,23 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void FirstOrderSystem_AimsItsRaysAtTheEntrancePupil()
+        {
+            // The biconvex lens as a clsOpticalSystem: after UpdateOpticalSystem it has the same
+            // Gaussian properties, and a marginal ray from infinity starts 100 mm before the
+            // entrance pupil at the pupil's edge, parallel to the axis.
+            var stop = new clsApertureStop(new clsAperture(5), 1, ApertureStopType.EntrancePupil);
+            clsOpticalSystem2 sys2 = Biconvex(stop);
+            var sys = new clsOpticalSystem(sys2.Surfaces, sys2.Fields, sys2.Wavelengths, stop);
+            sys.UpdateOpticalSystem();
+            Assert.Equal(sys2.GaussianProperties.RearFocalPoint.Z, sys.GaussianProperties.RearFocalPoint.Z, 9);
+            clsRay ray = sys.GetRay(0, 0, 0, 1, 0.001 * clsWavelengthGroup.nd_um());
+            Assert.Equal(5.0, ray.Origin.Y, 9);
+            Assert.Equal(sys.GaussianProperties.EntrancePupilPosition.Z - 100, ray.Origin.Z, 9);
+            Assert.Equal(1.0, ray.Trajectory.Z, 12);
+        }
+
+        [Fact]
         public void ApertureGivenAsFNumber_SetsTheEntrancePupilFromTheFocalLength()
         {
             var stop = new clsApertureStop(new clsAperture(1), 1, ApertureStopType.FNumber);
