@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Theta
@@ -27,7 +28,7 @@ namespace Theta
         {
             solveSurface = surface;
             string[] strArr = Regex.Split(reply, ",");
-            int numVal = (int)Math.Round(Double.Parse(strArr[0]));
+            int numVal = (int)Math.Round(Double.Parse(strArr[0], CultureInfo.InvariantCulture));
             switch (code)
             {
                 case ZemaxSolveCodes.Curvature:
@@ -44,26 +45,26 @@ namespace Theta
                         case 7:
                             break;
                         case 2:
-                            this.curvatureSolve.Angle = double.Parse(strArr[1]);
+                            this.curvatureSolve.Angle = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case 3:
-                            this.curvatureSolve.Angle = double.Parse(strArr[1]);
+                            this.curvatureSolve.Angle = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case 4:
-                            this.curvatureSolve.Surface = double.Parse(strArr[1]);
-                            this.curvatureSolve.ScaleFactor = double.Parse(strArr[2]);
+                            this.curvatureSolve.Surface = double.Parse(strArr[1], CultureInfo.InvariantCulture);
+                            this.curvatureSolve.ScaleFactor = double.Parse(strArr[2], CultureInfo.InvariantCulture);
                             break;
                         case 8:
-                            this.curvatureSolve.Power = double.Parse(strArr[1]);
+                            this.curvatureSolve.Power = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case 9:
-                            this.curvatureSolve.Surface = double.Parse(strArr[1]);
+                            this.curvatureSolve.Surface = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case 10:
-                            this.curvatureSolve.Surface = double.Parse(strArr[1]);
+                            this.curvatureSolve.Surface = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case 11:
-                            this.curvatureSolve.ParaxialFNum = double.Parse(strArr[1]);
+                            this.curvatureSolve.ParaxialFNum = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case 12:
                             // Macro names are kept as the raw text of the second field, without
@@ -80,38 +81,36 @@ namespace Theta
                     {
                         case 10:
                             break;
-                        // Both reads go to Height, so the value from the third field replaces the
-                        // one from the second.
                         case 2:
-                            thickSolve.Height = double.Parse(strArr[1]);
-                            thickSolve.Height = double.Parse(strArr[2]);
+                            thickSolve.Height = double.Parse(strArr[1], CultureInfo.InvariantCulture);
+                            thickSolve.PupilZone = double.Parse(strArr[2], CultureInfo.InvariantCulture);
                             break;
                         case 3:
-                            thickSolve.Height = double.Parse(strArr[1]);
+                            thickSolve.Height = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case 4:
-                            thickSolve.Thickness = double.Parse(strArr[1]);
-                            thickSolve.RadialHeight = double.Parse(strArr[2]);
+                            thickSolve.Thickness = double.Parse(strArr[1], CultureInfo.InvariantCulture);
+                            thickSolve.RadialHeight = double.Parse(strArr[2], CultureInfo.InvariantCulture);
                             break;
                         case 5:
-                            thickSolve.Surface = double.Parse(strArr[1]);
-                            thickSolve.ScaleFactor = double.Parse(strArr[2]);
-                            thickSolve.Offset = double.Parse(strArr[3]);
+                            thickSolve.Surface = double.Parse(strArr[1], CultureInfo.InvariantCulture);
+                            thickSolve.ScaleFactor = double.Parse(strArr[2], CultureInfo.InvariantCulture);
+                            thickSolve.Offset = double.Parse(strArr[3], CultureInfo.InvariantCulture);
                             break;
                         case 6:
-                            thickSolve.OPD = double.Parse(strArr[1]);
-                            thickSolve.PupilZone = double.Parse(strArr[2]);
+                            thickSolve.OPD = double.Parse(strArr[1], CultureInfo.InvariantCulture);
+                            thickSolve.PupilZone = double.Parse(strArr[2], CultureInfo.InvariantCulture);
                             break;
                         case 7:
-                            thickSolve.Surface = double.Parse(strArr[1]);
-                            thickSolve.LengthFromSurface = double.Parse(strArr[2]);
+                            thickSolve.Surface = double.Parse(strArr[1], CultureInfo.InvariantCulture);
+                            thickSolve.LengthFromSurface = double.Parse(strArr[2], CultureInfo.InvariantCulture);
                             break;
                         case 8:
-                            thickSolve.Surface = double.Parse(strArr[1]);
-                            thickSolve.SumOfSurfaceThicknesses = double.Parse(strArr[2]);
+                            thickSolve.Surface = double.Parse(strArr[1], CultureInfo.InvariantCulture);
+                            thickSolve.SumOfSurfaceThicknesses = double.Parse(strArr[2], CultureInfo.InvariantCulture);
                             break;
                         case 9:
-                            thickSolve.Surface = double.Parse(strArr[1]);
+                            thickSolve.Surface = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case 11:
                             thickSolve.MacroName = strArr[1];
@@ -122,12 +121,12 @@ namespace Theta
                     zlinkSemiDiameterSolveData sd = new zlinkSemiDiameterSolveData();
                     this.semidiameterSolve = sd;
                     // This parses the code a second time; it always equals numVal.
-                    sd.SolveCode = (int)Math.Round(Double.Parse(strArr[0]));
+                    sd.SolveCode = (int)Math.Round(Double.Parse(strArr[0], CultureInfo.InvariantCulture));
                     switch (numVal)
                     {
                         case 2:
-                            sd.Surface = double.Parse(strArr[1]);
-                            sd.ScaleFactor = double.Parse(strArr[2]);
+                            sd.Surface = double.Parse(strArr[1], CultureInfo.InvariantCulture);
+                            sd.ScaleFactor = double.Parse(strArr[2], CultureInfo.InvariantCulture);
                             break;
                         case 4:
                             sd.MacroName = strArr[1];
@@ -137,25 +136,25 @@ namespace Theta
                 case ZemaxSolveCodes.Glass:
                     zlinkGlassSolveData gs = new zlinkGlassSolveData();
                     this.glassSolve = gs;
-                    gs.SolveCode = (int)Math.Round(Double.Parse(strArr[0]));
+                    gs.SolveCode = (int)Math.Round(Double.Parse(strArr[0], CultureInfo.InvariantCulture));
                     switch (numVal)
                     {
                         case 1:
-                            gs.Nd = double.Parse(strArr[1]);
-                            gs.Vd = double.Parse(strArr[2]);
-                            gs.Dpgf = double.Parse(strArr[3]);
+                            gs.Nd = double.Parse(strArr[1], CultureInfo.InvariantCulture);
+                            gs.Vd = double.Parse(strArr[2], CultureInfo.InvariantCulture);
+                            gs.Dpgf = double.Parse(strArr[3], CultureInfo.InvariantCulture);
                             break;
                         case 2:
                             // Surface numbers arrive as doubles and are rounded, so 3.0 becomes
                             // surface 3.
-                            gs.Surface = (int)Math.Round(Double.Parse(strArr[1]));
+                            gs.Surface = (int)Math.Round(Double.Parse(strArr[1], CultureInfo.InvariantCulture));
                             break;
                         case 3:
                             gs.MacroName = strArr[1];
                             break;
                         case 4:
-                            gs.NdOffset = double.Parse(strArr[1]);
-                            gs.VdOffset = double.Parse(strArr[2]);
+                            gs.NdOffset = double.Parse(strArr[1], CultureInfo.InvariantCulture);
+                            gs.VdOffset = double.Parse(strArr[2], CultureInfo.InvariantCulture);
                             break;
                         default:
                             break;
@@ -164,12 +163,12 @@ namespace Theta
                 case ZemaxSolveCodes.Conic:
                     zlinkConicSolveData cs = new zlinkConicSolveData();
                     this.conicSolve = cs;
-                    cs.SolveCode = (int)Math.Round(Double.Parse(strArr[0]));
+                    cs.SolveCode = (int)Math.Round(Double.Parse(strArr[0], CultureInfo.InvariantCulture));
                     switch (numVal)
                     {
                         case 3:
-                            cs.Surface = (int)Math.Round(Double.Parse(strArr[1]));
-                            cs.ScaleFactor = double.Parse(strArr[2]);
+                            cs.Surface = (int)Math.Round(Double.Parse(strArr[1], CultureInfo.InvariantCulture));
+                            cs.ScaleFactor = double.Parse(strArr[2], CultureInfo.InvariantCulture);
                             break;
                         case 4:
                             cs.MacroName = strArr[1];
@@ -192,18 +191,18 @@ namespace Theta
                 case ZemaxSolveCodes.Parameter12:
                     zlinkParameterSolveData ps = new zlinkParameterSolveData();
                     this.parameterSolve = ps;
-                    ps.SolveCode = (int)Math.Round(Double.Parse(strArr[0]));
+                    ps.SolveCode = (int)Math.Round(Double.Parse(strArr[0], CultureInfo.InvariantCulture));
                     switch (numVal)
                     {
                         case 2:
-                            ps.Surface = (int)Math.Round(Double.Parse(strArr[1]));
-                            ps.ScaleFactor = double.Parse(strArr[2]);
-                            ps.Offset = double.Parse(strArr[3]);
-                            ps.Column = double.Parse(strArr[4]);
+                            ps.Surface = (int)Math.Round(Double.Parse(strArr[1], CultureInfo.InvariantCulture));
+                            ps.ScaleFactor = double.Parse(strArr[2], CultureInfo.InvariantCulture);
+                            ps.Offset = double.Parse(strArr[3], CultureInfo.InvariantCulture);
+                            ps.Column = double.Parse(strArr[4], CultureInfo.InvariantCulture);
                             break;
                         case 3:
-                            ps.FieldNum = (int)Math.Round(Double.Parse(strArr[1]));
-                            ps.WavelengthNum = (int)Math.Round(Double.Parse(strArr[2]));
+                            ps.FieldNum = (int)Math.Round(Double.Parse(strArr[1], CultureInfo.InvariantCulture));
+                            ps.WavelengthNum = (int)Math.Round(Double.Parse(strArr[2], CultureInfo.InvariantCulture));
                             break;
                         case 4:
                             ps.MacroName = strArr[1];
@@ -221,16 +220,16 @@ namespace Theta
         {
             solveSurface = surface;
             string[] strArr = Regex.Split(reply, ",");
-            int numVal = (int)Math.Round(Double.Parse(strArr[0]));
+            int numVal = (int)Math.Round(Double.Parse(strArr[0], CultureInfo.InvariantCulture));
             zlinkExtraDataSolveData es = new zlinkExtraDataSolveData();
             this.extradataSolve = es;
             es.SolveCode = numVal;
             switch (numVal)
             {
                 case 2:
-                    es.Surface = (int)Math.Round(Double.Parse(strArr[1]));
-                    es.ScaleFactor = double.Parse(strArr[2]);
-                    es.Offset = double.Parse(strArr[3]);
+                    es.Surface = (int)Math.Round(Double.Parse(strArr[1], CultureInfo.InvariantCulture));
+                    es.ScaleFactor = double.Parse(strArr[2], CultureInfo.InvariantCulture);
+                    es.Offset = double.Parse(strArr[3], CultureInfo.InvariantCulture);
                     break;
                 case 3:
                     es.MacroName = strArr[1];

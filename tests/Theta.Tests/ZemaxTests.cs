@@ -36,6 +36,21 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void ThicknessSolveReply_KeepsHeightAndPupilZone_InACommaDecimalCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                // Code 2, marginal ray height: the height, then the pupil zone, dot-decimal.
+                zlinkThicknessSolveData t = new zlinkSolveData(3, ZemaxSolveCodes.Thickness, "2,1.5,0.7").ThicknessSolve;
+                Assert.Equal(1.5, t.Height);
+                Assert.Equal(0.7, t.PupilZone);
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        [Fact]
         public void MeritFunctionHolds2047RowsThenRefusesMore()
         {
             var mf = new ZemaxMeritFunction("full");
