@@ -143,8 +143,8 @@ namespace Theta
                     }
                 }
                 while (bMinFound == false);
-                // Only two or three remaining points yield a circle; any other count leaves the
-                // result null.
+                // Two or three remaining points give the circle through them; with more, the
+                // circle found when the search stopped is kept.
                 if (cpts.Count == 2) min_EncloseCircle = new clsCircle(cpts[0].X, cpts[0].Y, cpts[1].X, cpts[1].Y);
                 if(cpts.Count == 3) min_EncloseCircle = new clsCircle(cpts[0].X, cpts[0].Y, cpts[1].X, cpts[1].Y, cpts[2].X, cpts[2].Y);
             }
@@ -208,6 +208,8 @@ namespace Theta
             clsPoint2D[] upperHalf = halves[1];
             int n1 = lowerHalf.Length;
             int n2 = upperHalf.Length;
+            // No point, or a single one, is its own hull.
+            if (n1 < 2) return lowerHalf;
             clsPoint2D[] hull = new clsPoint2D[n1 + n2 - 2];
             for (int i = 0; i < n1; i++)
             {

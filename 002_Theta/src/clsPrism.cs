@@ -128,11 +128,11 @@ namespace Theta
 			normals.Add(new clsVector3D(0, -1, 0));
 			// vect1 runs from the cut corner to the ridge and vect2 runs along the ridge. Their
 			// cross product is perpendicular to the upper roof face.
-			clsVector3D vect1 = new clsVector3D(0.5 * a, 0.5 * a, 0);
+			clsVector3D vect1 = new clsVector3D(a / Math.Sqrt(2), 0.5 * a, 0);
 			clsVector3D vect2 = new clsVector3D(0.5 * a - 1, 0, 1 - 0.5 * a);
 			clsVector3D result = clsVector3D.Cross(vect1, vect2);
 			normals.Add(clsVector3D.UnitVector(result));
-			vect1 = new clsVector3D(0.5 * a, -0.5 * a, 0);
+			vect1 = new clsVector3D(a / Math.Sqrt(2), -0.5 * a, 0);
 			result = clsVector3D.Cross(vect1, vect2);
 			// For the lower roof face the same cross order points inward, so the result is flipped
 			// to face outward.
@@ -214,11 +214,11 @@ namespace Theta
 
 			// The roof normals are built the same way as in LoadAmici1Prism and are appended last,
 			// at indices 7 and 8.
-			clsVector3D vect1 = new clsVector3D(0.5 * a, 0.5 * a, 0);
+			clsVector3D vect1 = new clsVector3D(a / Math.Sqrt(2), 0.5 * a, 0);
 			clsVector3D vect2 = new clsVector3D(0.5 * a - 1, 0, 1 - 0.5 * a);
 			clsVector3D result = clsVector3D.Cross(vect1, vect2);
 			normals.Add(clsVector3D.UnitVector(result));
-			vect1 = new clsVector3D(0.5 * a, -0.5 * a, 0);
+			vect1 = new clsVector3D(a / Math.Sqrt(2), -0.5 * a, 0);
 			result = clsVector3D.Cross(vect1, vect2);
 			result = clsVector3D.ScalarMultiply(-1, result);
 			normals.Add(clsVector3D.UnitVector(result));
@@ -368,11 +368,11 @@ namespace Theta
 			normals.Add(clsVector3D.UnitVector(new clsVector3D(-1, 0, 0)));
 			normals.Add(clsVector3D.UnitVector(new clsVector3D(1, 0, 0)));
 			normals.Add(clsVector3D.UnitVector(new clsVector3D(0, -1, 0)));
-			// (0, tan, -1) is perpendicular to the edge from (0,0,2) to (0,tan,1) along that
-			// slanted face, and (0, tan, 1) does the same for the other slanted face.
-			clsVector3D vect1 = new clsVector3D(0, Math.Tan(alpha), -1);
+			// (0, 1, -tan) is perpendicular to the edge from (0,0,0) to (0,tan,1) along that
+			// slanted face, and (0, 1, tan) to the edge from (0,0,2) to (0,tan,1).
+			clsVector3D vect1 = new clsVector3D(0, 1, -Math.Tan(alpha));
 			normals.Add(clsVector3D.UnitVector(vect1));
-			clsVector3D vect2 = new clsVector3D(0, Math.Tan(alpha), 1);
+			clsVector3D vect2 = new clsVector3D(0, 1, Math.Tan(alpha));
 			normals.Add(clsVector3D.UnitVector(vect2));
 
 			int[] vF;

@@ -48,6 +48,9 @@ namespace Theta.Tests
             var tri = new clsTriangle(new[] { new clsPoint2D(0, 0), new clsPoint2D(4, 0), new clsPoint2D(2, 0.5) });
             Assert.Equal(2.0, tri.EnclosingCircle.Radius, 9);
             Assert.Equal(4.25, tri.CircumCircle.Radius, 9);     // R = abc / (4 area)
+            // No point, or one, is its own hull.
+            Assert.Empty(new clsConvexHull(new clsPoint2D[0]).HullPoints);
+            Assert.Equal(2.0, Assert.Single(new clsConvexHull(new[] { new clsPoint2D(1, 2) }).HullPoints).Y);
         }
 
         [Fact]
@@ -110,10 +113,14 @@ namespace Theta.Tests
             Assert.Equal(4.0, q.GetElement(2, 0), 12);
         }
 
-        [Fact]
-        public void EquilateralPrismFacesLieOnTheOutermostPlaneOfTheirNormal()
+        [Theory]
+        [InlineData(PrismType.amici1)]
+        [InlineData(PrismType.amici2)]
+        [InlineData(PrismType.equilateral)]
+        [InlineData(PrismType.taylor)]
+        public void PrismFacesLieOnTheOutermostPlaneOfTheirNormal(PrismType type)
         {
-            var prism = new clsPrism(PrismType.equilateral);
+            var prism = new clsPrism(type);
             foreach (int[] face in prism.Faces)
             {
                 clsVector3D n = prism.Normals[face[3]];
