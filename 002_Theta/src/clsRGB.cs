@@ -228,9 +228,9 @@ namespace Theta
         private static clsRGB XYZ2RGB(clsXYZ xyz, double normalization, RGBType type)
         {
             //Converts from scale of 1 or 100 to the spectral distribution function form of tristimulus.
-            double X = 0.01 * xyz.X * normalization;
-            double Y = 0.01 * xyz.Y * normalization;
-            double Z = 0.01 * xyz.Z * normalization;
+            double X = xyz.X / normalization;
+            double Y = xyz.Y / normalization;
+            double Z = xyz.Z / normalization;
             //Gets the XYZ to RGB conversion matrix.
             double[] XYZ2RGBCoeffs = GetMatrixData(type);
             //Separate RGB matrix multiplication.

@@ -411,12 +411,10 @@ namespace Theta
                     tempResults[2] += spectrums[k].Data[i].Y * zbar[i] * DL;
                 }
 
-                // Each axis is divided by the white's own integral for that axis, so the white
-                // maps to (100, 100, 100) on all three axes, unlike the usual X, Y, Z of a white
-                // point.
-                tempResults[0] *= 100 / whiteResults[0];
+                // All three axes take the white's Y factor, so the white itself has Y = 100.
+                tempResults[0] *= 100 / whiteResults[1];
                 tempResults[1] *= 100 / whiteResults[1];
-                tempResults[2] *= 100 / whiteResults[2];
+                tempResults[2] *= 100 / whiteResults[1];
 
                 xYZResults[k] = new clsXYZ(tempResults[0], tempResults[1], tempResults[2], observer);
             }

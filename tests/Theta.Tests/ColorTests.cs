@@ -26,6 +26,15 @@ namespace Theta.Tests
             // CIE 015: D65 x = 0.31272, y = 0.32903.
             Assert.Equal(0.3127, xy.X, 5e-4);
             Assert.Equal(0.3290, xy.Y, 5e-4);
+            // D65 against itself as the white: Y = 100, and X, Z at the D65 white point (95.05, 108.88).
+            double[] w = Grid(380, 780, 5);
+            double[] s = d65.GetSpectralData(w);
+            var points = new clsPoint2D[w.Length];
+            for (int i = 0; i < w.Length; i++) points[i] = new clsPoint2D(w[i], s[i]);
+            clsXYZ white = clsXYZ.Spectrum2XYZ(new System.Collections.Generic.List<clsSpectrumData> { new clsSpectrumData(points) }, CIEStandardObserver.TwoDegree, d65)[0];
+            Assert.Equal(100.0, white.Y, 9);
+            Assert.Equal(95.05, white.X, 0.1);
+            Assert.Equal(108.88, white.Z, 0.1);
         }
 
         [Fact]

@@ -26,11 +26,13 @@ namespace Theta.Tests
             Assert.Equal(53.24, luv.LStar, 2);
             Assert.Equal(175.01, luv.uStar, 1);
             Assert.Equal(37.76, luv.vStar, 1);
-            // And back: XYZ on the 0..100 scale with normalization 1 gives sRGB (1, 0, 0).
-            clsRGB rgb = clsRGB.XYZ2RGB(new[] { xyz100 }, 1, RGBType.sRGB)[0];
+            // And back: XYZ on the 0..100 scale with normalization 100, or on the 0..1 scale with
+            // normalization 1, gives sRGB (1, 0, 0).
+            clsRGB rgb = clsRGB.XYZ2RGB(new[] { xyz100 }, 100, RGBType.sRGB)[0];
             Assert.Equal(1.0, rgb.R, 6);
             Assert.Equal(0.0, rgb.G, 5);
             Assert.Equal(255, rgb.Red);
+            Assert.Equal(1.0, clsRGB.XYZ2RGB(new[] { xyz }, 1, RGBType.sRGB)[0].R, 6);
             // Luminance weighs red 0.30, green 0.59 and blue 0.11.
             Assert.Equal(0.30, new clsRGB((byte)255, (byte)0, (byte)0).Luminance, 12);
         }
