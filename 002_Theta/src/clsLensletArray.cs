@@ -31,9 +31,7 @@ namespace Theta
 				case StandardLensletArray.AOA_0325_18_S:
 					nxLenslets = 100;
 					nyLenslets = 100;
-					// This pitch is 0.3 even though the name reads 0325, so the detail string and
-					// LensletD differ for this array.
-					lensletD = 0.3;
+					lensletD = 0.325;
 					lensletF = 18;
 					break;
 				case StandardLensletArray.AOA_0400_24_S:

@@ -95,6 +95,8 @@ namespace Theta.Tests
             // Plano-convex BK7 lenslet, f 24 mm: R = (n - 1) f with n = 1.5151 at 632.8 nm.
             var bk7Lenslets = new clsLensletArray(StandardLensletArray.AOA_0400_24_S) { Material = new clsOpticalMaterial(OpticalMaterialName.BK7) };
             Assert.Equal(0.5151 * 24, bk7Lenslets.GetRadius(), 2);
+            // The 0325 array's pitch is 325 um, as its name and details say.
+            Assert.Equal(0.325, new clsLensletArray(StandardLensletArray.AOA_0325_18_S).LensletD);
         }
     }
 }
