@@ -382,7 +382,7 @@ namespace Theta
             // read the 80 byte header and store it as the object name
 
             char[] header;
-            header = fin.ReadChars(80);
+            header = System.Text.Encoding.UTF8.GetChars(fin.ReadBytes(80));
             objectName = new string(header);
 
             // get the number of facets

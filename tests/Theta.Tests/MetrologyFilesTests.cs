@@ -173,6 +173,22 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void BinarySTLHeaderOfMultiByteCharacters_TakesItsEightyBytes()
+        {
+            var facets = new List<clsFacet> { new clsFacet(new clsVector3D(0, 0, 1), new[] { new clsPoint3D(0, 0, 0), new clsPoint3D(1, 0, 0), new clsPoint3D(0, 1, 0) }) };
+            string bin = Path.Combine(dir, "part.stl");
+            new clsSTLParser(facets).WriteBinary(bin);
+            byte[] bytes = File.ReadAllBytes(bin);
+            byte[] header = Encoding.UTF8.GetBytes(new string('\u00e9', 40));   // 40 characters, 80 bytes
+            Array.Copy(header, bytes, 80);
+            File.WriteAllBytes(bin, bytes);
+            var io = new cls3DFileIO();
+            io.Import(bin, 0);
+            Assert.Equal(3, io.Objects[0].Vertices.Count);
+            Assert.Equal(1.0, io.Objects[0].Vertices[1].X, 6);
+        }
+
+        [Fact]
         public void EmptySTLFile_HoldsNoFacets()
         {
             string empty = Path.Combine(dir, "empty-export.stl");
