@@ -208,6 +208,7 @@ namespace Theta {
         /// DCOffset fill and get no derivative.
         /// </summary>
         public clsDifferentialGeometry(double[,] z, double xwidth, double ywidth, double noData) {
+            this.noData = noData;
             int dim1 = z.GetLength(0);
             int dim2 = z.GetLength(1);
 
@@ -237,8 +238,7 @@ namespace Theta {
                     }
                     noDataMap[i, j] = 0;
 
-                    // Neighbours are compared with the class sentinel -9999, not with the noData
-                    // parameter. The parameter is used only for the initial fill.
+                    // Neighbours are compared with the caller's noData marker.
                     if (z[i - 1, j] != this.noData && z[i + 1, j] != this.noData && z[i, j] != this.noData) {
                         dzdx[i, j] = 0.5 * (z[i + 1, j] - z[i - 1, j]) / dr1;
                         d2zdx2[i, j] = (z[i + 1, j] + z[i - 1, j] - 2 * z[i, j]) / (dr1 * dr1);
