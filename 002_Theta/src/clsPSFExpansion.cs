@@ -142,6 +142,7 @@ namespace Theta
                     jj += bnms[j1] * clsComplex.Conjugate(bnms[j2]);
                 }
             }
+            I = jj.RealPart;
             I /= (Math.PI * Math.PI);
             return I;
         }

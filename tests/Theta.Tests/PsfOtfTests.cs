@@ -176,6 +176,8 @@ namespace Theta.Tests
             Assert.Equal(0.0, clsPSFExpansion.Reconstruct(piston, 3.8317 / (2 * Math.PI), 0.0), 8);
             double j1 = clsSpecialFunctions.jn(1, 2 * Math.PI * 0.3);
             Assert.Equal(Math.Pow(j1 / (Math.PI * 0.3), 2), clsPSFExpansion.Reconstruct(piston, 0.3, 1.0), 12);
+            // Reconstruct2 sums every coefficient times the conjugate of every coefficient: |1 + 2i|^2 / pi^2.
+            Assert.Equal(5 / (Math.PI * Math.PI), clsPSFExpansion.Reconstruct2(new List<clsComplex> { new clsComplex(1, 0), new clsComplex(0, 2) }, 0.3, 1.0), 12);
 
             // 0.3 waves of defocus, fitted to order 6: I(r) = |2 int J0(2 pi r rho) exp(i 2 pi W rho^2) rho drho|^2.
             var defocus = new clsPupilDecomposition((rho, th) => new clsComplex(Math.Cos(0.6 * Math.PI * rho * rho), Math.Sin(0.6 * Math.PI * rho * rho)), 16, 32, 6, PupilSymmetry.none);
