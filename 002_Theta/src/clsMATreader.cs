@@ -316,6 +316,8 @@ namespace Theta
                                 {
                                     dims[j] = br.ReadInt32();
                                 }
+                                // An odd number of dimensions is padded to 8 bytes.
+                                if (nBytes % 8 != 0) br.ReadBytes(8 - nBytes % 8);
                                 int startPos = 0;
                                 //some variables may be compressed - see if this is true; char data
                                 if (IsCompressed(br))

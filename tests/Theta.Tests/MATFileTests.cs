@@ -72,5 +72,31 @@ namespace Theta.Tests
             }
             finally { File.Delete(path); }
         }
+
+        [Fact]
+        public void ThreeDimensionalDoubleArray_SkipsThePaddingAfterItsDimensions()
+        {
+            // 2 x 2 x 2: the 12 bytes of dimensions are padded to 16.
+            string path = Path.Combine(Path.GetTempPath(), "theta-" + Guid.NewGuid().ToString("N") + ".mat");
+            using (var w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write(Encoding.ASCII.GetBytes("MATLAB 5.0 MAT-file, written by hand".PadRight(124)));
+                w.Write((short)0x0100);
+                w.Write(Encoding.ASCII.GetBytes("IM"));
+                w.Write(14); w.Write(16 + 24 + 8 + 8 + 64);
+                w.Write(6); w.Write(8); w.Write(6); w.Write(0);
+                w.Write(5); w.Write(12); w.Write(2); w.Write(2); w.Write(2); w.Write(0);
+                w.Write((short)1); w.Write((short)1); w.Write(Encoding.ASCII.GetBytes("C\0\0\0"));
+                w.Write(9); w.Write(64);
+                for (int v = 1; v <= 8; v++) w.Write((double)v);
+            }
+            try
+            {
+                var mat = new clsMatReader(path);
+                Assert.Equal(new[] { 2, 2, 2 }, mat.Data[0].Dimensions);
+                Assert.Equal(8.0, ((double[,,])mat.Data[0].GetData())[1, 1, 1]);
+            }
+            finally { File.Delete(path); }
+        }
     }
 }
