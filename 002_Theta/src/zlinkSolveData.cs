@@ -166,11 +166,11 @@ namespace Theta
                     cs.SolveCode = (int)Math.Round(Double.Parse(strArr[0], CultureInfo.InvariantCulture));
                     switch (numVal)
                     {
-                        case 3:
+                        case 2:
                             cs.Surface = (int)Math.Round(Double.Parse(strArr[1], CultureInfo.InvariantCulture));
                             cs.ScaleFactor = double.Parse(strArr[2], CultureInfo.InvariantCulture);
                             break;
-                        case 4:
+                        case 3:
                             cs.MacroName = strArr[1];
                             break;
                     }

@@ -36,7 +36,7 @@ namespace Theta.Tests
         }
 
         [Fact]
-        public void ThicknessSolveReply_KeepsHeightAndPupilZone_InACommaDecimalCulture()
+        public void SolveReplies_FillTheFieldsOfTheirCode_InACommaDecimalCulture()
         {
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
@@ -46,6 +46,11 @@ namespace Theta.Tests
                 zlinkThicknessSolveData t = new zlinkSolveData(3, ZemaxSolveCodes.Thickness, "2,1.5,0.7").ThicknessSolve;
                 Assert.Equal(1.5, t.Height);
                 Assert.Equal(0.7, t.PupilZone);
+                // Conic solves: 2 is a pickup (surface, scale factor), 3 a ZPL macro.
+                zlinkConicSolveData pickup = new zlinkSolveData(4, ZemaxSolveCodes.Conic, "2,3,0.5,0").ConicSolve;
+                Assert.Equal(3, pickup.Surface);
+                Assert.Equal(0.5, pickup.ScaleFactor);
+                Assert.Equal("MYMACRO", new zlinkSolveData(4, ZemaxSolveCodes.Conic, "3,MYMACRO").ConicSolve.MacroName);
             }
             finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }
