@@ -740,7 +740,7 @@ namespace Theta
 			clsVector3D vect2 = new clsVector3D(1, 0, 1);
 			clsVector3D result = clsVector3D.Cross(vect1, vect2);
 			normals.Add(clsVector3D.UnitVector(result));
-			normals.Add(vect2);
+			normals.Add(clsVector3D.UnitVector(vect2));
 			vect2 = new clsVector3D(Math.Sin(alpha), 0, Math.Cos(alpha));
 			result = clsVector3D.Cross(vect2, vect1);
 			normals.Add(clsVector3D.UnitVector(result));
@@ -779,10 +779,10 @@ namespace Theta
 			vF = new int[4] { 1, 5, 6, 2 };
 			faces.Add(vF);
 
-			vF = new int[4] { 3, 7, 2, 3 };
+			vF = new int[4] { 3, 2, 7, 3 };
 			faces.Add(vF);
 
-			vF = new int[4] { 2, 7, 6, 3 };
+			vF = new int[4] { 2, 6, 7, 3 };
 			faces.Add(vF);
 		}
 

@@ -117,6 +117,7 @@ namespace Theta.Tests
         [InlineData(PrismType.amici1)]
         [InlineData(PrismType.amici2)]
         [InlineData(PrismType.equilateral)]
+        [InlineData(PrismType.halfpentaprism)]
         [InlineData(PrismType.taylor)]
         public void PrismFacesLieOnTheOutermostPlaneOfTheirNormal(PrismType type)
         {
@@ -127,6 +128,10 @@ namespace Theta.Tests
                 double outmost = prism.Vertices.Max(v => clsVector3D.Dot(n, v));
                 for (int i = 0; i < 3; i++)
                     Assert.Equal(outmost, clsVector3D.Dot(n, prism.Vertices[face[i]]), 12);
+                // Unit normals, and each triangle wound counter-clockwise about its own.
+                Assert.Equal(1.0, clsVector3D.Magnitude(n), 12);
+                clsVector3D[] v3 = { prism.Vertices[face[0]], prism.Vertices[face[1]], prism.Vertices[face[2]] };
+                Assert.True(clsVector3D.Dot(clsVector3D.Cross(v3[1] - v3[0], v3[2] - v3[0]), n) > 0);
             }
         }
     }
