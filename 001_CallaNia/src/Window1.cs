@@ -1533,7 +1533,7 @@ namespace CallaNia
         private void FluoresceinButton_Click(object sender, RoutedEventArgs e)
         {
             Button button = sender as Button;
-            if (topoExam != null)
+            if (topoExam != null && lensDesigns[0] != null)
             {
                 wpfAdvanced3 w3 = new wpfAdvanced3(topoExam, lensDesigns[0], culture, appDataPath);
                 bool ok = true;
@@ -1758,6 +1758,9 @@ namespace CallaNia
                     {
                         lensDesigns[i] = null;
                     }
+                    // Order comes back once HandleExam has designs for the new exam.
+                    PlaceOrderButton.IsEnabled = false;
+                    OrderButton.IsEnabled = false;
 
                     try
                     {

@@ -241,6 +241,7 @@ namespace CallaNia
                     // For a custom lab, the "lab" entry holds the free text typed in, not a name
                     // from Laboratories.xml.
                     CustomLabBox.Text = xml.GetSectionEntry("ClinicInfo", "lab");
+                    LabAcctBox.Text = xml.GetSectionEntry("ClinicInfo", "labAccount");
                 }
                 else
                 {
