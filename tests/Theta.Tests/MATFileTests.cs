@@ -11,7 +11,7 @@ namespace Theta.Tests
     // array flags, dimensions, the name (compact tag when it fits in 4 bytes), the real part.
     public class MATFileTests
     {
-        static string Write(params (string name, int rows, double[] values)[] variables)
+        static string Write(params (string name, int[] dims, double[] values)[] variables)
         {
             string path = Path.Combine(Path.GetTempPath(), "theta-" + Guid.NewGuid().ToString("N") + ".mat");
             using (var w = new BinaryWriter(File.Create(path)))
@@ -19,12 +19,14 @@ namespace Theta.Tests
                 w.Write(Encoding.ASCII.GetBytes("MATLAB 5.0 MAT-file, written by hand".PadRight(124)));
                 w.Write((short)0x0100);
                 w.Write(Encoding.ASCII.GetBytes("IM"));
-                foreach (var (name, rows, values) in variables)
+                foreach (var (name, dims, values) in variables)
                 {
                     int nameBytes = name.Length <= 4 ? 8 : 8 + 8 * ((name.Length + 7) / 8);
-                    w.Write(14); w.Write(16 + 16 + nameBytes + 8 + 8 * values.Length);
+                    w.Write(14); w.Write(16 + 8 + 8 * ((dims.Length + 1) / 2) + nameBytes + 8 + 8 * values.Length);
                     w.Write(6); w.Write(8); w.Write(6); w.Write(0);          // flags: mxDOUBLE_CLASS
-                    w.Write(5); w.Write(8); w.Write(rows); w.Write(values.Length / rows);
+                    w.Write(5); w.Write(4 * dims.Length);                   // padded to 8 bytes
+                    foreach (int d in dims) w.Write(d);
+                    if (dims.Length % 2 == 1) w.Write(0);
                     if (name.Length <= 4)
                     {
                         w.Write((short)1); w.Write((short)name.Length);    // compact miINT8 tag
@@ -47,7 +49,7 @@ namespace Theta.Tests
         [InlineData("image")]
         public void DoubleMatrixIsReadBackRowByColumn(string name)
         {
-            string path = Write((name, 2, new double[] { 1, 4, 2, 5, 3, 6 }));
+            string path = Write((name, new[] { 2, 3 }, new double[] { 1, 4, 2, 5, 3, 6 }));
             try
             {
                 var mat = new clsMatReader(path);
@@ -62,7 +64,7 @@ namespace Theta.Tests
         [Fact]
         public void EveryVariableOfTheFileIsRead()
         {
-            string path = Write(("A", 2, new double[] { 1, 4, 2, 5, 3, 6 }), ("weights", 3, new double[] { 0.5, 0.25, 0.25 }));
+            string path = Write(("A", new[] { 2, 3 }, new double[] { 1, 4, 2, 5, 3, 6 }), ("weights", new[] { 3, 1 }, new double[] { 0.5, 0.25, 0.25 }));
             try
             {
                 var mat = new clsMatReader(path);
@@ -77,19 +79,7 @@ namespace Theta.Tests
         public void ThreeDimensionalDoubleArray_SkipsThePaddingAfterItsDimensions()
         {
             // 2 x 2 x 2: the 12 bytes of dimensions are padded to 16.
-            string path = Path.Combine(Path.GetTempPath(), "theta-" + Guid.NewGuid().ToString("N") + ".mat");
-            using (var w = new BinaryWriter(File.Create(path)))
-            {
-                w.Write(Encoding.ASCII.GetBytes("MATLAB 5.0 MAT-file, written by hand".PadRight(124)));
-                w.Write((short)0x0100);
-                w.Write(Encoding.ASCII.GetBytes("IM"));
-                w.Write(14); w.Write(16 + 24 + 8 + 8 + 64);
-                w.Write(6); w.Write(8); w.Write(6); w.Write(0);
-                w.Write(5); w.Write(12); w.Write(2); w.Write(2); w.Write(2); w.Write(0);
-                w.Write((short)1); w.Write((short)1); w.Write(Encoding.ASCII.GetBytes("C\0\0\0"));
-                w.Write(9); w.Write(64);
-                for (int v = 1; v <= 8; v++) w.Write((double)v);
-            }
+            string path = Write(("C", new[] { 2, 2, 2 }, new double[] { 1, 2, 3, 4, 5, 6, 7, 8 }));
             try
             {
                 var mat = new clsMatReader(path);
