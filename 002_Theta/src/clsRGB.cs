@@ -292,8 +292,9 @@ namespace Theta
             else   //Most others
             {
                 // All non-sRGB spaces use a pure power law. For example, with gamma 2.2, C = 0.5
-                // gives about 0.2176, and with gamma 1.8 it gives about 0.2872.
-                val = Math.Pow(C, GetGamma(type));    //Use the specified gamma value of the color space.
+                // gives about 0.2176, and with gamma 1.8 it gives about 0.2872. A negative value
+                // keeps its sign, as in the sRGB toe.
+                val = Math.Sign(C) * Math.Pow(Math.Abs(C), GetGamma(type));    //Use the specified gamma value of the color space.
             }
             return val;
         }
@@ -322,8 +323,8 @@ namespace Theta
             else
             {
                 // This is the exact inverse of the power in GammaCorrection for the same type, so
-                // a round trip returns the input for non-negative values.
-                val = Math.Pow(CL, 1 / GetGamma(type));
+                // a round trip returns the input; an out-of-gamut negative value keeps its sign.
+                val = Math.Sign(CL) * Math.Pow(Math.Abs(CL), 1 / GetGamma(type));
             }
             return val;
         }
@@ -622,9 +623,9 @@ namespace Theta
         /// <returns>A scaled RGB color</returns>
         public static clsRGB operator *(double a, clsRGB color)
         {
-            // The result is always constructed as sRGB, whatever type the operand has, and the
-            // scaled channels are stored unclamped.
-            return new clsRGB(a * color.R, a * color.G, a * color.B);
+            // The result keeps the operand's color space, and the scaled channels are stored
+            // unclamped.
+            return new clsRGB(a * color.R, a * color.G, a * color.B, color.Type);
         }
         /// <summary>
         /// Multiples an RGB color by a double scalar yielding an RGB color representing the original RGB color scaled by the scalar (the Red, Green and Blue bytes of the result are cropped to the 0-255 range).
@@ -635,7 +636,7 @@ namespace Theta
         public static clsRGB operator *(clsRGB color, double a)
         {
             // This is the same as the other operator; scalar multiplication commutes here.
-            return new clsRGB(a * color.R, a * color.G, a * color.B);
+            return new clsRGB(a * color.R, a * color.G, a * color.B, color.Type);
         }
 
     }

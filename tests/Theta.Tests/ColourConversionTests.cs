@@ -54,6 +54,20 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void AdobeRGBColour_KeepsItsSpaceWhenScaled_AndAnOutOfGamutChannelStaysANumber()
+        {
+            var c = new clsRGB(0.2, 0.4, 0.6, RGBType.AdobeRGB1998);
+            Assert.Equal(RGBType.AdobeRGB1998, (2.0 * c).Type);
+            Assert.Equal(RGBType.AdobeRGB1998, (c * 2.0).Type);
+            // A green beyond the gamut needs negative linear red; the power law keeps its sign
+            // both ways, so the XYZ comes back.
+            var green = new clsXYZ(0.1, 0.5, 0.1, CIEStandardObserver.TwoDegree);
+            clsRGB rgb = clsRGB.XYZ2RGB(new[] { green }, 1, RGBType.AdobeRGB1998)[0];
+            Assert.True(rgb.R < 0);
+            Assert.Equal(0.1, clsRGB.RGB2XYZ(rgb).X, 6);
+        }
+
+        [Fact]
         public void BradfordAdaptationFromD65ToD50IsThePublishedMatrix()
         {
             // M = Ma^-1 diag(rho_D50 / rho_D65) Ma; Lindbloom's D65 -> D50 Bradford matrix.
