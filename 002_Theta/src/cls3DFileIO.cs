@@ -54,8 +54,8 @@ namespace Theta
                 case ".stl":
                     {
                         format = _3DFileFormats.stl;
-                        // A binary STL whose header happens to begin with "solid " is sent to the
-                        // text reader.
+                        // A binary STL whose header happens to begin with "solid " is told apart by
+                        // its length, which matches the binary layout.
                         if (CheckIsAscii(filename))
                             ImportSTLAscii(filename, objectNum);
                         else
@@ -275,6 +275,12 @@ namespace Theta
             string text = new string(fin.ReadChars(6));
             if (text.ToLower() == "solid ")
                 result = true;
+            // 80 header bytes, the facet count, and 50 bytes a facet: a binary file after all.
+            if (result && stream.Length >= 84)
+            {
+                stream.Position = 80;
+                result = stream.Length != 84 + 50L * fin.ReadUInt32();
+            }
             
             fin.Close();
             stream.Dispose();
@@ -838,7 +844,7 @@ namespace Theta
 
             // merid rings
 
-            for (int r = 1; r <= rings+4; r++)
+            for (int r = 1; r <= rings+3; r++)
             {
                 for (int m = 1; m < merid; m++)
                 {
@@ -861,16 +867,16 @@ namespace Theta
 
             for (int m = 1; m < merid; m++)
             {
-                // This cap reuses the Zernike layout's indices, which here fall on the inner back
-                // rings rather than on the centre points.
-                vertex = (rings + 2) * merid + m;
-                int v2 = (rings + 1) * merid + m + 1;
-                int v3 = (rings + 1) * merid + m;
+                // The back floor: a fan from the back-centre points to the raised inner back ring,
+                // the last ring that the loop above reaches.
+                vertex = (rings + 4) * merid + m;
+                int v2 = (rings + 3) * merid + m + 1;
+                int v3 = (rings + 3) * merid + m;
                 indices += string.Format("{0},{1},{2},-1,", vertex, v2, v3);
                 indices2 += string.Format("{0},{1},{2},-1,", vertex, v2, v3);
             }
-            indices += string.Format("{0},{1},{2},-1,", vertex, (rings + 1) * merid + 1, (rings + 2) * merid);
-            indices2 += string.Format("{0},{1},{2},-1,", vertex, (rings + 1) * merid + 1, (rings + 2) * merid);
+            indices += string.Format("{0},{1},{2},-1,", vertex, (rings + 3) * merid + 1, (rings + 4) * merid);
+            indices2 += string.Format("{0},{1},{2},-1,", vertex, (rings + 3) * merid + 1, (rings + 4) * merid);
 
             // remove last ","
 

@@ -141,6 +141,35 @@ namespace Theta.Tests
         }
 
         [Fact]
+        public void PolarHeightsAsX3D_CloseIntoASolidWhoseEdgesEachJoinTwoFaces()
+        {
+            // Centre and 3 rings on 8 meridians. Points are welded by their text, and triangles
+            // of zero area (the rim copy, the back-centre copies) are passed over.
+            var z = new double[4, 8];
+            for (int r = 0; r < 4; r++)
+                for (int m = 0; m < 8; m++)
+                    z[r, m] = 0.1 * (1 - r * r / 9.0);
+            string x3d = Path.Combine(dir, "part.x3d");
+            cls3DFileIO.Polar2X3D(x3d, z, 1.0, 10.0, 0.5, "texture.png");
+            string text = File.ReadAllText(x3d);
+            string[] points = text.Split(new[] { "point='" }, StringSplitOptions.None)[1].Split('\'')[0].Split(',');
+            string[] index = text.Split(new[] { "coordIndex='" }, StringSplitOptions.None)[1].Split('\'')[0].Split(',');
+            var edges = new Dictionary<(string, string), int>();
+            for (int t = 0; t < index.Length; t += 4)
+            {
+                string[] v = { points[int.Parse(index[t])], points[int.Parse(index[t + 1])], points[int.Parse(index[t + 2])] };
+                if (v[0] == v[1] || v[1] == v[2] || v[2] == v[0]) continue;
+                for (int k = 0; k < 3; k++)
+                    edges[(v[k], v[(k + 1) % 3])] = edges.TryGetValue((v[k], v[(k + 1) % 3]), out int n) ? n + 1 : 1;
+            }
+            foreach (var e in edges)
+            {
+                Assert.Equal(1, e.Value);
+                Assert.True(edges.ContainsKey((e.Key.Item2, e.Key.Item1)));
+            }
+        }
+
+        [Fact]
         public void ClearwaveMapsAreIndexedXYWithZeroAsNoDataAndPhaseScaled()
         {
             // Wavefront sensor export: scalars "key = value;", vectors and maps "[ ... ];",
@@ -170,6 +199,12 @@ namespace Theta.Tests
             var back = new clsSTLParser(bin);
             Assert.Single(back.Facets);
             Assert.Equal(1.0, back.Facets[0].Vertices[1].X, 6);
+            // cls3DFileIO too, where the header begins "solid ".
+            string spaced = Path.Combine(dir, "solid part.stl");
+            new clsSTLParser(facets).WriteBinary(spaced);
+            var io = new cls3DFileIO();
+            io.Import(spaced, 0);
+            Assert.Equal(3, io.Objects[0].Vertices.Count);
         }
 
         [Fact]
