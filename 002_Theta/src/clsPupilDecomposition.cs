@@ -552,7 +552,7 @@ namespace Theta
                         double phi = Math.Atan2(y, x);
                         clsComplex pupilValue = new clsComplex();
                         if (rho <= 1.0) {
-                            pupilValue = localPupilValue(rho, phi);
+                            pupilValue = localPupilValue != null ? localPupilValue(rho, phi) : RotationalPupilValue(rho);
                         }
                         // Magnitude and phase are stored in the arrays passed as re and im, in
                         // [column, row] order.
@@ -564,6 +564,18 @@ namespace Theta
                 psfFFT = new clsPointSpreadFunction(tmp);
             }
             return psfFFT;
+        }
+
+        /// <summary>
+        /// The pupil of an analytic constructor, which has no pupil function: the sum of its
+        /// rotational terms b(n) R(n,0,rho), with term k holding n = 2k.
+        /// </summary>
+        clsComplex RotationalPupilValue(double rho) {
+            clsComplex sum = new clsComplex();
+            for (int k = 0; k < bnm.Length; k++) {
+                sum = clsComplex.Add(sum, clsComplex.Multiply(bnm[k], clsZernike.Rnm(2 * k, 0, rho)));
+            }
+            return sum;
         }
 
         /// <summary>

@@ -115,6 +115,9 @@ namespace Theta.Tests
             Assert.Equal(1.0, sum, 9);
             // A clear pupil without defocus is the piston term alone.
             Assert.Single(new clsPupilDecomposition(8, 0.0, 0.0).Bnm);
+            // Their FFT PSFs take the pupil from those terms: the peak falls by the same ratio.
+            double clear = new clsPupilDecomposition(8, 0.0, 0.0).GetPSF_FFT(4.0).PSF[0][256, 256];
+            Assert.Equal(Sinc2(Math.PI * w20), dec.GetPSF_FFT(4.0).PSF[0][256, 256] / clear, 2);
 
             // Its OTF expansion against the overlap integral of the two shifted pupils, shift
             // beta (cutoff 2): H = (4/pi) int cos(4 pi W20 beta (sin t - beta/2)) cos^2 t dt from
