@@ -267,8 +267,8 @@ namespace CallaNia
         private void UpdateLabComboBox()
         {
             UpdateLog("wpfPreferences UpdateLabComboBox Start");
-            // Used only when CallaNia.xml cannot be opened. In that case every lab tagged
-            // NorthAmerica is listed and no lab is reselected.
+            // Used when CallaNia.xml cannot be opened, or its locale entry is empty. Every lab
+            // tagged NorthAmerica is then listed; without the file no lab is reselected.
             Locale locale = Locale.NorthAmerica;
             bool OK = true;
             clsXML xml = null;
@@ -283,9 +283,10 @@ namespace CallaNia
             if (OK)
             {
                 string localeString = xml.GetSectionEntry("ClinicInfo", "locale");
-                // The locale entry must name a Locale member exactly. An empty or unknown value
-                // makes Enum.Parse throw, and nothing here catches it.
-                locale = (Locale)Enum.Parse(typeof(Locale), localeString);
+                // The locale entry must name a Locale member exactly. An unknown value makes
+                // Enum.Parse throw; an empty one, before the clinic is set up, keeps NorthAmerica.
+                if (localeString != "")
+                    locale = (Locale)Enum.Parse(typeof(Locale), localeString);
                 currentLab = xml.GetSectionEntry("ClinicInfo", "lab");
                 currentLabAccount = xml.GetSectionEntry("ClinicInfo", "labAccount");
                 currentLabContact = xml.GetSectionEntry("ClinicInfo", "labContact");

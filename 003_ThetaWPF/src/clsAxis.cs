@@ -170,8 +170,8 @@ namespace ThetaWPF
 			SetMajorGridSpacing();
 			UpdateTicks();
 
-			// Half the span, not the midpoint value. For 10 to 70 this gives 30.
-			getsCrossedAt = 0.5 * (max - min);
+			// The midpoint of the axis. For 10 to 70 this gives 40.
+			getsCrossedAt = 0.5 * (max + min);
 		}
 
 		#endregion

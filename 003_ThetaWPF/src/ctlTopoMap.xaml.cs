@@ -193,6 +193,7 @@ namespace ThetaWPF
 				// so the layout is unchanged. Labels and arrows added earlier were attached to the
 				// old map and are not copied to the new one.
 				this.surfaceMap = SurfacemapFromDoubleArray(this.mapData, this.dx, this.dy, this.scaleBy, this.noData, colortable, minValue, maxValue);					
+				this.surfaceMap.mouseMoveDelegate = new ctlSurfaceMap.MouseMoveDelegate(MouseMoveMesh);
 				for (int i = 0; i < this.grid.Children.Count; i++)
 				{
 					Type thisObjType = this.grid.Children[i].GetType();
