@@ -701,7 +701,7 @@ namespace Theta
             double dz = 1.0;
 
             // The apex is written first so that it becomes index 0, which the facet fans refer to.
-            string points = string.Format("point='0.0 0.0 {0},", radOn3Dworld*(zfit.GetSag(0.0, 0.0) + dz));
+            string points = string.Format(CultureInfo.InvariantCulture, "point='0.0 0.0 {0},", radOn3Dworld*(zfit.GetSag(0.0, 0.0) + dz));
 
             for (int r = 1; r <= rings; r++)
             {
@@ -710,7 +710,7 @@ namespace Theta
                     double x = r * dr * Math.Cos(m * dphi);
                     double y = r * dr * Math.Sin(m * dphi);
                     double z = zfit.GetSag(x, y);
-                    points += string.Format("{0:f6} {1:f6} {2:f6},", radOn3Dworld*x, radOn3Dworld*y, radOn3Dworld*(z + dz)); 
+                    points += string.Format(CultureInfo.InvariantCulture, "{0:f6} {1:f6} {2:f6},", radOn3Dworld*x, radOn3Dworld*y, radOn3Dworld*(z + dz)); 
                 }
             }
             // Duplicate of the outer sag ring. It gives the side wall its own vertices, and so its
@@ -720,14 +720,14 @@ namespace Theta
                 double x = rings * dr * Math.Cos(m * dphi);
                 double y = rings * dr * Math.Sin(m * dphi);
                 double z = zfit.GetSag(x, y);
-                points += string.Format("{0:f6} {1:f6} {2:f6},", radOn3Dworld * x, radOn3Dworld * y, radOn3Dworld * (z + dz));
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f6} {1:f6} {2:f6},", radOn3Dworld * x, radOn3Dworld * y, radOn3Dworld * (z + dz));
             }
             // Rim ring dropped to z = 0; this forms the lower edge of the side wall.
             for (int m = 0; m < merid; m++)
             {
                 double x = rings * dr * Math.Cos(m * dphi);
                 double y = rings * dr * Math.Sin(m * dphi);
-                points += string.Format("{0:f6} {1:f6} {2},", radOn3Dworld * x, radOn3Dworld * y, 0.0);
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f6} {1:f6} {2},", radOn3Dworld * x, radOn3Dworld * y, 0.0);
             }
 
             // merid copies of the origin, one per bottom-fan triangle, to match the indices the
@@ -751,27 +751,27 @@ namespace Theta
                     // image edge.
                     double x = .5 + .25 * r * dr * Math.Cos(m * dphi);
                     double y = .5 + .25 * r * dr * Math.Sin(m * dphi);
-                    points += string.Format("{0:f4} {1:f4},", x, y);
+                    points += string.Format(CultureInfo.InvariantCulture, "{0:f4} {1:f4},", x, y);
                 }
             }
             for (int m = 0; m < merid; m++)
             {
                 double x = .5 + .4 * rings * dr * Math.Cos(m * dphi);
                 double y = .5 + .4 * rings * dr * Math.Sin(m * dphi);
-                points += string.Format("{0:f4} {1:f4},", x, y);
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f4} {1:f4},", x, y);
             }
             for (int m = 0; m < merid; m++)
             {
                 double x = .5 + .49 * rings * dr * Math.Cos(m * dphi);
                 double y = .5 + .49 * rings * dr * Math.Sin(m * dphi);
-                points += string.Format("{0:f4} {1:f4},", x, y);
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f4} {1:f4},", x, y);
 
             }
             for (int m = 0; m < merid; m++)
             {
                 double x = .5 + .49 * rings * dr * Math.Cos(m * dphi);
                 double y = .5 + .49 * rings * dr * Math.Sin(m * dphi);
-                points += string.Format("{0:f4} {1:f4},", x, y);
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f4} {1:f4},", x, y);
             }
 
             points = points.Substring(0, points.Length - 1);
@@ -893,7 +893,7 @@ namespace Theta
 
             // The apex uses zdata[0,0] plus the dc offset, like every sag point, so the centre
             // joins the first ring without a step.
-            string points = string.Format("point='0.0 0.0 {0},", scale * (maxZ + dc));
+            string points = string.Format(CultureInfo.InvariantCulture, "point='0.0 0.0 {0},", scale * (maxZ + dc));
 
             // write sag surface points
 
@@ -904,7 +904,7 @@ namespace Theta
                     double x = r * dr * Math.Cos(m * dphi);
                     double y = r * dr * Math.Sin(m * dphi);
                     double z = zdata[r, m];
-                    points += string.Format("{0:f6} {1:f6} {2:f6},", scale * x, scale * y, scale * (z + dc));
+                    points += string.Format(CultureInfo.InvariantCulture, "{0:f6} {1:f6} {2:f6},", scale * x, scale * y, scale * (z + dc));
                 }
             }
 
@@ -915,7 +915,7 @@ namespace Theta
                 double x = rings * dr * Math.Cos(m * dphi);
                 double y = rings * dr * Math.Sin(m * dphi);
                 double z = zdata[rings, m];
-                points += string.Format("{0:f6} {1:f6} {2:f6},", scale * x, scale * y, scale * (z + dc));
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f6} {1:f6} {2:f6},", scale * x, scale * y, scale * (z + dc));
             }
 
             // write the second (bottom) extension down 
@@ -924,7 +924,7 @@ namespace Theta
             {
                 double x = rings * dr * Math.Cos(m * dphi);
                 double y = rings * dr * Math.Sin(m * dphi);
-                points += string.Format("{0:f6} {1:f6} {2},", scale * x, scale * y, 0.0);
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f6} {1:f6} {2},", scale * x, scale * y, 0.0);
             }
 
             // create vertices for the back with minimum solid thickness
@@ -937,7 +937,7 @@ namespace Theta
             {
                 double x1 = (rings * dr - eps) * Math.Cos(m * dphi);
                 double y1 = (rings * dr - eps) * Math.Sin(m * dphi);
-                points += string.Format("{0:f6} {1:f6} {2},", scale * x1, scale * y1, 0.0);
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f6} {1:f6} {2},", scale * x1, scale * y1, 0.0);
             }
             // The same inset ring raised to eps below the lowest surface sample, so the back floor
             // never touches the surface.
@@ -945,13 +945,13 @@ namespace Theta
             {
                 double x1 = (rings * dr - eps) * Math.Cos(m * dphi);
                 double y1 = (rings * dr - eps) * Math.Sin(m * dphi);
-                points += string.Format("{0:f6} {1:f6} {2},", scale * x1, scale * y1, scale * (dc + minZ - eps));
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f6} {1:f6} {2},", scale * x1, scale * y1, scale * (dc + minZ - eps));
             }
 
             // center vertex
 
             for (int m = 0; m < merid; m++)
-                points += string.Format("0.0 0.0 {0},", scale * (dc + minZ-eps));
+                points += string.Format(CultureInfo.InvariantCulture, "0.0 0.0 {0},", scale * (dc + minZ-eps));
 
             points = points.Substring(0, points.Length - 1);
             points += "'";
@@ -967,39 +967,39 @@ namespace Theta
                 {
                     double x = .5 + .25 * r * dr * Math.Cos(m * dphi);
                     double y = .5 + .25 * r * dr * Math.Sin(m * dphi);
-                    points += string.Format("{0:f4} {1:f4},", x, y);
+                    points += string.Format(CultureInfo.InvariantCulture, "{0:f4} {1:f4},", x, y);
                 }
             }
             for (int m = 0; m < merid; m++)
             {
                 double x = .5 + .35 * rings * dr * Math.Cos(m * dphi);
                 double y = .5 + .35 * rings * dr * Math.Sin(m * dphi);
-                points += string.Format("{0:f4} {1:f4},", x, y);
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f4} {1:f4},", x, y);
             }
             for (int m = 0; m < merid; m++)
             {
                 double x = .5 + .4 * rings * dr * Math.Cos(m * dphi);
                 double y = .5 + .4 * rings * dr * Math.Sin(m * dphi);
-                points += string.Format("{0:f4} {1:f4},", x, y);
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f4} {1:f4},", x, y);
 
             }
             for (int m = 0; m < merid; m++)
             {
                 double x = .5 + .43 * rings * dr * Math.Cos(m * dphi);
                 double y = .5 + .43 * rings * dr * Math.Sin(m * dphi);
-                points += string.Format("{0:f4} {1:f4},", x, y);
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f4} {1:f4},", x, y);
             }
             for (int m = 0; m < merid; m++)
             {
                 double x = .5 + .47 * rings * dr * Math.Cos(m * dphi);
                 double y = .5 + .47 * rings * dr * Math.Sin(m * dphi);
-                points += string.Format("{0:f4} {1:f4},", x, y);
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f4} {1:f4},", x, y);
             }
             for (int m = 0; m < merid; m++)
             {
                 double x = .5 + .49 * rings * dr * Math.Cos(m * dphi);
                 double y = .5 + .49 * rings * dr * Math.Sin(m * dphi);
-                points += string.Format("{0:f4} {1:f4},", x, y);
+                points += string.Format(CultureInfo.InvariantCulture, "{0:f4} {1:f4},", x, y);
             }
             
 

@@ -143,14 +143,18 @@ namespace Theta.Tests
         [Fact]
         public void PolarHeightsAsX3D_CloseIntoASolidWhoseEdgesEachJoinTwoFaces()
         {
-            // Centre and 3 rings on 8 meridians. Points are welded by their text, and triangles
-            // of zero area (the rim copy, the back-centre copies) are passed over.
+            // Centre and 3 rings on 8 meridians, written where the culture has a decimal comma.
+            // Points are welded by their text, and triangles of zero area (the rim copy, the
+            // back-centre copies) are passed over.
             var z = new double[4, 8];
             for (int r = 0; r < 4; r++)
                 for (int m = 0; m < 8; m++)
                     z[r, m] = 0.1 * (1 - r * r / 9.0);
             string x3d = Path.Combine(dir, "part.x3d");
-            cls3DFileIO.Polar2X3D(x3d, z, 1.0, 10.0, 0.5, "texture.png");
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { cls3DFileIO.Polar2X3D(x3d, z, 1.0, 10.0, 0.5, "texture.png"); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
             string text = File.ReadAllText(x3d);
             string[] points = text.Split(new[] { "point='" }, StringSplitOptions.None)[1].Split('\'')[0].Split(',');
             string[] index = text.Split(new[] { "coordIndex='" }, StringSplitOptions.None)[1].Split('\'')[0].Split(',');
