@@ -383,8 +383,9 @@ namespace Theta
                         double re = 0;
                         double im = 0;
                         // The loop runs for n <= order, covering every order fitted by FitPupil,
-                        // and ij follows the same (n, m) order as the fit.
-                        for (int n = 0; n <= order; n++) {
+                        // and ij follows the same (n, m) order as the fit. An analytic instance
+                        // holds only its rotational terms, summed below instead.
+                        for (int n = 0; n <= order && localPupilValue != null; n++) {
                             for (int m = -n; m <= n; m += 2) {
                                 double r = clsZernike.Rnm(n, m, rho);
                                 clsComplex c = clsComplex.Multiply(bnm[ij], new clsComplex(Math.Cos(m * phi), Math.Sin(m * phi)));
@@ -392,6 +393,10 @@ namespace Theta
                                 im = im + c.ImagPart * r;
                                 ij++;
                             }
+                        }
+                        if (localPupilValue == null) {
+                            re = RotationalPupilValue(rho).RealPart;
+                            im = RotationalPupilValue(rho).ImagPart;
                         }
                         map[i, j] = re;
                         map[i + dim, j] = im;
