@@ -358,6 +358,7 @@ namespace Theta
                                     // byte count before any allocation.
                                     CheckDimensions(dims, nBytes);
                                     clsDataTypes dt = new clsDataTypes(VariableType.doubleType, dims);
+                                    dt.Name = name;
                                     double[] data2 = new double[nBytes];
                                     // The byte count divided by 8 gives the number of doubles; the
                                     // buffer is sized in bytes, so it is eight times larger than

@@ -55,6 +55,7 @@ namespace Theta.Tests
                 var mat = new clsMatReader(path);
                 Assert.StartsWith("MATLAB 5.0", mat.Header);
                 Assert.Single(mat.Data);
+                Assert.Equal(name, mat.Data[0].Name);
                 Assert.Equal(new[] { 2, 3 }, mat.Data[0].Dimensions);
                 Assert.Equal(new double[,] { { 1, 2, 3 }, { 4, 5, 6 } }, (double[,])mat.Data[0].GetData());
             }
