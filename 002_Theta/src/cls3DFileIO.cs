@@ -54,7 +54,7 @@ namespace Theta
                 case ".stl":
                     {
                         format = _3DFileFormats.stl;
-                        // A binary STL whose header happens to begin with "solid " is told apart by
+                        // A binary STL whose header happens to begin with "solid" is told apart by
                         // its length, which matches the binary layout.
                         if (CheckIsAscii(filename))
                             ImportSTLAscii(filename, objectNum);
@@ -270,10 +270,10 @@ namespace Theta
             FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
             BinaryReader fin = new BinaryReader(stream);
 
-            // check if first six characters are "solid "
+            // check if the file starts with "solid", as a text file does
 
             string text = new string(fin.ReadChars(6));
-            if (text.ToLower() == "solid ")
+            if (text.ToLower().StartsWith("solid"))
                 result = true;
             // 80 header bytes, the facet count, and 50 bytes a facet: a binary file after all.
             if (result && stream.Length >= 84)

@@ -69,6 +69,12 @@ namespace Theta.Tests
                 Assert.Equal(-2.0, back.Facets[1].Vertices[2].Z, 6);
             }
             Assert.StartsWith("solid part-ascii.stl", File.ReadAllText(txt));
+            // A text file whose solid has no name is still text to cls3DFileIO.
+            string unnamed = Path.Combine(dir, "unnamed.stl");
+            File.WriteAllText(unnamed, File.ReadAllText(txt).Replace("solid part-ascii.stl", "solid"));
+            var io = new cls3DFileIO();
+            io.Import(unnamed, 0);
+            Assert.Equal(6, io.Objects[0].Vertices.Count);
             // Nothing is written for an empty mesh.
             new clsSTLParser(new List<clsFacet>()).WriteBinary(Path.Combine(dir, "empty.stl"));
             Assert.False(File.Exists(Path.Combine(dir, "empty.stl")));
