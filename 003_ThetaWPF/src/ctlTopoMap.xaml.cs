@@ -194,6 +194,10 @@ namespace ThetaWPF
 				// old map and are not copied to the new one.
 				this.surfaceMap = SurfacemapFromDoubleArray(this.mapData, this.dx, this.dy, this.scaleBy, this.noData, colortable, minValue, maxValue);					
 				this.surfaceMap.mouseMoveDelegate = new ctlSurfaceMap.MouseMoveDelegate(MouseMoveMesh);
+				// An absolute bar leaves min and max at 0 and 100; the map then follows the table's
+				// own legend, as the bar does.
+				if (this.colorBar.UseAbsolute)
+					this.surfaceMap.UseAbsoluteColorScale = true;
 				for (int i = 0; i < this.grid.Children.Count; i++)
 				{
 					Type thisObjType = this.grid.Children[i].GetType();
