@@ -258,8 +258,8 @@ namespace Theta
         }
 
         /// <summary>
-        /// Returns true only if the first six characters, ignoring case, are "solid ". A shorter
-        /// file gives a shorter string and returns false.
+        /// Returns true only if the file starts with "solid", ignoring case, and its length does
+        /// not match the binary layout. A shorter file returns false.
         /// </summary>
         private bool CheckIsAscii(string filename)
         {
