@@ -395,8 +395,9 @@ namespace Theta
                             }
                         }
                         if (localPupilValue == null) {
-                            re = RotationalPupilValue(rho).RealPart;
-                            im = RotationalPupilValue(rho).ImagPart;
+                            clsComplex p = RotationalPupilValue(rho);
+                            re = p.RealPart;
+                            im = p.ImagPart;
                         }
                         map[i, j] = re;
                         map[i + dim, j] = im;
